@@ -91,7 +91,8 @@ namespace ObviTix
         {
             DirectSound,
             WaveEvent,
-            WaveFunc
+            WaveFunc,
+            WaveOut = WaveFunc
         }
 
         /// <summary>

@@ -225,10 +225,10 @@ namespace RCFgui_Test
 					if (fi.Length < 100)
 					{
 						createdFile = true;
-						System.Data.SQLite.SQLiteConnection.CreateFile(_file.Replace("/","\\"));
+						System.Data.SQLite.SQLiteConnection.CreateFile(_file);
 					}
 
-					string cString = "Data Source=" + _file.Replace("/", "\\") + ";";
+					string cString = "Data Source=" + _file + ";";
 
 					try
 					{
@@ -247,7 +247,7 @@ namespace RCFgui_Test
 						// The seed script is the database path plus ".sql", e.g. "data\app.db"
 						// reads "data\app.db.sql". It runs before UpdateOldDatabases so the
 						// upgrades apply on top of it.
-						if(createdFile) Query(File.ReadAllText((_file.Replace("/", "\\") + ".sql").ToString()));
+						if(createdFile) Query(File.ReadAllText((_file + ".sql").ToString()));
 
 						UpdateOldDatabases();
 
@@ -302,10 +302,10 @@ namespace RCFgui_Test
 		{
 			try
 			{
-				System.Data.SQLite.SQLiteConnection.CreateFile(_file.Replace("/", "\\"));
-				if (Load(_file.Replace("/", "\\")))
+				System.Data.SQLite.SQLiteConnection.CreateFile(_file);
+				if (Load(_file))
 				{
-					Query(File.ReadAllText((_file.Replace("/","\\") + ".sql").ToString()));
+					Query(File.ReadAllText((_file + ".sql").ToString()));
 					return true;
 				}
 			}
