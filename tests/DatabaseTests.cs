@@ -46,7 +46,8 @@ namespace RCFgui_Test.Tests
         }
     }
 
-    public class DatabaseTests : IClassFixture<DatabaseFixture>
+    [Collection("UserData")]
+    public class DatabaseTests
     {
         private readonly DatabaseFixture _f;
 
