@@ -32,9 +32,8 @@ namespace RCFgui_Test
         public static string GetApplicationPath()
         {
             string fullName = Assembly.GetExecutingAssembly().GetName().CodeBase;
-            // CodeBase is a URI rather than a plain path, so its scheme prefix is stripped after
-            // the directory is taken.
-            return Path.GetDirectoryName(fullName).Replace("file:\\","");
+            // CodeBase is a URI rather than a plain path, so it is turned into a local path first.
+            return Path.GetDirectoryName(new Uri(fullName).LocalPath);
         }
         /// <summary>
         /// Returns the settings folder under local application data, creating it or moving it from
