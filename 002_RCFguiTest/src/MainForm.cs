@@ -1624,7 +1624,7 @@ namespace RCFgui_Test
                 {
                     try
                     {
-                        _flRadioWindow.ExternalFlashCall("AppendLoadingText", "Connecting to " + _dlgHost + ":" + _dlgPort + "," + _dlgVoipPort);
+                        _flRadioWindow.ExternalFlashCall("AppendLoadingText", new object[] { "Connecting to " + _dlgHost + ":" + _dlgPort + "," + _dlgVoipPort });
                     }
                     catch (Exception ex)
                     {
@@ -2391,11 +2391,11 @@ namespace RCFgui_Test
                         break;
                 }
                 prompt += " then press enter";
-                _app.TextToSpeech.Say(prompt);
+                _app.TextToSpeech?.Say(prompt);
             }
             else
             {
-                _app.TextToSpeech.Say("Not Connected");
+                _app.TextToSpeech?.Say("Not Connected");
             }
         }
 
@@ -2416,13 +2416,13 @@ namespace RCFgui_Test
                     ii = i + 1;
                     if (ii >= CommaSeparatedValues.Count(_app.RadioClient.RadioState.list["Mode"])) ii = 0;
                     _app.RadioClient.SetDropdown("Mode", CommaSeparatedValues.ElementAt(_app.RadioClient.RadioState.list["Mode"], ii));
-                    _app.TextToSpeech.Say("set mode");
-                    _app.TextToSpeech.Say(CommaSeparatedValues.ElementAt(_app.RadioClient.RadioState.list["Mode"], ii).ToCharArray());
+                    _app.TextToSpeech?.Say("set mode");
+                    _app.TextToSpeech?.Say(CommaSeparatedValues.ElementAt(_app.RadioClient.RadioState.list["Mode"], ii).ToCharArray());
                 }
             }
             else
             {
-                _app.TextToSpeech.Say("Not Connected");
+                _app.TextToSpeech?.Say("Not Connected");
             }
         }
 
@@ -2437,7 +2437,7 @@ namespace RCFgui_Test
             }
             else
             {
-                _app.TextToSpeech.Say("Not Connected");
+                _app.TextToSpeech?.Say("Not Connected");
             }
         }
 
@@ -2448,12 +2448,12 @@ namespace RCFgui_Test
             {
                 // Above 10,000,000 Hz the frequency is read in megahertz, otherwise in kilohertz:
                 // 14,074,000 Hz is read in MHz, 7,074,000 Hz in kHz.
-                if (Numeric.ToDouble(_app.RadioClient.RadioState.frequency) > 10000000) _app.TextToSpeech.Say("frequency, " + Radio.ConvertFreq(Radio.FreqFormat.Hertz, Radio.FreqFormat.MegaHertz, _app.RadioClient.RadioState.frequency) + " mega hertz");
-                else _app.TextToSpeech.Say("frequency, " + Radio.ConvertFreq(Radio.FreqFormat.Hertz, Radio.FreqFormat.KiloHertz, _app.RadioClient.RadioState.frequency) + " kilo hertz");
+                if (Numeric.ToDouble(_app.RadioClient.RadioState.frequency) > 10000000) _app.TextToSpeech?.Say("frequency, " + Radio.ConvertFreq(Radio.FreqFormat.Hertz, Radio.FreqFormat.MegaHertz, _app.RadioClient.RadioState.frequency) + " mega hertz");
+                else _app.TextToSpeech?.Say("frequency, " + Radio.ConvertFreq(Radio.FreqFormat.Hertz, Radio.FreqFormat.KiloHertz, _app.RadioClient.RadioState.frequency) + " kilo hertz");
             }
             else
             {
-                _app.TextToSpeech.Say("Not Connected");
+                _app.TextToSpeech?.Say("Not Connected");
             }
         }
 
@@ -2461,12 +2461,12 @@ namespace RCFgui_Test
         {
             if ((_app.RadioClient != null) && _app.RadioClient.IsConnected)
             {
-                _app.TextToSpeech.Say("mode, ");
-                _app.TextToSpeech.Say(_app.RadioClient.GetDropdown("Mode").ToCharArray());
+                _app.TextToSpeech?.Say("mode, ");
+                _app.TextToSpeech?.Say(_app.RadioClient.GetDropdown("Mode").ToCharArray());
             }
             else
             {
-                _app.TextToSpeech.Say("Not Connected");
+                _app.TextToSpeech?.Say("Not Connected");
             }
         }
 
@@ -2474,11 +2474,11 @@ namespace RCFgui_Test
         {
             if ((_app.RadioClient != null) && _app.RadioClient.IsConnected)
             {
-                foreach (string k in CommaSeparatedValues.Split(_app.RadioClient.GetButtons())) _app.TextToSpeech.Say("button, " + k + ", " + _app.RadioClient.GetButton(k) + ",");
+                foreach (string k in CommaSeparatedValues.Split(_app.RadioClient.GetButtons())) _app.TextToSpeech?.Say("button, " + k + ", " + _app.RadioClient.GetButton(k) + ",");
             }
             else
             {
-                _app.TextToSpeech.Say("Not Connected");
+                _app.TextToSpeech?.Say("Not Connected");
             }
         }
 
@@ -2486,11 +2486,11 @@ namespace RCFgui_Test
         {
             if ((_app.RadioClient != null) && _app.RadioClient.IsConnected)
             {
-                foreach (string k in CommaSeparatedValues.Split(_app.RadioClient.GetDropdowns())) _app.TextToSpeech.Say("dropdown, " + k + ", " + _app.RadioClient.GetDropdown(k) + ",");
+                foreach (string k in CommaSeparatedValues.Split(_app.RadioClient.GetDropdowns())) _app.TextToSpeech?.Say("dropdown, " + k + ", " + _app.RadioClient.GetDropdown(k) + ",");
             }
             else
             {
-                _app.TextToSpeech.Say("Not Connected");
+                _app.TextToSpeech?.Say("Not Connected");
             }
         }
 
@@ -2498,11 +2498,11 @@ namespace RCFgui_Test
         {
             if ((_app.RadioClient != null) && _app.RadioClient.IsConnected)
             {
-                foreach (string k in CommaSeparatedValues.Split(_app.RadioClient.GetSliders())) _app.TextToSpeech.Say("slider, " + k + ", " + _app.RadioClient.GetSlider(k) + ",");
+                foreach (string k in CommaSeparatedValues.Split(_app.RadioClient.GetSliders())) _app.TextToSpeech?.Say("slider, " + k + ", " + _app.RadioClient.GetSlider(k) + ",");
             }
             else
             {
-                _app.TextToSpeech.Say("Not Connected");
+                _app.TextToSpeech?.Say("Not Connected");
             }
         }
 
@@ -2532,7 +2532,7 @@ namespace RCFgui_Test
             }
             else
             {
-                _app.TextToSpeech.Say("Not Connected");
+                _app.TextToSpeech?.Say("Not Connected");
             }
         }
 
@@ -2553,7 +2553,7 @@ namespace RCFgui_Test
             }
             else
             {
-                _app.TextToSpeech.Say("Not Connected");
+                _app.TextToSpeech?.Say("Not Connected");
             }
         }
 
@@ -2574,7 +2574,7 @@ namespace RCFgui_Test
             }
             else
             {
-                _app.TextToSpeech.Say("Not Connected");
+                _app.TextToSpeech?.Say("Not Connected");
             }
         }
 
@@ -2595,7 +2595,7 @@ namespace RCFgui_Test
             }
             else
             {
-                _app.TextToSpeech.Say("Not Connected");
+                _app.TextToSpeech?.Say("Not Connected");
             }
         }
 
@@ -2616,7 +2616,7 @@ namespace RCFgui_Test
             }
             else
             {
-                _app.TextToSpeech.Say("Not Connected");
+                _app.TextToSpeech?.Say("Not Connected");
             }
         }
 
@@ -2637,7 +2637,7 @@ namespace RCFgui_Test
             }
             else
             {
-                _app.TextToSpeech.Say("Not Connected");
+                _app.TextToSpeech?.Say("Not Connected");
             }
         }
 
