@@ -766,22 +766,22 @@ namespace RCFgui_Test
         private void _standby_Click(object sender, EventArgs e)
         {
             // The radio buttons and PWR box have AutoCheck off, so clicking never changes them
-            // directly; their state follows only what SetButton reports back. Clicks raised with
-            // the shared EventArgs.Empty instance send nothing, only clicks carrying their own
-            // args, such as mouse clicks, do.
-            if (e != EventArgs.Empty)
+            // directly; their state follows only what SetButton reports back. On Windows, clicks
+            // raised with the shared EventArgs.Empty instance send nothing, only clicks carrying
+            // their own args, such as mouse clicks, do; elsewhere every click carries it.
+            if (e != EventArgs.Empty || !Utils.IsWin32())
                 _client.SetAmpButton("OPER", "0");
         }
 
         private void _operate_Click(object sender, EventArgs e)
         {
-            if (e != EventArgs.Empty)
+            if (e != EventArgs.Empty || !Utils.IsWin32())
                 _client.SetAmpButton("OPER", "1");
         }
 
         private void _pwr_Click(object sender, EventArgs e)
         {
-            if (e != EventArgs.Empty)
+            if (e != EventArgs.Empty || !Utils.IsWin32())
                 _client.SetAmpButton("PWR", IXVALIN.Numeric.FromBool(!_pwr.Checked));
         }
 

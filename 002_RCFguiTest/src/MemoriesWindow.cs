@@ -780,9 +780,9 @@ namespace RCFgui_Test
         {
             // CheckOnClick has already flipped the button, so Checked is the new state. The five
             // optional columns are shown or hidden together.
-            this.dataGridView.Columns["Filter"].Visible = this.toolStripButton3.Checked;
-            this.dataGridView.Columns["CTCSS"].Visible = this.toolStripButton3.Checked;
-            this.dataGridView.Columns["DCS"].Visible = this.toolStripButton3.Checked;
+            this.dataGridView.Columns["filter"].Visible = this.toolStripButton3.Checked;
+            this.dataGridView.Columns["ctcss"].Visible = this.toolStripButton3.Checked;
+            this.dataGridView.Columns["dcs"].Visible = this.toolStripButton3.Checked;
             this.dataGridView.Columns["rptShift"].Visible = this.toolStripButton3.Checked;
             this.dataGridView.Columns["rptOffset"].Visible = this.toolStripButton3.Checked;
         }
