@@ -1382,12 +1382,12 @@ namespace RCFgui_Test
             // Test change gives PTT back and disables the key.
             if (e.Item == "Test" && !Numeric.ToBool(e.Data) && currMode.Contains("CW"))
             {
-                ExternalPTT.Enabled = false;
+                if (ExternalPTT != null) ExternalPTT.Enabled = false;
                 CwSideTone.KeyEnabled = true;
             }
             else if (e.Item == "Test")
             {
-                ExternalPTT.Enabled = true;
+                if (ExternalPTT != null) ExternalPTT.Enabled = true;
                 CwSideTone.KeyEnabled = false;
             }
         }
@@ -1402,12 +1402,12 @@ namespace RCFgui_Test
                 currMode = e.Data;
                 if (e.Data.Contains("CW") && !Numeric.ToBool(RadioClient.GetButton("Test")))
                 {
-                    ExternalPTT.Enabled = false;
+                    if (ExternalPTT != null) ExternalPTT.Enabled = false;
                     CwSideTone.KeyEnabled = true;
                 }
                 else
                 {
-                    ExternalPTT.Enabled = true;
+                    if (ExternalPTT != null) ExternalPTT.Enabled = true;
                     CwSideTone.KeyEnabled = false;
                 }
             }
