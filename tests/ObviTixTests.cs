@@ -11,6 +11,7 @@ using Xunit;
 
 namespace RCFgui_Test.Tests
 {
+    [Collection("Sound stand-in")]
     public class ObviTixTests
     {
         internal static short[] Tone(double hz, int samples, int rate = 8000)
