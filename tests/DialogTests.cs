@@ -344,6 +344,57 @@ namespace RCFgui_Test.Tests
             Assert.Contains("0x00FF00", File.ReadAllText(MainApp.SkinFile));
         }
 
+        /// <summary>
+        /// A memory added from the radio's state (the station stand-in's) and then edited, read back
+        /// as MemoriesWindow.GetMemories reads and joins the rows (MemoriesWindow.cs:311-327).
+        /// </summary>
+        [Fact]
+        public void MemoryEditorAddsAndEditsARowTheMemoriesWindowLists()
+        {
+            int dataPort = FreePort(), voipPort = FreePort();
+            using (Station.StationServer station = new Station.StationServer("user", "pass"))
+            {
+                Assert.True(station.Start(dataPort, voipPort));
+                RadioClient client = new RadioClient();
+                ManualResetEvent open = new ManualResetEvent(false);
+                client.ServerID += (s, e) => client.Login("user", RalsaRex.API.md5("pass"));
+                client.RadioOpen += (s, e) => open.Set();
+                Assert.True(client.Connect("127.0.0.1", dataPort));
+                Assert.True(open.WaitOne(5000));
+                int before = _f.Db.Count("memories", null);
+                Drive(() => new MemoryEditorDialog(_f.Db, client), dlg =>
+                {
+                    Assert.Equal("14.074", Ctl<TextBox>(dlg, "freq").Text);
+                    Assert.Equal("USB", Ctl<ComboBox>(dlg, "Mode").Text);
+                    Assert.Contains("CW-R", Ctl<ComboBox>(dlg, "Mode").Items.Cast<string>());
+                    Ctl<TextBox>(dlg, "name").Text = "FT8";
+                    Assert.Equal(DialogResult.OK, Ok(dlg));
+                });
+                Drive(() => { MemoryEditorDialog med = new MemoryEditorDialog(_f.Db, client); med.LoadMem("14074000"); return med; }, dlg =>
+                {
+                    Assert.Equal("FT8", Ctl<TextBox>(dlg, "name").Text);
+                    Ctl<TextBox>(dlg, "freq").Text = "14.0745";
+                    Ctl<TextBox>(dlg, "info").Text = "";
+                    Ctl<ComboBox>(dlg, "Mode").Text = "DATA";
+                    Assert.Equal(DialogResult.OK, Ok(dlg));
+                });
+                client.Disconnect();
+                Assert.Equal(before + 1, _f.Db.Count("memories", null));
+                string[] m = _f.Db.Select("*", "memories", "frequency='14074500'", "frequency ASC", "50", "0")[0];
+                Assert.Equal("FT8::14.0745 MHz ::14074500::DATA::::::::::", string.Join("::", m.Skip(1)));
+                _f.Db.Delete("memories", "frequency='14074500'");
+            }
+        }
+
+        private static int FreePort()
+        {
+            System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         /// <summary>As MainForm.cs:553-590 drives it: shown on the UI thread, fed and closed from a worker.</summary>
         [Fact]
         public void ProgressDialogIsDrivenFromAWorkerThread()
