@@ -691,7 +691,7 @@ namespace RCFgui_Test
             // This is rewritten on every start. It maps "/" and "/Skins/" to the user data folder,
             // one mapping per line as "virtualpath;physicalpath".
             File.WriteAllText(VirtualDirectoriesFile, "/;" + VirtualDirectoriesPath + Environment.NewLine + "/Skins/;" + VirtualDirectoriesPath + "Skins\\" + Environment.NewLine);
-            WebServer.VirtualDirectoriesFilePath = VirtualDirectoriesPath;
+            WebServer.VirtualDirectoriesFilePath = VirtualDirectoriesFile;
 
             AutoUpdate.ExitRequest += new EventHandler(AutoUpdate_ExitRequest);
 

@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using IXVALIN;
+using Simple;
+using Xunit;
+using static RCFgui_Test.Tests.ObviTixTests;
+
+namespace RCFgui_Test.Tests
+{
+    // The sound stand-in's devices are named by the environment, which ObviTixTests sets too:
+    // sharing its (default) collection keeps the two from running at once.
+    [Collection("Test collection for RCFgui_Test.Tests.ObviTixTests")]
+    public class LocalServicesTests
+    {
+        private static string TempDir()
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rcf" + Guid.NewGuid().ToString("N"))).FullName;
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        [Theory]
+        [InlineData("/skins/skin.png", HttpStatusCode.OK)]
+        [InlineData("/skins/none.png", HttpStatusCode.NotFound)]
+        public void WebServerServesTheUsersSkinsFolder(string path, HttpStatusCode status)
+        {
+            // The user data folder and vdirs.dat as MainApp.Init writes them.
+            string dir = TempDir() + Path.DirectorySeparatorChar, vdirs = dir + "vdirs.dat";
+            Directory.CreateDirectory(dir + "Skins");
+            File.WriteAllBytes(dir + "Skins" + Path.DirectorySeparatorChar + "skin.png", new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
+            File.WriteAllText(vdirs, "/;" + dir + Environment.NewLine + "/Skins/;" + dir + "Skins\\" + Environment.NewLine);
+            int port = FreePort();
+            var server = new WebServer(port, IPAddress.Loopback);
+            server.VirtualDirectoriesFilePath = vdirs;
+            try
+            {
+                var request = (HttpWebRequest)WebRequest.Create("http://localhost:" + port + path);
+                request.Timeout = 5000;
+                HttpWebResponse response;
+                try { response = (HttpWebResponse)request.GetResponse(); }
+                catch (WebException e) { response = (HttpWebResponse)e.Response; }
+                using (response)
+                using (var body = new MemoryStream())
+                {
+                    Assert.Equal(status, response.StatusCode);
+                    response.GetResponseStream().CopyTo(body);
+                    if (status == HttpStatusCode.OK)
+                        Assert.Equal(File.ReadAllBytes(dir + "Skins/skin.png"), body.ToArray());
+                }
+            }
+            finally
+            {
+                server.Close();
+            }
+        }
+
+        /// <summary>The length of the speech file once it has grown past `from` and settled.</summary>
+        private static long SpeechLength(string wav, long from)
+        {
+            long length = from;
+            SpinWait.SpinUntil(() =>
+            {
+                long before = File.Exists(wav) ? new FileInfo(wav).Length : 0;
+                Thread.Sleep(500);
+                length = File.Exists(wav) ? new FileInfo(wav).Length : 0;
+                return length > from && length == before;
+            }, 10000);
+            return length;
+        }
+
+        [Fact]
+        public void SpeechEngineSaysAndSpellsOnlyWhileEnabled()
+        {
+            string wav = Path.Combine(TempDir(), "speech.wav");
+            Environment.SetEnvironmentVariable("RCF_SPEECH_OUT", wav);
+            using (var tts = new SpeechEngine())
+            {
+                tts.Say("mode");
+                tts.EnableSpeech();
+                tts.Say("mode");
+                long said = SpeechLength(wav, 0);
+                Assert.True(said > 8000, "nothing said");
+                tts.Say("mode".ToCharArray());
+                long spelled = SpeechLength(wav, said) - said;
+                Assert.True(spelled > said * 1.2, "not spelled: " + said + " then " + spelled);
+
+                tts.DisableSpeech();
+                tts.Say("mode");
+                Thread.Sleep(1500);
+                Assert.Equal(said + spelled, new FileInfo(wav).Length);
+            }
+            Environment.SetEnvironmentVariable("RCF_SPEECH_OUT", null);
+        }
+
+        private class Keying : IDisposable
+        {
+            public readonly List<Tuple<string, double>> Marks = new List<Tuple<string, double>>();
+            public string Text = "";
+            public int KeyOns, Begins, Ends;
+            private readonly System.Diagnostics.Stopwatch _clock = System.Diagnostics.Stopwatch.StartNew();
+            private double _on;
+            private string _element;
+
+            public Keying()
+            {
+                CwSideTone.ElementSent += OnElement;
+                CwSideTone.KeyOn += OnKeyOn;
+                CwSideTone.KeyOff += OnKeyOff;
+                CwSideTone.StringDecoded += OnDecoded;
+                CwSideTone.BeginPaddle += OnBegin;
+                CwSideTone.EndPaddle += OnEnd;
+                CwSideTone.BeginSideToneGeneration();
+            }
+
+            private void OnElement(object sender, EventArgs e) { _element = (string)sender; }
+            private void OnKeyOn(object sender, EventArgs e) { KeyOns++; _on = _clock.Elapsed.TotalMilliseconds; }
+            private void OnKeyOff(object sender, EventArgs e) { lock (Marks) Marks.Add(Tuple.Create(_element, _clock.Elapsed.TotalMilliseconds - _on)); }
+            private void OnDecoded(object sender, EventArgs e) { Text += sender; }
+            private void OnBegin(object sender, EventArgs e) { Begins++; }
+            private void OnEnd(object sender, EventArgs e) { Ends++; }
+
+            public void Dispose()
+            {
+                CwSideTone.StopSideToneGeneration();
+                CwSideTone.ElementSent -= OnElement;
+                CwSideTone.KeyOn -= OnKeyOn;
+                CwSideTone.KeyOff -= OnKeyOff;
+                CwSideTone.StringDecoded -= OnDecoded;
+                CwSideTone.BeginPaddle -= OnBegin;
+                CwSideTone.EndPaddle -= OnEnd;
+            }
+        }
+
+        [Theory]
+        [InlineData("L", "...", "S")]
+        [InlineData("R", "---", "O")]
+        [InlineData("RL", "-.-.", "C")]
+        public void PaddlesKeyTimedElementsWhileKeyEnabled(string pads, string elements, string decoded)
+        {
+            CwSideTone.KeyEnabled = true;
+            CwSideTone.CwWeight = 1.05;
+            using (var keying = new Keying())
+            {
+                // Right, then both from the first element on: they alternate, and the paddle held
+                // during the third element is sent fourth.
+                foreach (char pad in pads)
+                {
+                    if (pad == 'L') CwSideTone.LeftPad = true; else CwSideTone.RightPad = true;
+                    Assert.True(SpinWait.SpinUntil(() => keying.KeyOns > 0, 3000));
+                }
+                Assert.True(SpinWait.SpinUntil(() => keying.KeyOns == 3, 3000));
+                CwSideTone.LeftPad = CwSideTone.RightPad = false;
+                Assert.True(SpinWait.SpinUntil(() => keying.Text == decoded + " ", 3000), "decoded " + keying.Text);
+
+                // 20 WPM: a dit is 60 ms, a dah 180 ms, each keyed for its length times the weight.
+                Assert.Equal(elements, string.Concat(keying.Marks.Select(m => m.Item1)));
+                Assert.All(keying.Marks, m => Assert.InRange(m.Item2, (m.Item1 == "." ? 60 : 180) * 1.05 - 10, (m.Item1 == "." ? 60 : 180) * 1.05 + 40));
+                Assert.Equal(new[] { 1, 1 }, new[] { keying.Begins, keying.Ends });
+            }
+            CwSideTone.KeyEnabled = false;
+        }
+
+        [Fact]
+        public void StraightKeyIsDecodedAndSoundsTheSidetoneAtItsFrequency()
+        {
+            string played = Path.Combine(TempDir(), "sidetone.wav");
+            Environment.SetEnvironmentVariable("RCF_SOUND_OUT", played);
+            SineWaveOscillator.DeviceNumber = 0;
+            CwSideTone.Frequency = 700;
+            CwSideTone.KeyEnabled = false;
+            using (var keying = new Keying())
+            {
+                foreach (char c in "-.-. --.-")
+                {
+                    if (c != ' ')
+                    {
+                        CwSideTone.Key = true;
+                        Thread.Sleep(c == '.' ? 60 : 180);
+                        CwSideTone.Key = false;
+                    }
+                    Thread.Sleep(c == ' ' ? 120 : 60);
+                }
+                Assert.True(SpinWait.SpinUntil(() => keying.Text == "CQ ", 3000), "decoded " + keying.Text);
+                Assert.Equal(0, keying.KeyOns);
+            }
+            var heard = ReadPlayback(played);
+            Assert.True(Power(heard, 700) > 1e-3 && Power(heard, 700) > 100 * Power(heard, 1000), "no sidetone at 700 Hz");
+            CwSideTone.Frequency = 620;
+        }
+    }
+}
