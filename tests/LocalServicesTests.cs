@@ -4,17 +4,18 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using IXVALIN;
 using Simple;
+using Station;
 using Xunit;
 using static RCFgui_Test.Tests.ObviTixTests;
 
 namespace RCFgui_Test.Tests
 {
-    // The sound stand-in's devices are named by the environment, which ObviTixTests sets too:
-    // sharing its (default) collection keeps the two from running at once.
-    [Collection("Test collection for RCFgui_Test.Tests.ObviTixTests")]
+    // The sidetone opens the sound stand-in's device 0, named by the environment.
+    [Collection("Sound stand-in")]
     public class LocalServicesTests
     {
         private static string TempDir()
@@ -198,6 +199,71 @@ namespace RCFgui_Test.Tests
             var heard = ReadPlayback(played);
             Assert.True(Power(heard, 700) > 1e-3 && Power(heard, 700) > 100 * Power(heard, 1000), "no sidetone at 700 Hz");
             CwSideTone.Frequency = 620;
+        }
+    
+        /// <summary>A request as an HRD client sends it, and the answer.</summary>
+        private static string Ask(NetworkStream stream, HrdIpServer.EmulateVersion version, string request)
+        {
+            var reader = new BinaryReader(stream, Encoding.Unicode);
+            if (version == HrdIpServer.EmulateVersion.v44Below)
+            {
+                var line = Encoding.ASCII.GetBytes(request + "\r");
+                stream.Write(line, 0, line.Length);
+                var answer = new StringBuilder();
+                for (char c; (c = (char)stream.ReadByte()) != '\n';)
+                    answer.Append(c);
+                return answer.ToString().Trim();
+            }
+            var text = Encoding.Unicode.GetBytes(request + "\0");
+            var frame = new[] { 16 + text.Length, 0x1234ABCD, unchecked((int)0xABCD1234), 0 }.SelectMany(BitConverter.GetBytes).Concat(text).ToArray();
+            stream.Write(frame, 0, frame.Length);
+            int size = reader.ReadInt32();
+            Assert.Equal(new[] { 0x1234ABCD, unchecked((int)0xABCD1234), 0 }, new[] { reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32() });
+            return new string(reader.ReadChars((size - 16) / 2)).TrimEnd('\0');
+        }
+
+        [Theory]
+        [InlineData(HrdIpServer.EmulateVersion.v44Below)]
+        [InlineData(HrdIpServer.EmulateVersion.v45Above)]
+        public void HrdClientReadsAndSetsTheStationThroughTheRadioClient(HrdIpServer.EmulateVersion version)
+        {
+            int dataPort = FreePort(), port = FreePort();
+            using (var station = new StationServer("user", "pass"))
+            {
+                Assert.True(station.Start(dataPort, FreePort()));
+                var client = new RadioClient();
+                var open = new ManualResetEventSlim();
+                client.ServerID += (s, e) => client.Login("user", RalsaRex.API.md5("pass"));
+                client.RadioOpen += (s, e) => open.Set();
+                Assert.True(client.Connect("127.0.0.1", dataPort));
+                Assert.True(open.Wait(5000));
+
+                var errors = new System.Collections.Concurrent.BlockingCollection<string>();
+                var server = new HrdIpServer(client, version);
+                server.Error += (s, e) => errors.Add((string)s);
+                server.Start(port);
+                using (var tcp = new TcpClient("127.0.0.1", port) { ReceiveTimeout = 5000 })
+                {
+                    Func<string, string> ask = request => Ask(tcp.GetStream(), version, request);
+                    Assert.Equal(new[] { "1:K3", "14074000", "Mode: USB", "LSB,USB,CW,FM,AM,DATA,CW-R,DATA-R", "20", "0" },
+                        new[] { "get radios", "[1] get frequency", "[1] get dropdown-text {Mode}", "[1] get dropdown-list {Mode}", "[1] get slider-pos K3 CW~Speed", "[1] get button-select Test" }.Select(ask));
+
+                    Assert.All(new[] { "[1] set frequency-hz 7030000", "[1] set dropdown Mode CW 2", "[1] set slider-pos K3 CW~Speed 25", "[1] set button-select Test 1" }, r => Assert.Equal("OK", ask(r)));
+                    Assert.True(SpinWait.SpinUntil(() => ask("[1] get frequency") == "7030000" && ask("[1] get dropdown-text {Mode}") == "Mode: CW"
+                        && ask("[1] get slider-pos K3 CW~Speed") == "25" && ask("[1] get button-select Test") == "1", 5000));
+
+                    Assert.Equal("ERROR", ask("[1] get nothing"));
+                    string error;
+                    Assert.True(errors.TryTake(out error, 5000));
+                    Assert.Contains("get nothing", error);
+                }
+                server.Dispose();
+                client.Disconnect();
+            }
+            // Disposed, the server has freed its port.
+            var listener = new TcpListener(IPAddress.Any, port);
+            listener.Start();
+            listener.Stop();
         }
     }
 }
