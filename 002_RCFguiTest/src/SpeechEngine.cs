@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Speech.Synthesis;
+using IXVALIN;
 
 namespace RCFgui_Test
 {
@@ -62,6 +64,13 @@ namespace RCFgui_Test
                 return;
             try
             {
+                // ttsconfig.txt, "rate,volume", as TextToSpeechDialog saves it.
+                string[] config = File.Exists(MainApp.TTSConfigFile) ? File.ReadAllText(MainApp.TTSConfigFile).Split(',') : new string[0];
+                if (config.Length > 1)
+                {
+                    _synth.Rate = Numeric.ToInt(config[0]);
+                    _synth.Volume = Numeric.ToInt(config[1]);
+                }
                 _synth.SpeakAsync(prompt);
             }
             catch (Exception)

@@ -48,6 +48,12 @@ namespace System.Speech.Synthesis
             thread.Start();
         }
 
+        /// <summary>-10 (slowest) to 10 (fastest).</summary>
+        public int Rate { get; set; }
+
+        /// <summary>0 to 100.</summary>
+        public int Volume { get; set; } = 100;
+
         public void SetOutputToDefaultAudioDevice()
         {
         }
@@ -103,7 +109,7 @@ namespace System.Speech.Synthesis
                 string output = Environment.GetEnvironmentVariable("RCF_SPEECH_OUT");
                 try
                 {
-                    ProcessStartInfo info = new ProcessStartInfo("espeak-ng", "-m --stdin" + (String.IsNullOrEmpty(output) ? "" : " --stdout"));
+                    ProcessStartInfo info = new ProcessStartInfo("espeak-ng", "-m --stdin -s " + (175 + 15 * Rate) + " -a " + Volume + (String.IsNullOrEmpty(output) ? "" : " --stdout"));
                     info.UseShellExecute = false;
                     info.RedirectStandardInput = true;
                     info.RedirectStandardOutput = true;
