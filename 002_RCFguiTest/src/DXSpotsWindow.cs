@@ -413,7 +413,7 @@ namespace RCFgui_Test
                     // band are not added. Coloring is still refreshed so existing rows keep aging.
                     if (_trackRadio.Checked && _lastBand.Length > 0)
                     {
-                        if (_lastBand != Radio.GetBandFromFreq(Radio.ConvertFreq(Radio.FreqFormat.HzString, Radio.FreqFormat.KHzString, e.Frequency)))
+                        if (_lastBand != Radio.GetBandFromFreq(Radio.ConvertFreq(Radio.FreqFormat.KHzString, Radio.FreqFormat.HzString, e.Frequency)))
                         {
                             ApplyRowColoring();
                             return;
@@ -707,7 +707,7 @@ namespace RCFgui_Test
             if (e.KeyCode == Keys.Return || e.KeyCode == Keys.Return)
             {
                 if (_radio != null && _radio.IsConnected)
-                    _radio.SetFrequency(Radio.ConvertFreq(Radio.FreqFormat.HzString, Radio.FreqFormat.KHzString, SelectedFrequency.ToString()));
+                    _radio.SetFrequency(Radio.ConvertFreq(Radio.FreqFormat.KHzString, Radio.FreqFormat.HzString, SelectedFrequency.ToString()));
                 e.SuppressKeyPress = true;
                 e.Handled = true;
             }
@@ -718,7 +718,7 @@ namespace RCFgui_Test
             if (e.RowIndex >= 0)
             {
                 if (_radio != null && _radio.IsConnected)
-                    _radio.SetFrequency(Radio.ConvertFreq(Radio.FreqFormat.HzString, Radio.FreqFormat.KHzString, SelectedFrequency.ToString()));
+                    _radio.SetFrequency(Radio.ConvertFreq(Radio.FreqFormat.KHzString, Radio.FreqFormat.HzString, SelectedFrequency.ToString()));
             }
         }
 
