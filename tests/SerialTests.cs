@@ -3,9 +3,14 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
 using IXVALIN;
+using RalsaRex;
+using Station;
 using Xunit;
 
 namespace RCFgui_Test.Tests
@@ -72,12 +77,93 @@ namespace RCFgui_Test.Tests
         }
     }
 
+    /// <summary>The station stand-in's VoipServer opens the sound stand-in's device 0.</summary>
+    [Collection("Sound stand-in")]
     public class SerialTests
     {
         private class PinPort : ComPort
         {
             public PinPort(string name) : base(name, 38400) { }
             public void Pins(bool cts, bool dsr, bool cd) { UpdatePins(cts, dsr, cd); }
+        }
+
+        /// <summary>The station on free loopback ports, client logged in as MainForm does it.</summary>
+        private static StationServer StartStation(RadioClient client)
+        {
+            Func<int> freePort = () => { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int p = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return p; };
+            int dataPort = freePort();
+            var station = new StationServer("user", "pass");
+            Assert.True(station.Start(dataPort, freePort()));
+            var open = new ManualResetEvent(false);
+            client.RadioOpen += (s, e) => open.Set();
+            client.ServerID += (s, e) => client.Login("user", API.md5("pass"));
+            Assert.True(client.Connect("127.0.0.1", dataPort));
+            Assert.True(open.WaitOne(5000));
+            return station;
+        }
+
+        [Fact]
+        public void K3EmulationOnASerialPortAnswersFromTheStationAndSetsIt()
+        {
+            var client = new RadioClient();
+            using (StartStation(client))
+            using (var cat = new Pty())
+            {
+                var k3 = new VirtualElecraftK3(new ComPort(cat.Slave, 38400), client);
+                k3.SetAllowedButtons(client.GetButtons());
+                k3.Connect();
+                try
+                {
+                    cat.Send("ID;");
+                    Assert.Equal("ID017;", cat.Receive(";"));
+                    cat.Send("FA;");
+                    Assert.Equal("FA00014074000;", cat.Receive(";"));
+                    cat.Send("IF;");
+                    Assert.Equal("IF00014074000     +000000 0002000001 ;", cat.Receive(";"));
+                    cat.Send("MD;");
+                    Assert.Equal("MD2;", cat.Receive(";"));
+                    cat.Send("FA00007074000;MD3;TX;");
+                    Assert.True(SpinWait.SpinUntil(() => client.GetFrequency() == "7074000" && client.GetDropdown("Mode") == "CW" && client.GetButton("TXd") == "1", 5000));
+                    cat.Send("RX;");
+                    Assert.True(SpinWait.SpinUntil(() => client.GetButton("TXd") == "0", 5000));
+                }
+                finally
+                {
+                    k3.Disconnect();
+                    client.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
+        public void K3EmulationOnTheVirtualPortAppearsAtThePortsName()
+        {
+            var client = new RadioClient();
+            string name = "COM" + Guid.NewGuid().ToString("N").Substring(0, 8), link = Path.Combine(Environment.GetEnvironmentVariable("RCF_COM_DIR") ?? "/tmp", name);
+            using (StartStation(client))
+            using (var vport = new VirtualComPort { PortName = name })
+            {
+                // The main form's window: the hidden port control gets its window with it.
+                Assert.NotEqual(IntPtr.Zero, vport.Handle);
+                var k3 = new VirtualElecraftK3(vport, client);
+                k3.Connect();
+                try
+                {
+                    using (var cat = new Pty(link))
+                    {
+                        cat.Send("ID;");
+                        Assert.Equal("ID017;", cat.Receive(";"));
+                        cat.Send("FA00007074000;");
+                        Assert.True(SpinWait.SpinUntil(() => client.GetFrequency() == "7074000", 5000));
+                    }
+                }
+                finally
+                {
+                    k3.Disconnect();
+                    client.Disconnect();
+                }
+                Assert.False(vport.IsOpen || File.Exists(link));
+            }
         }
 
         private static Radio RemoteHead(Pty head)
