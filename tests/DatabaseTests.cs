@@ -8,12 +8,12 @@ using Xunit;
 namespace RCFgui_Test.Tests
 {
     /// <summary>
-    /// A Database started as MainApp starts it (MainApp.cs:725-735), in an empty user data
-    /// folder: XDG_DATA_HOME points the folder at a fresh temp directory.
+    /// A Database started as MainApp starts it (MainApp.cs:725-735), in the tests' empty user
+    /// data folder (UserData).
     /// </summary>
     public class DatabaseFixture : IDisposable
     {
-        public readonly string DataHome = Path.Combine(Path.GetTempPath(), "rcf-db-" + Guid.NewGuid());
+        public readonly string DataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         public readonly List<string> Errors = new List<string>();
         public readonly Database Db;
         public readonly bool Loaded;
@@ -23,13 +23,8 @@ namespace RCFgui_Test.Tests
             get { return Path.Combine(DataHome, "RCForb_Client_v08", "Client.db"); }
         }
 
-        /// <summary>
-        /// Touches MainApp only through Database, after XDG_DATA_HOME is set: MainApp fixes its
-        /// paths when it is first touched.
-        /// </summary>
         public DatabaseFixture()
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);
             Directory.CreateDirectory(Path.GetDirectoryName(DbFile));
             // As MainApp.cs:729 seeds the folder from the current directory.
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Client.db.sql"), DbFile + ".sql");
@@ -41,8 +36,6 @@ namespace RCFgui_Test.Tests
         public void Dispose()
         {
             Db.Dispose();
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
-            Directory.Delete(DataHome, true);
         }
     }
 
