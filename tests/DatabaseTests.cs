@@ -46,7 +46,14 @@ namespace RCFgui_Test.Tests
         }
     }
 
-    public class DatabaseTests : IClassFixture<DatabaseFixture>
+    /// <summary>
+    /// One fixture for every test class that touches MainApp, whose paths are fixed at first touch.
+    /// </summary>
+    [CollectionDefinition("Database")]
+    public class DatabaseCollection : ICollectionFixture<DatabaseFixture> { }
+
+    [Collection("Database")]
+    public class DatabaseTests
     {
         private readonly DatabaseFixture _f;
 
