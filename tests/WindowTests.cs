@@ -1,5 +1,9 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
+using IXVALIN;
+using Station;
 using Xunit;
 
 namespace RCFgui_Test.Tests
@@ -21,6 +25,47 @@ namespace RCFgui_Test.Tests
         private static T Find<T>(Control window, string name) where T : Control
         {
             return (T)window.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>
+        /// Pumps the window's messages (the client's events reach it by BeginInvoke) until the
+        /// condition holds, for at most 10 s.
+        /// </summary>
+        private static bool Until(Func<bool> condition)
+        {
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (!condition() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return condition();
+        }
+
+        /// <summary>
+        /// The station stand-in on free loopback ports and a client of it; the client logs in as
+        /// MainForm does, when the station shows its ID. Before connecting, init wires windows.
+        /// </summary>
+        private static StationServer Connect(out RadioClient client, Action<RadioClient> init)
+        {
+            int[] ports = new int[2];
+            for (int i = 0; i < 2; i++)
+            {
+                TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                ports[i] = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+            }
+            StationServer station = new StationServer("user", "pass");
+            Assert.True(station.Start(ports[0], ports[1]));
+            RadioClient c = client = new RadioClient();
+            bool open = false;
+            c.ServerID += (s, e) => c.Login("user", RalsaRex.API.md5("pass"));
+            c.RadioOpen += (s, e) => open = true;
+            init(c);
+            Assert.True(c.Connect("127.0.0.1", ports[0]));
+            Assert.True(Until(() => open));
+            return station;
         }
 
         [Fact]
@@ -45,6 +90,50 @@ namespace RCFgui_Test.Tests
                     row.Selected = (string)row.Cells["name"].Value == "Valley";
                 Find<Button>(lobby, "buttonConnect").PerformClick();
                 Assert.Equal("7|Valley|localhost|4625|13|False", request);
+            }
+        }
+
+        [Fact]
+        public void ActivityLogShowsTheStationsEventsAndClears()
+        {
+            using (ActivityLogWindow log = new ActivityLogWindow())
+            {
+                log.Show();
+                RadioClient client;
+                using (Connect(out client, c => log.Init(c)))
+                {
+                    TextBox text = Find<TextBox>(log, "textBox");
+                    client.SetButton("TX", "1");
+                    Assert.True(Until(() => text.Text.Contains("TX on")), text.Text);
+                    Assert.Matches(@"^\d\d:\d\d:\d\d  Connected\r?\n\d\d:\d\d:\d\d  Logged in", text.Text);
+                    Assert.Contains("Last tuned by: user", text.Text);
+                    log.Clear();
+                    Assert.Equal("", text.Text);
+                    client.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
+        public void NumberPadSendsTheTypedFrequencyInItsUnitAndTheBandButtonsTuneTheBand()
+        {
+            using (NumBandPadWindow pad = new NumBandPadWindow())
+            {
+                pad.Show();
+                RadioClient client;
+                using (Connect(out client, c => pad.Init(c)))
+                {
+                    Assert.Equal("kHz", pad.NumberPadFreqFormat());
+                    foreach (string key in new[] { "7", "0", "7", "4", "Point", "5" })
+                        Find<Button>(pad, "button" + key).PerformClick();
+                    Find<Button>(pad, "buttonEnter").PerformClick();
+                    Assert.True(Until(() => client.GetFrequency() == "7074500"), client.GetFrequency());
+                    Assert.Equal("", Find<TextBox>(pad, "textBoxFreq").Text);
+
+                    Find<Button>(pad, "buttonBand15").PerformClick();
+                    Assert.True(Until(() => client.GetBand() == "15"), client.GetBand());
+                    client.Disconnect();
+                }
             }
         }
     }

@@ -89,22 +89,14 @@ namespace RCFgui_Test
         private void _client_Disconnected(object sender, EventArgs e) { AppendLog("Disconnected"); }
         private void _client_ValidLogin(object sender, EventArgs e) { AppendLog("Logged in"); }
         private void _client_InvalidLogin(object sender, EventArgs e) { AppendLog("Invalid login"); }
-        private void _client_Info(object sender, ItemDataEventArgs e) { AppendLog("Info", e); }
-        private void _client_Warning(object sender, ItemDataEventArgs e) { AppendLog("Warning", e); }
-        private void _client_Error(object sender, ItemDataEventArgs e) { AppendLog("Error", e); }
-        private void _client_RadioOpen(object sender, ItemDataEventArgs e) { AppendLog("Radio opened", e); }
-        private void _client_RadioInUse(object sender, ItemDataEventArgs e) { AppendLog("Radio in use", e); }
-        private void _client_RadioClosed(object sender, ItemDataEventArgs e) { AppendLog("Radio closed", e); }
-        private void _client_LastTuner(object sender, ItemDataEventArgs e) { AppendLog("Last tuned by", e); }
+        private void _client_Info(object sender, ItemDataEventArgs e) { AppendLog("Info: " + e.Data); }
+        private void _client_Warning(object sender, ItemDataEventArgs e) { AppendLog("Warning: " + e.Data); }
+        private void _client_Error(object sender, ItemDataEventArgs e) { AppendLog("Error: " + e.Data); }
+        private void _client_RadioOpen(object sender, ItemDataEventArgs e) { AppendLog("Radio open: " + e.Data); }
+        private void _client_RadioInUse(object sender, ItemDataEventArgs e) { AppendLog("Radio in use: " + e.Item + " " + e.Data); }
+        private void _client_RadioClosed(object sender, ItemDataEventArgs e) { AppendLog("Radio closed: " + e.Data); }
+        private void _client_LastTuner(object sender, ItemDataEventArgs e) { AppendLog("Last tuned by: " + e.Data); }
         private void _client_Transition(object sender, ItemDataEventArgs e) { AppendLog(e.Item + (Numeric.ToBool(e.Data) ? " on" : " off")); }
-
-        private void AppendLog(string what, ItemDataEventArgs e)
-        {
-            // As the debug window does: item and data once when they are the same or one is empty.
-            if (e.Item == e.Data || String.IsNullOrEmpty(e.Item)) AppendLog(what + ": " + e.Data);
-            else if (String.IsNullOrEmpty(e.Data)) AppendLog(what + ": " + e.Item);
-            else AppendLog(what + ": " + e.Item + " " + e.Data);
-        }
 
         private void AppendLog(string line)
         {

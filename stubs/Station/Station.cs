@@ -21,6 +21,7 @@ namespace Station
     ///   login USER,MD5        exit        get id        get version        get slotcount
     ///   get memories START COUNT          get KEY (the state lines of KEY, e.g. "get button")
     ///   post::frequency::HZ   post::frequencyb::HZ   post::button::NAME::VALUE
+    ///   post::band::METRES (tunes to the band's lower edge)
     ///   post::dropdown::NAME::VALUE   post::slider::NAME::VALUE   post::message::NAME::TEXT
     ///   post::ampbutton::NAME::VALUE   post::switchbutton::NAME::VALUE   post::chat::TEXT
     ///   post::activate::slot   post::request-tx (-club, -amp, -rotator, -switch, -tuner)
@@ -268,6 +269,11 @@ namespace Station
                 case Protocol.Action.setsldr:
                 case Protocol.Action.setmsg:
                     Set(user, command.Substring("post::".Length));
+                    break;
+                case Protocol.Action.setband:
+                    for (int b = 0; b < Bands.GetLength(0); b++)
+                        if (Bands[b, 0].ToString() == command.Substring("post::band::".Length))
+                            Set(user, "frequency::" + Bands[b, 1]);
                     break;
                 case Protocol.Action.chat:
                     Broadcast("chat::" + user.Name + "::" + Protocol.GetData(command));

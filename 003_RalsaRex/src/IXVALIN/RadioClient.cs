@@ -331,6 +331,10 @@ namespace IXVALIN
 
         public void SetFrequency(string hz) { Send("post::frequency::" + hz); }
         public void SetFrequencyB(string hz) { Send("post::frequencyb::" + hz); }
+        /// <summary>
+        /// Band in metres, e.g. "20"; the station tunes the radio to it.
+        /// </summary>
+        public void SetBand(string band) { Send("post::band::" + band); }
         public void SetButton(string name, string value) { Send("post::button::" + name + "::" + value); }
         public void SetDropdown(string name, string value) { Send("post::dropdown::" + name + "::" + value); }
         public void SetSlider(string name, string value) { Send("post::slider::" + name + "::" + value); }
