@@ -136,5 +136,24 @@ namespace RCFgui_Test.Tests
                 }
             }
         }
+
+        [Fact]
+        public void ChatSendsTheTypedLineAndShowsWhatTheStationRelays()
+        {
+            using (ChatWindow chat = new ChatWindow())
+            {
+                chat.Show();
+                RadioClient client;
+                using (Connect(out client, c => chat.Init(null, c, null)))
+                {
+                    Find<TextBox>(chat, "textBoxSend").Text = "hello all ";
+                    Find<Button>(chat, "buttonSend").PerformClick();
+                    TextBox text = Find<TextBox>(chat, "textBoxChat");
+                    Assert.True(Until(() => text.Text.Contains("  user: hello all" + Environment.NewLine)), text.Text);
+                    Assert.Equal("", Find<TextBox>(chat, "textBoxSend").Text);
+                    client.Disconnect();
+                }
+            }
+        }
     }
 }
