@@ -46,13 +46,7 @@ namespace RCFgui_Test.Tests
         }
     }
 
-    /// <summary>
-    /// One fixture for every test class that touches MainApp, whose paths are fixed at first touch.
-    /// </summary>
-    [CollectionDefinition("Database")]
-    public class DatabaseCollection : ICollectionFixture<DatabaseFixture> { }
-
-    [Collection("Database")]
+    [Collection("UserData")]
     public class DatabaseTests
     {
         private readonly DatabaseFixture _f;

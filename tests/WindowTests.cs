@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
@@ -12,7 +13,7 @@ namespace RCFgui_Test.Tests
     /// The tool windows MainForm creates, driven through their own controls (found by the names
     /// their InitializeComponent gives them), under Xvfb.
     /// </summary>
-    [Collection("Database")]
+    [Collection("UserData")]
     public class WindowTests
     {
         private readonly DatabaseFixture _f;
@@ -151,6 +152,53 @@ namespace RCFgui_Test.Tests
                     TextBox text = Find<TextBox>(chat, "textBoxChat");
                     Assert.True(Until(() => text.Text.Contains("  user: hello all" + Environment.NewLine)), text.Text);
                     Assert.Equal("", Find<TextBox>(chat, "textBoxSend").Text);
+                    client.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
+        public void CwKeyingSendsAMacroWithTheDetailsFilledIn()
+        {
+            File.WriteAllText(MainApp.CWMacroFile, "CQ,CQ DE {MYCALL} {NAME} K" + Environment.NewLine + "73,73 {DXCALL}");
+            File.WriteAllText(MainApp.CWUserDetailsFile, "N0CALL,DL1ABC,BOB,,,");
+            try
+            {
+                using (CWKeyingWindow cw = new CWKeyingWindow())
+                {
+                    cw.Show();
+                    RadioClient client;
+                    using (Connect(out client, c => cw.Init(c)))
+                    {
+                        Control macros = Find<FlowLayoutPanel>(cw, "panelMacros");
+                        Assert.Equal("CQ 73", macros.Controls[0].Text + " " + macros.Controls[1].Text);
+                        Assert.True(Until(() => macros.Enabled));
+                        ((Button)macros.Controls[0]).PerformClick();
+                        Assert.True(Until(() => client.RadioState.message["CW"] == "CQ DE N0CALL BOB K"), client.RadioState.message["CW"]);
+                        Assert.Equal("CQ DE N0CALL BOB K ", Find<TextBox>(cw, "textBoxSent").Text);
+                        client.Disconnect();
+                    }
+                }
+            }
+            finally
+            {
+                File.Delete(MainApp.CWMacroFile);
+                File.Delete(MainApp.CWUserDetailsFile);
+            }
+        }
+
+        [Fact]
+        public void RotatorPanelIsToldOfTheConnection()
+        {
+            using (FlashRotatorControlWindow rotator = new FlashRotatorControlWindow())
+            {
+                rotator.Show();
+                RadioClient client;
+                using (Connect(out client, c => rotator.Init(c)))
+                {
+                    // The Flash stand-in shows the calls it got as text.
+                    Control panel = Find<Control>(rotator, "axShockwaveFlash1").Controls[0];
+                    Assert.True(Until(() => panel.Text.Contains("Connected: ") && panel.Text.Contains("SetEnabled: 0")), panel.Text);
                     client.Disconnect();
                 }
             }

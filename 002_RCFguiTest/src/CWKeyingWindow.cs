@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
@@ -15,8 +14,8 @@ namespace RCFgui_Test
     /// (the paddle's decoded text too) is shown in the sent box.
     /// Files: CWmacros.txt holds a macro a line as "label,text"; the text may use {MYCALL},
     /// {DXCALL}, {NAME}, {QTH}, {RST} and {RIG}, fields 0-5 of CWdetails.txt, whose fields 0-1 the
-    /// DX spots window edits and fields 2-5 this window. CWsettings.txt holds the keyer weight
-    /// this window sets for paddle keying.
+    /// DX spots window edits and fields 2-5 this window. CWsettings.txt holds whether typed text
+    /// goes word by word as it is typed (else on Enter).
     /// </summary>
     public class CWKeyingWindow : DockContent
     {
@@ -31,11 +30,6 @@ namespace RCFgui_Test
 
         private RadioClient _client = null;
         private bool eventsAttached = false;
-        /// <summary>
-        /// The weight set here, 0 until one is saved. Read by SetCwWeightIfNeedBe on the keyer's
-        /// thread, which must not touch the controls.
-        /// </summary>
-        private double _weight = 0;
         /// <summary>
         /// Set while the constructor fills the controls from the files, so that writes nothing back.
         /// </summary>
@@ -118,14 +112,18 @@ namespace RCFgui_Test
         }
 
         /// <summary>
-        /// Gives the paddle keyer this window's weight when one is set and the keyer's differs.
-        /// MainApp calls it from the keyer's thread before each element it sends.
+        /// With serial keying the station's radio keys the paddle's elements, so its "CW Weight"
+        /// slider (hidden from the radio panel) follows the paddle keyer's weight: set when the
+        /// radio has one that differs. Sliders carry whole numbers, so 1.05 is 105. MainApp calls
+        /// it from the keyer's thread before each element it sends; it touches no control.
         /// </summary>
         public void SetCwWeightIfNeedBe()
         {
-            double weight = _weight;
-            if (weight > 0 && CwSideTone.CwWeight != weight)
-                CwSideTone.CwWeight = weight;
+            RadioClient client = _client;
+            if (client == null || !client.IsConnected || !client.RadioState.HasSlider("CW Weight")) return;
+            string weight = ((int)Math.Round(CwSideTone.CwWeight * 100)).ToString();
+            if (client.GetSlider("CW Weight") != weight)
+                client.SetSlider("CW Weight", weight);
         }
 
         private void SendCw(string text)
@@ -145,7 +143,7 @@ namespace RCFgui_Test
 
         private void textBoxSend_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Enter)
+            if (e.KeyCode == Keys.Enter || (e.KeyCode == Keys.Space && checkBoxAsTyped.Checked))
             {
                 e.SuppressKeyPress = true;
                 buttonSend_Click(sender, EventArgs.Empty);
@@ -273,16 +271,13 @@ namespace RCFgui_Test
         private void LoadSettings()
         {
             if (File.Exists(MainApp.CWSettingsFile))
-                _weight = Numeric.ToDouble(File.ReadAllText(MainApp.CWSettingsFile).Split(',')[0].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture);
-            if (_weight >= (double)numericWeight.Minimum && _weight <= (double)numericWeight.Maximum)
-                numericWeight.Value = (decimal)_weight;
+                checkBoxAsTyped.Checked = Numeric.ToBool(File.ReadAllText(MainApp.CWSettingsFile).Split(',')[0].Trim());
         }
 
-        private void numericWeight_ValueChanged(object sender, EventArgs e)
+        private void checkBoxAsTyped_CheckedChanged(object sender, EventArgs e)
         {
             if (_loading) return;
-            _weight = (double)numericWeight.Value;
-            File.WriteAllText(MainApp.CWSettingsFile, _weight.ToString(CultureInfo.InvariantCulture));
+            File.WriteAllText(MainApp.CWSettingsFile, checkBoxAsTyped.Checked.ToString());
         }
 
         #endregion
@@ -345,7 +340,7 @@ namespace RCFgui_Test
             this.textBoxQth = new TextBox();
             this.textBoxRst = new TextBox();
             this.textBoxRig = new TextBox();
-            this.numericWeight = new NumericUpDown();
+            this.checkBoxAsTyped = new CheckBox();
             this.panelMacros = new FlowLayoutPanel();
             this.contextMenuMacros = new ContextMenuStrip(this.components);
             this.editMacrosToolStripMenuItem = new ToolStripMenuItem();
@@ -353,7 +348,6 @@ namespace RCFgui_Test
             this.panelSend = new TableLayoutPanel();
             this.textBoxSend = new TextBox();
             this.buttonSend = new Button();
-            ((ISupportInitialize)(this.numericWeight)).BeginInit();
             this.SuspendLayout();
             // 
             // panelDetails
@@ -366,23 +360,15 @@ namespace RCFgui_Test
             AddDetail("QTH", this.textBoxQth, "textBoxQth");
             AddDetail("RST", this.textBoxRst, "textBoxRst");
             AddDetail("Rig", this.textBoxRig, "textBoxRig");
-            Label labelWeight = new Label();
-            labelWeight.AutoSize = true;
-            labelWeight.Margin = new Padding(3, 6, 0, 0);
-            labelWeight.Text = "Weight";
-            this.panelDetails.Controls.Add(labelWeight);
             // 
-            // numericWeight
+            // checkBoxAsTyped
             // 
-            this.numericWeight.DecimalPlaces = 2;
-            this.numericWeight.Increment = new decimal(new int[] { 1, 0, 0, 131072 });
-            this.numericWeight.Maximum = new decimal(new int[] { 150, 0, 0, 131072 });
-            this.numericWeight.Minimum = new decimal(new int[] { 50, 0, 0, 131072 });
-            this.numericWeight.Name = "numericWeight";
-            this.numericWeight.Size = new Size(50, 20);
-            this.numericWeight.Value = new decimal(new int[] { 105, 0, 0, 131072 });
-            this.numericWeight.ValueChanged += new EventHandler(this.numericWeight_ValueChanged);
-            this.panelDetails.Controls.Add(this.numericWeight);
+            this.checkBoxAsTyped.AutoSize = true;
+            this.checkBoxAsTyped.Margin = new Padding(8, 5, 0, 0);
+            this.checkBoxAsTyped.Name = "checkBoxAsTyped";
+            this.checkBoxAsTyped.Text = "Send as typed";
+            this.checkBoxAsTyped.CheckedChanged += new EventHandler(this.checkBoxAsTyped_CheckedChanged);
+            this.panelDetails.Controls.Add(this.checkBoxAsTyped);
             // 
             // panelMacros
             // 
@@ -460,7 +446,6 @@ namespace RCFgui_Test
             this.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
             this.Name = "CWKeyingWindow";
             this.Text = "CW Keying";
-            ((ISupportInitialize)(this.numericWeight)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
         }
@@ -473,7 +458,7 @@ namespace RCFgui_Test
         private TextBox textBoxQth;
         private TextBox textBoxRst;
         private TextBox textBoxRig;
-        private NumericUpDown numericWeight;
+        private CheckBox checkBoxAsTyped;
         private FlowLayoutPanel panelMacros;
         private ContextMenuStrip contextMenuMacros;
         private ToolStripMenuItem editMacrosToolStripMenuItem;
