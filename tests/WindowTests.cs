@@ -198,7 +198,7 @@ namespace RCFgui_Test.Tests
                 {
                     // The Flash stand-in shows the calls it got as text.
                     Control panel = Find<Control>(rotator, "axShockwaveFlash1").Controls[0];
-                    Assert.True(Until(() => panel.Text.Contains("Connected: ") && panel.Text.Contains("SetEnabled: 0")), panel.Text);
+                    Assert.True(Until(() => panel.Text.Contains("SetConnected: 1") && panel.Text.Contains("SetEnabled: 0")), panel.Text);
                     client.Disconnect();
                 }
             }

@@ -131,7 +131,7 @@ namespace RCFgui_Test
                     BeginInvoke(new FuncParameterDelegate(UpdatePanel));
                 else if (_flashExternalInterfaceReady && axShockwaveFlash1 != null)
                 {
-                    ExternalFlashCall(_connected ? "Connected" : "Disconnected", new object[] { "" });
+                    ExternalFlashCall("SetConnected", new object[] { Numeric.FromBool(_connected) });
                     ExternalFlashCall("SetEnabled", new object[] { _rotatorEnabled });
                 }
             }
