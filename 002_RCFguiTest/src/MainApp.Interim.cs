@@ -1,7 +1,8 @@
 // Stands in for MainApp.cs until it compiles (it needs MainForm, RadioClient and more): only the
 // path Database.cs reads, copied from MainApp.cs:38; and for the dialogs (issue 7) the files they
-// edit and the skin members, copied from MainApp.cs:26-51, 131-142, 562-621. Drop this file when
-// MainApp.cs joins the build.
+// edit and the skin members, copied from MainApp.cs:26-51, 131-142, 562-621; and for the tool
+// windows the CW files, the rotator movie and Username, copied from MainApp.cs:27-29, 54, 534-546.
+// Drop this file when MainApp.cs joins the build.
 using System;
 using System.IO;
 using System.Linq;
@@ -13,6 +14,9 @@ namespace RCFgui_Test
     public class MainApp
     {
         public static readonly string DatabaseFile = Utils.GetUserDataPath() + Path.DirectorySeparatorChar + "Client.db";
+        public static readonly string CWUserDetailsFile = Utils.GetUserDataPath() + Path.DirectorySeparatorChar + "CWdetails.txt";
+        public static readonly string CWMacroFile = Utils.GetUserDataPath() + Path.DirectorySeparatorChar + "CWmacros.txt";
+        public static readonly string CWSettingsFile = Utils.GetUserDataPath() + Path.DirectorySeparatorChar + "CWsettings.txt";
         public static readonly string LoginFile = Utils.GetUserDataPath() + Path.DirectorySeparatorChar + "login.txt";
         public static readonly string TTSConfigFile = Utils.GetUserDataPath() + Path.DirectorySeparatorChar + "ttsconfig.txt";
         public static readonly string VoipDevicesFile = Utils.GetUserDataPath() + Path.DirectorySeparatorChar + "voip.txt";
@@ -25,6 +29,22 @@ namespace RCFgui_Test
         public static readonly string ExternalCATFile = Utils.GetUserDataPath() + Path.DirectorySeparatorChar + "externalcat.xml";
         public static readonly string DefaultSkinFile = Utils.GetApplicationPath() + Path.DirectorySeparatorChar + "skin.xml";
         public static readonly string SkinFolder = Utils.GetUserDataPath() + Path.DirectorySeparatorChar + "Skins" + Path.DirectorySeparatorChar;
+        public static readonly string FlashRotatorControlFile = Utils.GetApplicationPath() + Path.DirectorySeparatorChar + "FlashRotatorControl.swf";
+
+        public static string Username
+        {
+            get
+            {
+                if (File.Exists(LoginFile))
+                {
+                    // login.txt holds "username,password". Without a comma, the whole content is
+                    // the username.
+                    return File.ReadAllText(LoginFile).Split(',')[0];
+                }
+                else
+                    return "";
+            }
+        }
 
         /// <summary>
         /// Checks if the file skin.xml exists in the user skin folder.  If it does, use it, otherwise use our default skin.

@@ -1,0 +1,207 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using IXVALIN;
+using Station;
+using Xunit;
+
+namespace RCFgui_Test.Tests
+{
+    /// <summary>
+    /// The tool windows MainForm creates, driven through their own controls (found by the names
+    /// their InitializeComponent gives them), under Xvfb.
+    /// </summary>
+    [Collection("UserData")]
+    public class WindowTests
+    {
+        private readonly DatabaseFixture _f;
+
+        public WindowTests(DatabaseFixture fixture)
+        {
+            _f = fixture;
+        }
+
+        private static T Find<T>(Control window, string name) where T : Control
+        {
+            return (T)window.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>
+        /// Pumps the window's messages (the client's events reach it by BeginInvoke) until the
+        /// condition holds, for at most 10 s.
+        /// </summary>
+        private static bool Until(Func<bool> condition)
+        {
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (!condition() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return condition();
+        }
+
+        /// <summary>
+        /// The station stand-in on free loopback ports and a client of it; the client logs in as
+        /// MainForm does, when the station shows its ID. Before connecting, init wires windows.
+        /// </summary>
+        private static StationServer Connect(out RadioClient client, Action<RadioClient> init)
+        {
+            int[] ports = new int[2];
+            for (int i = 0; i < 2; i++)
+            {
+                TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                ports[i] = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+            }
+            StationServer station = new StationServer("user", "pass");
+            Assert.True(station.Start(ports[0], ports[1]));
+            RadioClient c = client = new RadioClient();
+            bool open = false;
+            c.ServerID += (s, e) => c.Login("user", RalsaRex.API.md5("pass"));
+            c.RadioOpen += (s, e) => open = true;
+            init(c);
+            Assert.True(c.Connect("127.0.0.1", ports[0]));
+            Assert.True(Until(() => open));
+            return station;
+        }
+
+        [Fact]
+        public void LobbyListsTheRemotesFavouritesFirstAndConnectRequestCarriesTheSelectedOne()
+        {
+            string[] cols = { "id", "name", "radio", "city", "country", "domain", "port", "voipport", "unicode", "fav" };
+            _f.Db.Insert("remotes", cols, new[] { "7", "Valley", "K3", "Boulder", "USA", "localhost", "4625", "13", "0", "0" });
+            _f.Db.Insert("remotes", cols, new[] { "8", "Seaside", "FT-991", "Brest", "France", "127.0.0.1", "4525", "4526", "1", "1" });
+
+            using (LobbyWindow lobby = new LobbyWindow())
+            {
+                lobby.Init(null, _f.Db);
+                lobby.Show();
+                DataGridView grid = Find<DataGridView>(lobby, "dataGridView");
+                Assert.Equal(_f.Db.Count("remotes", null), grid.Rows.Count);
+                Assert.Equal(new object[] { "Seaside", "FT-991", "Brest, France", "127.0.0.1:4525" },
+                    new[] { grid.Rows[0].Cells["name"].Value, grid.Rows[0].Cells["radio"].Value, grid.Rows[0].Cells["location"].Value, grid.Rows[0].Cells["host"].Value });
+
+                string request = null;
+                lobby.ConnectRequest += (sender, e) => request = String.Join("|", lobby.OrbId, lobby.RemoteName, lobby.Host, lobby.Port, lobby.VoipPort, lobby.Unicode);
+                foreach (DataGridViewRow row in grid.Rows)
+                    row.Selected = (string)row.Cells["name"].Value == "Valley";
+                Find<Button>(lobby, "buttonConnect").PerformClick();
+                Assert.Equal("7|Valley|localhost|4625|13|False", request);
+            }
+        }
+
+        [Fact]
+        public void ActivityLogShowsTheStationsEventsAndClears()
+        {
+            using (ActivityLogWindow log = new ActivityLogWindow())
+            {
+                log.Show();
+                RadioClient client;
+                using (Connect(out client, c => log.Init(c)))
+                {
+                    TextBox text = Find<TextBox>(log, "textBox");
+                    client.SetButton("TX", "1");
+                    Assert.True(Until(() => text.Text.Contains("TX on")), text.Text);
+                    Assert.Matches(@"^\d\d:\d\d:\d\d  Connected\r?\n\d\d:\d\d:\d\d  Logged in", text.Text);
+                    Assert.Contains("Last tuned by: user", text.Text);
+                    log.Clear();
+                    Assert.Equal("", text.Text);
+                    client.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
+        public void NumberPadSendsTheTypedFrequencyInItsUnitAndTheBandButtonsTuneTheBand()
+        {
+            using (NumBandPadWindow pad = new NumBandPadWindow())
+            {
+                pad.Show();
+                RadioClient client;
+                using (Connect(out client, c => pad.Init(c)))
+                {
+                    Assert.Equal("kHz", pad.NumberPadFreqFormat());
+                    foreach (string key in new[] { "7", "0", "7", "4", "Point", "5" })
+                        Find<Button>(pad, "button" + key).PerformClick();
+                    Find<Button>(pad, "buttonEnter").PerformClick();
+                    Assert.True(Until(() => client.GetFrequency() == "7074500"), client.GetFrequency());
+                    Assert.Equal("", Find<TextBox>(pad, "textBoxFreq").Text);
+
+                    Find<Button>(pad, "buttonBand15").PerformClick();
+                    Assert.True(Until(() => client.GetBand() == "15"), client.GetBand());
+                    client.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
+        public void ChatSendsTheTypedLineAndShowsWhatTheStationRelays()
+        {
+            using (ChatWindow chat = new ChatWindow())
+            {
+                chat.Show();
+                RadioClient client;
+                using (Connect(out client, c => chat.Init(null, c, null)))
+                {
+                    Find<TextBox>(chat, "textBoxSend").Text = "hello all ";
+                    Find<Button>(chat, "buttonSend").PerformClick();
+                    TextBox text = Find<TextBox>(chat, "textBoxChat");
+                    Assert.True(Until(() => text.Text.Contains("  user: hello all" + Environment.NewLine)), text.Text);
+                    Assert.Equal("", Find<TextBox>(chat, "textBoxSend").Text);
+                    client.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
+        public void CwKeyingSendsAMacroWithTheDetailsFilledIn()
+        {
+            File.WriteAllText(MainApp.CWMacroFile, "CQ,CQ DE {MYCALL} {NAME} K" + Environment.NewLine + "73,73 {DXCALL}");
+            File.WriteAllText(MainApp.CWUserDetailsFile, "N0CALL,DL1ABC,BOB,,,");
+            try
+            {
+                using (CWKeyingWindow cw = new CWKeyingWindow())
+                {
+                    cw.Show();
+                    RadioClient client;
+                    using (Connect(out client, c => cw.Init(c)))
+                    {
+                        Control macros = Find<FlowLayoutPanel>(cw, "panelMacros");
+                        Assert.Equal("CQ 73", macros.Controls[0].Text + " " + macros.Controls[1].Text);
+                        Assert.True(Until(() => macros.Enabled));
+                        ((Button)macros.Controls[0]).PerformClick();
+                        Assert.True(Until(() => client.RadioState.message["CW"] == "CQ DE N0CALL BOB K"), client.RadioState.message["CW"]);
+                        Assert.Equal("CQ DE N0CALL BOB K ", Find<TextBox>(cw, "textBoxSent").Text);
+                        client.Disconnect();
+                    }
+                }
+            }
+            finally
+            {
+                File.Delete(MainApp.CWMacroFile);
+                File.Delete(MainApp.CWUserDetailsFile);
+            }
+        }
+
+        [Fact]
+        public void RotatorPanelIsToldOfTheConnection()
+        {
+            using (FlashRotatorControlWindow rotator = new FlashRotatorControlWindow())
+            {
+                rotator.Show();
+                RadioClient client;
+                using (Connect(out client, c => rotator.Init(c)))
+                {
+                    // The Flash stand-in shows the calls it got as text.
+                    Control panel = Find<Control>(rotator, "axShockwaveFlash1").Controls[0];
+                    Assert.True(Until(() => panel.Text.Contains("SetConnected: 1") && panel.Text.Contains("SetEnabled: 0")), panel.Text);
+                    client.Disconnect();
+                }
+            }
+        }
+    }
+}
