@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
@@ -196,9 +197,10 @@ namespace RCFgui_Test.Tests
                 RadioClient client;
                 using (Connect(out client, c => rotator.Init(c)))
                 {
-                    // The Flash stand-in shows the calls it got as text.
-                    Control panel = Find<Control>(rotator, "axShockwaveFlash1").Controls[0];
-                    Assert.True(Until(() => panel.Text.Contains("SetConnected: 1") && panel.Text.Contains("SetEnabled: 0")), panel.Text);
+                    // The Flash stand-in lists the calls it got.
+                    ListBox panel = (ListBox)Find<Control>(rotator, "axShockwaveFlash1").Controls[0];
+                    Func<string> calls = () => string.Join("\n", panel.Items.Cast<object>());
+                    Assert.True(Until(() => calls().Contains("SetConnected: 1") && calls().Contains("SetEnabled: 0")), calls());
                     client.Disconnect();
                 }
             }

@@ -28,7 +28,7 @@ namespace AxShockwaveFlashObjects
     public class AxShockwaveFlash : Control, ISupportInitialize
     {
         private readonly SortedDictionary<string, string> _calls = new SortedDictionary<string, string>();
-        private readonly TextBox _callsBox = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, Dock = DockStyle.Fill };
+        private readonly ListBox _callsBox = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
         private readonly TextBox _commandBox = new TextBox { Dock = DockStyle.Bottom };
         private bool _playing;
 
@@ -108,7 +108,7 @@ namespace AxShockwaveFlashObjects
         {
             ExternalInterfaceCall call = ExternalInterfaceSerializer.DecodeInvoke(request);
             _calls[call.FunctionName] = string.Join(", ", call.Arguments.Select(a => Convert.ToString(a)));
-            _callsBox.Text = string.Join(Environment.NewLine, _calls.Select(c => c.Key + ": " + c.Value));
+            _callsBox.DataSource = _calls.Select(c => c.Key + ": " + c.Value).ToList();
             return "<undefined/>";
         }
 
