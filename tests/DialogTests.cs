@@ -20,23 +20,6 @@ namespace RCFgui_Test.Tests
     {
     }
 
-    /// <summary>
-    /// Copies of MainApp's readers (MainApp.cs:161-266, 534-558), which doesn't compile yet: switch
-    /// these tests to MainApp's own once it does.
-    /// </summary>
-    internal static class Reader
-    {
-        private static string[] Fields(string file) { return File.ReadAllText(file).Split(','); }
-        public static bool VoxEnabled { get { return Numeric.ToBool(Fields(MainApp.VoxSettingsFile)[0]); } }
-        public static int VoxDelay { get { string[] s = Fields(MainApp.VoxSettingsFile); int d; return s.Length > 1 && Int32.TryParse(s[1], out d) ? d : 1000; } }
-        public static float VoxGain { get { string[] s = Fields(MainApp.VoxSettingsFile); float g; return s.Length > 2 && float.TryParse(s[2], out g) ? g : 0.5f; } }
-        public static bool IpServerEnabled { get { return Numeric.ToBool(Fields(MainApp.IpServerFile)[0]); } }
-        public static int IpServerPort { get { string[] s = Fields(MainApp.IpServerFile); return s.Length > 1 ? Numeric.ToInt(s[1]) : 7809; } }
-        public static string IpServerVersion { get { string[] s = Fields(MainApp.IpServerFile); return s.Length > 2 && s[2].Contains("v4") ? "v45Above" : "v44Below"; } }
-        public static string Username { get { return Fields(MainApp.LoginFile)[0]; } }
-        public static string Password { get { string[] s = Fields(MainApp.LoginFile); return s.Length > 1 ? RalsaRex.API.md5(s[1]) : ""; } }
-    }
-
     [Collection("UserData")]
     public class DialogTests
     {
@@ -98,9 +81,9 @@ namespace RCFgui_Test.Tests
                 Ctl<TextBox>(dlg, "gain").Text = gain;
                 Assert.Equal(DialogResult.OK, Ok(dlg));
             });
-            Assert.True(Reader.VoxEnabled);
-            Assert.Equal(readDelay, Reader.VoxDelay);
-            Assert.Equal(readGain, Reader.VoxGain);
+            Assert.True(MainApp.VoxEnabled);
+            Assert.Equal(readDelay, MainApp.VoxDelay);
+            Assert.Equal(readGain, MainApp.VoxGain);
             Assert.True(device.VoiceDetection);
             Assert.Equal(readDelay, device.VoiceDelay);
             Assert.Equal(readGain, device.VoiceGain);
@@ -118,9 +101,9 @@ namespace RCFgui_Test.Tests
                 Ctl<ComboBox>(dlg, "version").SelectedIndex = version;
                 Ok(dlg);
             });
-            Assert.True(Reader.IpServerEnabled);
-            Assert.Equal(readPort, Reader.IpServerPort);
-            Assert.Equal(readVersion, Reader.IpServerVersion);
+            Assert.True(MainApp.IpServerEnabled);
+            Assert.Equal(readPort, MainApp.IpServerPort);
+            Assert.Equal(readVersion, new MainApp().IpServerVersion.ToString());
             Drive(() => new IpServerDialog(), dlg =>
             {
                 Assert.Equal(readPort.ToString(), Ctl<TextBox>(dlg, "port").Text);
@@ -209,8 +192,8 @@ namespace RCFgui_Test.Tests
                 Ctl<TextBox>(dlg, "user").Text = "K1ABC";
                 Assert.Equal(DialogResult.OK, Ok(dlg));
             });
-            Assert.Equal("K1ABC", Reader.Username);
-            Assert.Equal(RalsaRex.API.md5("secret"), Reader.Password);
+            Assert.Equal("K1ABC", MainApp.Username);
+            Assert.Equal(RalsaRex.API.md5("secret"), MainApp.Password);
         }
 
         /// <summary>As MainApp.cs:1346-1359 reads them: an empty setting means the default.</summary>

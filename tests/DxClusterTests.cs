@@ -11,24 +11,29 @@ using Xunit;
 namespace RCFgui_Test.Tests
 {
     /// <summary>
-    /// DXSpotsClient against the DX cluster stand-in (stubs/DxCluster) on 127.0.0.1:7300, the
-    /// port of the window's "CW Skimmer (Local)" item.
+    /// DXSpotsClient against the DX cluster stand-in (stubs/DxCluster), on a free loopback port
+    /// rather than its default 7300 (the port of the window's "CW Skimmer (Local)" item).
     /// </summary>
     public class DxClusterTests : IDisposable
     {
         private readonly Process _server;
+        private readonly int _port;
 
         public DxClusterTests()
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "stubs", "DxCluster", "dxcluster.py")))
                 dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-            _server = Process.Start(new ProcessStartInfo("python3", "stubs/DxCluster/dxcluster.py") { WorkingDirectory = dir, UseShellExecute = false });
+            TcpListener free = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            _port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            _server = Process.Start(new ProcessStartInfo("python3", "stubs/DxCluster/dxcluster.py " + _port) { WorkingDirectory = dir, UseShellExecute = false });
             Until(() =>
             {
                 try
                 {
-                    using (new TcpClient("127.0.0.1", 7300))
+                    using (new TcpClient("127.0.0.1", _port))
                         return true;
                 }
                 catch (SocketException)
@@ -61,12 +66,12 @@ namespace RCFgui_Test.Tests
             other.Spotted += (sender, e) => spots.Enqueue(e);
             try
             {
-                Assert.True(spotter.Connect("127.0.0.1", 7300, "K1ABC"));
+                Assert.True(spotter.Connect("127.0.0.1", _port, "K1ABC"));
                 Assert.True(Until(() => spotter.DXServerType == DXServerTypes.DX_Spider && spotter.ReadyForCommand));
                 spotter.SendString("DX 14025 JA1XYZ first spot");
 
                 // A user who logs in later gets the spot through SH/DX...
-                Assert.True(other.Connect("127.0.0.1", 7300, "W1AW"));
+                Assert.True(other.Connect("127.0.0.1", _port, "W1AW"));
                 Assert.True(Until(() => spots.Count == 1));
                 DXSpottedEventArgs listed = spots.Single();
                 Assert.Equal(new[] { "K1ABC", "JA1XYZ", "14025.0", "first spot" }, new[] { listed.Spotter, listed.DXCall, listed.Frequency, listed.Notes });

@@ -41,7 +41,7 @@ namespace RCFgui_Test.Tests
         /// <summary>First channel of what the sound stand-in played into a WAV file.</summary>
         internal static float[] ReadPlayback(string path)
         {
-            if (!File.Exists(path))
+            if (!File.Exists(path) || new FileInfo(path).Length < 44)
                 return new float[0];
             using (var copy = new MemoryStream(File.ReadAllBytes(path)))
             using (var reader = new WaveFileReader(copy))

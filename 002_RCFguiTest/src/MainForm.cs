@@ -939,14 +939,14 @@ namespace RCFgui_Test
 
         /// <summary>
         /// Unsubscribes itself first so a second Close does not repeat the shutdown. The screen is
-        /// saved while the window still has its size, documents are torn down next, and the VoIP
-        /// control is stopped last, after the remote is disconnected.
+        /// saved while the window still has its size, the remote is disconnected next (its
+        /// teardown still logs to the debug window), then documents are torn down, and the VoIP
+        /// control is stopped last.
         /// </summary>
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             this.FormClosing -= MainForm_FormClosing;
             SaveScreen();
-            DestroyAllDocuments();
             if ((_app != null) && _app.IsConnected)
             {
                 // Held around the disconnect, as on the radio-window close and Disconnect menu
@@ -957,6 +957,7 @@ namespace RCFgui_Test
                 }
             }
             if (_app != null) _app.DisconnectOtherDevices();
+            DestroyAllDocuments();
 
             if (voipControl1 != null)
             {

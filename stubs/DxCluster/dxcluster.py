@@ -2,6 +2,7 @@
 """Logs a callsign in, takes "DX freq call notes" spots, sends each to every connected user as
 a "DX de" line and answers SH/DX with the spots it holds. Run: python3 stubs/DxCluster/dxcluster.py"""
 import socketserver
+import sys
 import threading
 import time
 
@@ -79,5 +80,5 @@ class Server(socketserver.ThreadingTCPServer):
 
 
 if __name__ == "__main__":
-    with Server(("127.0.0.1", 7300), User) as server:
+    with Server(("127.0.0.1", int(sys.argv[1]) if len(sys.argv) > 1 else 7300), User) as server:
         server.serve_forever()

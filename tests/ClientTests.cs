@@ -1,0 +1,110 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using AxShockwaveFlashObjects;
+using Station;
+using Xunit;
+
+namespace RCFgui_Test.Tests
+{
+    /// <summary>
+    /// The client as Program.Main starts it: MainApp.Run builds the main form from the command
+    /// line, here a link to the station stand-in, with a saved login.
+    /// </summary>
+    [Collection("UserData")]
+    public class ClientTests
+    {
+        public ClientTests(DatabaseFixture fixture)
+        {
+        }
+
+        private static IEnumerable<T> All<T>(Control parent) where T : Control
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is T)
+                    yield return (T)c;
+                foreach (T inner in All<T>(c))
+                    yield return inner;
+            }
+        }
+
+        [Fact]
+        public void StartsFromALinkConnectsLogsInAndRunsTheRadioPanelAndVoip()
+        {
+            int[] ports = new int[2];
+            for (int i = 0; i < 2; i++)
+            {
+                TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                ports[i] = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+            }
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "client" + Guid.NewGuid().ToString("N"))).FullName;
+            string tone = Path.Combine(dir, "station-in.wav"), heard = Path.Combine(dir, "client-out.wav");
+            ObviTixTests.WriteWav(tone, ObviTixTests.Tone(440, 8000));
+            Environment.SetEnvironmentVariable("RCF_SOUND_IN", tone);
+            Environment.SetEnvironmentVariable("RCF_SOUND_OUT", Path.Combine(dir, "station-out.wav") + ";" + heard);
+            // An empty user data folder (other tests leave settings there), but for a saved login and
+            // the VoIP devices.
+            Directory.Delete(Path.GetDirectoryName(MainApp.LoginFile), true);
+            Directory.CreateDirectory(Path.GetDirectoryName(MainApp.LoginFile));
+            File.WriteAllText(MainApp.LoginFile, "user,pass");
+            File.WriteAllText(MainApp.VoipDevicesFile, "Sound stand-in 1,Sound stand-in 0,100,100,false");
+            // The layouts and the database script are read from the current directory.
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+
+            List<string> calls = null;
+            bool connected = false;
+            Exception error = null;
+            using (StationServer station = new StationServer("user", "pass"))
+            {
+                Assert.True(station.Start(ports[0], ports[1]));
+                DialogTests.OnUiThread(() =>
+                {
+                    using (MainApp app = new MainApp())
+                    {
+                        Form form = app.Run(new[] { "rcforb://localhost:" + ports[0] + "," + ports[1] });
+                        DateTime end = DateTime.Now.AddSeconds(25);
+                        bool edited = false;
+                        Timer timer = new Timer { Interval = 200 };
+                        timer.Tick += (sender, e) =>
+                        {
+                            AxShockwaveFlash panel = All<AxShockwaveFlash>(form).FirstOrDefault(p => p.FindForm() is FlashRadioControlWindow);
+                            calls = panel == null ? new List<string>() : All<ListBox>(panel).Single().Items.Cast<string>().ToList();
+                            // A panel edit goes to the station, and its echo comes back to the panel.
+                            if (!edited && calls.Contains("SetFrequency: 14074000"))
+                            {
+                                edited = true;
+                                panel.RaiseFlashCall("OnFrequency", new ArrayList { "7074000" });
+                            }
+                            if ((calls.Contains("SetFrequency: 7074000") && ObviTixTests.Power(ObviTixTests.ReadPlayback(heard), 440) > 1e-3) || DateTime.Now > end)
+                            {
+                                timer.Stop();
+                                connected = app.RadioClient.IsConnected;
+                                form.Close();
+                            }
+                        };
+                        timer.Start();
+                        // Disconnect and exit end cleanly.
+                        Application.ThreadException += (sender, e) => error = e.Exception;
+                        Application.Run(form);
+                    }
+                });
+            }
+            Assert.True(connected);
+            Assert.Null(error);
+            Assert.Contains("SetRadioName: K3", calls);
+            Assert.Contains("SetFrequency: 7074000", calls);
+            Assert.True(ObviTixTests.Power(ObviTixTests.ReadPlayback(heard), 440) > 1e-3, "no station audio");
+            Assert.True(File.Exists(MainApp.SkinFolder + "skin.xml"), "skin");
+            Assert.True(File.Exists(MainApp.LayoutFolder + "Default.xml"), "layout");
+            Assert.True(File.Exists(MainApp.DatabaseFile), "db");
+        }
+    }
+}
