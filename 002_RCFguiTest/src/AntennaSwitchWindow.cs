@@ -101,6 +101,9 @@ namespace RCFgui_Test
             RemoveEvents();
 
             _client = client;
+            // The updates need a window handle, which an auto-hidden window on Mono only gets
+            // when it is shown.
+            if (!IsHandleCreated) CreateHandle();
 
             if (!eventsAttached)
             {

@@ -36,27 +36,11 @@ namespace RCFgui_Test.Dialogs
                 if (_serialRate.Items.Contains(cfg.SerialBaudRate.ToString())) _serialRate.SelectedItem = cfg.SerialBaudRate.ToString();
             }
 
-            TableLayoutPanel table = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8) };
-            table.Controls.Add(new Label());
-            table.Controls.Add(_enabled);
-            table.Controls.Add(new Label { Text = "Virtual Serial Port", AutoSize = true });
-            table.Controls.Add(_virtualPort);
-            table.Controls.Add(new Label { Text = "Serial Port", AutoSize = true });
-            table.Controls.Add(_serialPort);
-            table.Controls.Add(new Label { Text = "Baud Rate", AutoSize = true });
-            table.Controls.Add(_serialRate);
-            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            table.Controls.Add(ok);
-            table.Controls.Add(cancel);
-            Controls.Add(table);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            DialogLayout.Build(this, "OK", null,
+                null, _enabled,
+                "Virtual Serial Port", _virtualPort,
+                "Serial Port", _serialPort,
+                "Baud Rate", _serialRate);
         }
 
         public bool CATEmulationEnabled

@@ -70,44 +70,19 @@ namespace RCFgui_Test.Dialogs
                 if (_padRight.Items.Contains(pad.GetValue("RightPad"))) _padRight.SelectedItem = pad.GetValue("RightPad");
             }
 
-            TableLayoutPanel table = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8) };
-            table.Controls.Add(new Label { Text = "Remote Head", AutoSize = true });
-            table.Controls.Add(_headEnabled);
-            table.Controls.Add(new Label { Text = "Serial Port", AutoSize = true });
-            table.Controls.Add(_headPort);
-            table.Controls.Add(new Label { Text = "Baud Rate", AutoSize = true });
-            table.Controls.Add(_headRate);
-            table.Controls.Add(new Label { Text = "External PTT", AutoSize = true });
-            table.Controls.Add(_pttEnabled);
-            table.Controls.Add(new Label { Text = "Serial Port", AutoSize = true });
-            table.Controls.Add(_pttPort);
-            table.Controls.Add(new Label { Text = "PTT Pin", AutoSize = true });
-            table.Controls.Add(_pttPin);
-            table.Controls.Add(new Label());
-            table.Controls.Add(_pttRts);
-            table.Controls.Add(new Label { Text = "External Paddle", AutoSize = true });
-            table.Controls.Add(_padEnabled);
-            table.Controls.Add(new Label { Text = "Serial Port", AutoSize = true });
-            table.Controls.Add(_padPort);
-            table.Controls.Add(new Label { Text = "Left Paddle Pin", AutoSize = true });
-            table.Controls.Add(_padLeft);
-            table.Controls.Add(new Label { Text = "Right Paddle Pin", AutoSize = true });
-            table.Controls.Add(_padRight);
-            table.Controls.Add(new Label());
-            table.Controls.Add(_padRts);
-            Button ok = new Button { Text = "OK" };
-            ok.Click += new EventHandler(ok_Click);
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            table.Controls.Add(ok);
-            table.Controls.Add(cancel);
-            Controls.Add(table);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            DialogLayout.Build(this, "OK", ok_Click,
+                "Remote Head", _headEnabled,
+                "Serial Port", _headPort,
+                "Baud Rate", _headRate,
+                "External PTT", _pttEnabled,
+                "Serial Port", _pttPort,
+                "PTT Pin", _pttPin,
+                null, _pttRts,
+                "External Paddle", _padEnabled,
+                "Serial Port", _padPort,
+                "Left Paddle Pin", _padLeft,
+                "Right Paddle Pin", _padRight,
+                null, _padRts);
         }
 
         private void ok_Click(object sender, EventArgs e)

@@ -28,26 +28,10 @@ namespace RCFgui_Test.Dialogs
                 if (settings.Length > 2 && settings[2].Contains("v4")) _version.SelectedIndex = 1;
             }
 
-            TableLayoutPanel table = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8) };
-            table.Controls.Add(new Label());
-            table.Controls.Add(_enabled);
-            table.Controls.Add(new Label { Text = "Port", AutoSize = true });
-            table.Controls.Add(_port);
-            table.Controls.Add(new Label { Text = "HRD Version", AutoSize = true });
-            table.Controls.Add(_version);
-            Button ok = new Button { Text = "OK" };
-            ok.Click += new EventHandler(ok_Click);
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            table.Controls.Add(ok);
-            table.Controls.Add(cancel);
-            Controls.Add(table);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            DialogLayout.Build(this, "OK", ok_Click,
+                null, _enabled,
+                "Port", _port,
+                "HRD Version", _version);
         }
 
         private void ok_Click(object sender, EventArgs e)

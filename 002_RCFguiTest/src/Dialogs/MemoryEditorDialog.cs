@@ -29,13 +29,7 @@ namespace RCFgui_Test.Dialogs
             _freq.Text = (Numeric.ToDouble(client.GetFrequency()) / 1000000).ToString();
             _offset.Text = client.GetSlider("Repeater Offset");
 
-            TableLayoutPanel table = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8) };
-            table.Controls.Add(new Label { Text = "Name", AutoSize = true });
-            table.Controls.Add(_name);
-            table.Controls.Add(new Label { Text = "Description", AutoSize = true });
-            table.Controls.Add(_info);
-            table.Controls.Add(new Label { Text = "Frequency (MHz)", AutoSize = true });
-            table.Controls.Add(_freq);
+            List<object> rows = new List<object> { "Name", _name, "Description", _info, "Frequency (MHz)", _freq };
             for (int i = 0; i < Dropdowns.Length; i++)
             {
                 string options;
@@ -43,24 +37,12 @@ namespace RCFgui_Test.Dialogs
                 if (client.RadioState.list.TryGetValue(Dropdowns[i], out options))
                     _dropdowns[i].Items.AddRange(CommaSeparatedValues.Split(options));
                 _dropdowns[i].Text = client.GetDropdown(Dropdowns[i]);
-                table.Controls.Add(new Label { Text = Dropdowns[i], AutoSize = true });
-                table.Controls.Add(_dropdowns[i]);
+                rows.Add(Dropdowns[i]);
+                rows.Add(_dropdowns[i]);
             }
-            table.Controls.Add(new Label { Text = "Repeater Offset", AutoSize = true });
-            table.Controls.Add(_offset);
-            Button ok = new Button { Text = "Save" };
-            ok.Click += new EventHandler(ok_Click);
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            table.Controls.Add(ok);
-            table.Controls.Add(cancel);
-            Controls.Add(table);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            rows.Add("Repeater Offset");
+            rows.Add(_offset);
+            DialogLayout.Build(this, "Save", ok_Click, rows.ToArray());
         }
 
         /// <summary>

@@ -18,29 +18,12 @@ namespace RCFgui_Test.Dialogs
         public NewConnectionDialog()
         {
             Text = "New Connection";
-            TableLayoutPanel table = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8) };
-            table.Controls.Add(new Label { Text = "Host", AutoSize = true });
-            table.Controls.Add(_host);
-            table.Controls.Add(new Label { Text = "Port", AutoSize = true });
-            table.Controls.Add(_port);
-            table.Controls.Add(new Label { Text = "VoIP Port", AutoSize = true });
-            table.Controls.Add(_voipPort);
-            table.Controls.Add(new Label { Text = "Name", AutoSize = true });
-            table.Controls.Add(_nickname);
-            table.Controls.Add(new Label());
-            table.Controls.Add(_unicode);
-            Button ok = new Button { Text = "Connect", DialogResult = DialogResult.OK };
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            table.Controls.Add(ok);
-            table.Controls.Add(cancel);
-            Controls.Add(table);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            DialogLayout.Build(this, "Connect", null,
+                "Host", _host,
+                "Port", _port,
+                "VoIP Port", _voipPort,
+                "Name", _nickname,
+                null, _unicode);
         }
 
         public string Host

@@ -21,26 +21,10 @@ namespace RCFgui_Test.Dialogs
             if (SettingsDatabase.DB.GetSetting("sidetoneWeight").Length > 0) _weight.Text = SettingsDatabase.DB.GetSetting("sidetoneWeight");
             if (SettingsDatabase.DB.GetSetting("sidetonePitch").Length > 0) _pitch.Text = SettingsDatabase.DB.GetSetting("sidetonePitch");
 
-            TableLayoutPanel table = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8) };
-            table.Controls.Add(new Label { Text = "CW Sidetone", AutoSize = true });
-            table.Controls.Add(_sidetone);
-            table.Controls.Add(new Label { Text = "CW Weight", AutoSize = true });
-            table.Controls.Add(_weight);
-            table.Controls.Add(new Label { Text = "Pitch (Hz)", AutoSize = true });
-            table.Controls.Add(_pitch);
-            Button ok = new Button { Text = "OK" };
-            ok.Click += new EventHandler(ok_Click);
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            table.Controls.Add(ok);
-            table.Controls.Add(cancel);
-            Controls.Add(table);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            DialogLayout.Build(this, "OK", ok_Click,
+                "CW Sidetone", _sidetone,
+                "CW Weight", _weight,
+                "Pitch (Hz)", _pitch);
         }
 
         private void ok_Click(object sender, EventArgs e)

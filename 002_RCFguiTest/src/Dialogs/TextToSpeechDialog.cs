@@ -24,24 +24,9 @@ namespace RCFgui_Test.Dialogs
                 if (data.Length > 1) _volume.Value = Math.Max(_volume.Minimum, Math.Min(_volume.Maximum, Numeric.ToInt(data[1])));
             }
 
-            TableLayoutPanel table = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8) };
-            table.Controls.Add(new Label { Text = "Rate", AutoSize = true });
-            table.Controls.Add(_rate);
-            table.Controls.Add(new Label { Text = "Volume", AutoSize = true });
-            table.Controls.Add(_volume);
-            Button ok = new Button { Text = "OK" };
-            ok.Click += new EventHandler(ok_Click);
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            table.Controls.Add(ok);
-            table.Controls.Add(cancel);
-            Controls.Add(table);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            DialogLayout.Build(this, "OK", ok_Click,
+                "Rate", _rate,
+                "Volume", _volume);
         }
 
         private void ok_Click(object sender, EventArgs e)

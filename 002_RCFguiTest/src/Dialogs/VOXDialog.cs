@@ -25,26 +25,10 @@ namespace RCFgui_Test.Dialogs
             _delay.Text = device.VoiceDelay.ToString();
             _gain.Text = device.VoiceGain.ToString();
 
-            TableLayoutPanel table = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8) };
-            table.Controls.Add(new Label());
-            table.Controls.Add(_enabled);
-            table.Controls.Add(new Label { Text = "Delay (ms)", AutoSize = true });
-            table.Controls.Add(_delay);
-            table.Controls.Add(new Label { Text = "Threshold (0-1)", AutoSize = true });
-            table.Controls.Add(_gain);
-            Button ok = new Button { Text = "OK" };
-            ok.Click += new EventHandler(ok_Click);
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            table.Controls.Add(ok);
-            table.Controls.Add(cancel);
-            Controls.Add(table);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            DialogLayout.Build(this, "OK", ok_Click,
+                null, _enabled,
+                "Delay (ms)", _delay,
+                "Threshold (0-1)", _gain);
         }
 
         private void ok_Click(object sender, EventArgs e)

@@ -43,30 +43,12 @@ namespace RCFgui_Test.Dialogs
             }
             _wasDirectSound = _directSound.Checked;
 
-            TableLayoutPanel table = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8) };
-            table.Controls.Add(new Label { Text = "Speaker", AutoSize = true });
-            table.Controls.Add(_outputs);
-            table.Controls.Add(new Label { Text = "Microphone", AutoSize = true });
-            table.Controls.Add(_inputs);
-            table.Controls.Add(new Label { Text = "Volume", AutoSize = true });
-            table.Controls.Add(_volume);
-            table.Controls.Add(new Label { Text = "Mic Level", AutoSize = true });
-            table.Controls.Add(_mic);
-            table.Controls.Add(new Label());
-            table.Controls.Add(_directSound);
-            Button ok = new Button { Text = "OK" };
-            ok.Click += new EventHandler(ok_Click);
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            table.Controls.Add(ok);
-            table.Controls.Add(cancel);
-            Controls.Add(table);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            DialogLayout.Build(this, "OK", ok_Click,
+                "Speaker", _outputs,
+                "Microphone", _inputs,
+                "Volume", _volume,
+                "Mic Level", _mic,
+                null, _directSound);
         }
 
         private void ok_Click(object sender, EventArgs e)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using IXVALIN;
@@ -22,29 +23,17 @@ namespace RCFgui_Test.Dialogs
         {
             Text = "Audio Latency Adjustments";
             string[] data = File.Exists(MainApp.VoipLatencyFile) ? File.ReadAllText(MainApp.VoipLatencyFile).Split(',') : new string[0];
-            TableLayoutPanel table = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8) };
+            List<object> rows = new List<object>();
             for (int i = 0; i < _fields.Length; i++)
             {
                 _fields[i] = new TextBox { Name = "field" + i, Text = i < data.Length ? data[i].Trim() : Defaults[i] };
-                table.Controls.Add(new Label { Text = Labels[i], AutoSize = true });
-                table.Controls.Add(_fields[i]);
+                rows.Add(Labels[i]);
+                rows.Add(_fields[i]);
             }
             if (data.Length > 6) _autoAdjust.Checked = Numeric.ToBool(data[6]);
-            table.Controls.Add(new Label());
-            table.Controls.Add(_autoAdjust);
-            Button ok = new Button { Text = "OK" };
-            ok.Click += new EventHandler(ok_Click);
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            table.Controls.Add(ok);
-            table.Controls.Add(cancel);
-            Controls.Add(table);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            rows.Add(null);
+            rows.Add(_autoAdjust);
+            DialogLayout.Build(this, "OK", ok_Click, rows.ToArray());
         }
 
         private void ok_Click(object sender, EventArgs e)
