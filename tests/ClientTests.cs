@@ -61,6 +61,7 @@ namespace RCFgui_Test.Tests
 
             List<string> calls = null;
             bool connected = false;
+            string titles = "";
             Exception error = null;
             using (StationServer station = new StationServer("user", "pass"))
             {
@@ -87,6 +88,7 @@ namespace RCFgui_Test.Tests
                             {
                                 timer.Stop();
                                 connected = app.RadioClient.IsConnected;
+                                titles = All<AmpControlWindow>(form).Single().Text + "|" + All<AntennaSwitchWindow>(form).Single().Text;
                                 form.Close();
                             }
                         };
@@ -98,6 +100,8 @@ namespace RCFgui_Test.Tests
                 });
             }
             Assert.True(connected);
+            // The amp and the antenna switch windows show the station's, though auto-hidden.
+            Assert.Equal("Amp (Amp)|Switch (Antennas)", titles);
             Assert.Null(error);
             Assert.Contains("SetRadioName: K3", calls);
             Assert.Contains("SetFrequency: 7074000", calls);
