@@ -174,7 +174,7 @@ static double getsample(const uint8_t *p, int tag, int bits) {
 static void putsample(uint8_t *p, int tag, int bits, double v) {
     int32_t i;
     if (tag == 3) { float f = (float)v; memcpy(p, &f, 4); return; }
-    v = v < -1 ? -1 : v > 1 ? 1 : v;
+    v = v > -1 ? (v < 1 ? v : 1) : -1;                   /* also NaN (from a float source) -> -1 */
     i = v >= 1 ? INT32_MAX : (int32_t)(v * 2147483648.0);
     switch (bits) {
     case 8: p[0] = (uint8_t)((i >> 24) + 128); break;
@@ -188,7 +188,7 @@ static uint32_t fill_in(Dev *d, HDR *h) {
     uint32_t frames = h->len / d->align, bps = d->bits / 8;
     uint8_t *out = h->data;
     if (!out) return 0;
-    if (!ok(d->tag, d->bits)) { memset(out, 0, frames * d->align); d->frames += frames; return frames * d->align; }
+    if (!ok(d->tag, d->bits) || d->align < d->ch * bps) { memset(out, 0, frames * d->align); d->frames += frames; return frames * d->align; }
     for (uint32_t k = 0; k < frames; k++, d->frames++) {
         const uint8_t *s = d->src && ok(d->stag, d->sbits) ? d->src + (d->frames * d->srate / d->rate % d->sframes) * d->salign : NULL;
         for (int c = 0; c < d->ch; c++) {
@@ -316,13 +316,24 @@ static int run_dev(void *h, int in, int running) {
     return OK;
 }
 
+/* Unpreparing a queued buffer takes it out of the queue (Windows refuses with STILLPLAYING and keeps it): NAudio
+   ignores that result and frees the buffer, and a WOM_DONE callback that passed its "playing" check just before
+   Stop re-queues its buffer after the reset, so the device would later write to the freed header. */
 static int prepare(void *h, HDR *x, int in, int on) {
-    Dev *d = get(h, in); int r = OK;
+    Dev *d = get(h, in); int r = OK, j = 0;
     if (!d) return INVALHANDLE;
     if (!x) r = INVALPARAM;
     else if (on) x->flags |= PREPARED;
-    else if (x->flags & INQUEUE) r = STILLPLAYING;
-    else x->flags &= ~PREPARED;
+    else {
+        if (x->flags & INQUEUE) {
+            for (int i = 0; i < d->qn; i++) {
+                HDR *y = d->q[(d->qh + i) % QMAX];
+                if (y != x) d->q[(d->qh + j++) % QMAX] = y; else if (i == 0) d->started = 0;
+            }
+            d->qn = j; x->flags = (x->flags & ~INQUEUE) | DONE;
+        }
+        x->flags &= ~PREPARED;
+    }
     pthread_mutex_unlock(&d->mu);
     return r;
 }
