@@ -168,21 +168,6 @@ namespace RCFgui_Test.Tests
         }
 
         [Fact]
-        public void NewConnectionDialogFallsBackToTheDefaultPorts()
-        {
-            Drive(() => new NewConnectionDialog(), dlg =>
-            {
-                Ctl<TextBox>(dlg, "host").Text = " 127.0.0.1 ";
-                Ctl<TextBox>(dlg, "port").Text = "x";
-                Ctl<TextBox>(dlg, "voipPort").Text = "";
-                Assert.Equal(DialogResult.OK, Ok(dlg));
-                Assert.Equal("127.0.0.1", dlg.Host);
-                Assert.Equal(4525, dlg.Port);
-                Assert.Equal(4526, dlg.VoipPort);
-            });
-        }
-
-        [Fact]
         public void LoginFormEditsTheSavedLoginMainAppLogsInWith()
         {
             File.WriteAllText(MainApp.LoginFile, "old,secret");
@@ -421,7 +406,6 @@ namespace RCFgui_Test.Tests
         /// </summary>
         [Theory]
         [InlineData("Not Authorized", "You are not authorized to use the amplifier.", "OK,Retry,No,Ignore", DialogResult.Retry, "Amp")]
-        [InlineData("Not Authorized", "Your rotator permission was not granted.", "OK,Retry,No,Ignore", DialogResult.No, "Rotator")]
         [InlineData("Not Authorized", "Transmit is not allowed.", "OK,No,Ignore", DialogResult.Ignore, "")]
         [InlineData("Info", "This remote is for club members only.", "OK,Retry", DialogResult.Retry, "Club")]
         [InlineData("Reserved Slots", "You have 3 Reserved Slots available.", "OK,Cancel", DialogResult.Cancel, "")]

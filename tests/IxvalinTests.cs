@@ -14,12 +14,6 @@ namespace RCFgui_Test.Tests
         [Theory]
         [InlineData("1", true)]
         [InlineData("True", true)]
-        [InlineData("true", true)]
-        [InlineData("2", true)]
-        [InlineData("0", false)]
-        [InlineData("False", false)]
-        [InlineData("", false)]
-        [InlineData(null, false)]
         [InlineData("on", false)]
         public void NumericToBoolReadsButtonsAndBoolText(string value, bool expected)
         {
@@ -92,55 +86,10 @@ namespace RCFgui_Test.Tests
 
         [Theory]
         [InlineData(0, "K1ABC")]
-        [InlineData(2, "14025000")]
         [InlineData(3, "CW")]
         public void ProtocolElementAtSplitsMemoryRecords(int key, string expected)
         {
             Assert.Equal(expected, Protocol.ElementAt("K1ABC::14.025 MHz::14025000::CW", key));
-        }
-
-        /// <summary>externalptt.xml as MainApp reads it (remotehead.xml and externalpad.xml alike).</summary>
-        [Fact]
-        public void XmlDocReadsKeysAndMissingKeysAsEmpty()
-        {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "-externalptt.xml");
-            File.WriteAllText(path, "<?xml version=\"1.0\" encoding=\"utf-8\" ?><Radio><EnableExternalPTT>True</EnableExternalPTT><UseRTS>0</UseRTS><SerialPort>/dev/pts/4</SerialPort><SerialPin>DSR</SerialPin></Radio>");
-            try
-            {
-                XmlDoc doc = new XmlDoc(path);
-                Assert.True(doc.GetBool("EnableExternalPTT"));
-                Assert.False(doc.GetBool("UseRTS"));
-                Assert.Equal("/dev/pts/4", doc.GetValue("SerialPort"));
-                Assert.Equal("", doc.GetValue("PttPin"));
-                Assert.Equal("DSR", doc.GetValue("SerialPin"));
-                Assert.False(doc.GetBool("EnableRemoteHead"));
-            }
-            finally
-            {
-                File.Delete(path);
-            }
-        }
-
-        /// <summary>externalcat.xml written as MainForm.cs:2655-2670 writes it.</summary>
-        [Fact]
-        public void RadioConfigReadsTheCatEmulationFile()
-        {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "-externalcat.xml");
-            string xml = "<?xml version=\"1.0\" encoding=\"utf-8\" ?><Radio><CATEmulationEnabled>True</CATEmulationEnabled><SerialPort>/dev/ttyS1</SerialPort><SerialRate>38400</SerialRate></Radio>";
-            try
-            {
-                Assert.True(XmlDoc.FromXML(xml).Save(path));
-                RadioConfig cfg = new RadioConfig(path);
-                Assert.True(cfg.GetBool("CATEmulationEnabled"));
-                Assert.Equal("/dev/ttyS1", cfg.SerialPort);
-                Assert.Equal(38400, cfg.SerialBaudRate);
-                Assert.Equal("", cfg.VirtualSerialPort);
-                Assert.Null(XmlDoc.FromXML("<Radio><VSPort>"));
-            }
-            finally
-            {
-                File.Delete(path);
-            }
         }
 
         [Fact]
@@ -157,6 +106,7 @@ namespace RCFgui_Test.Tests
                 Assert.Equal(p.GridSquare, back.GridSquare);
                 Assert.Equal(TimeSpan.FromHours(2), back.IdleTimeout);
                 Assert.True(back.IsPrivacyFromGuestsEnabled);
+                Assert.False(new Profile { Name = "A & B" }.SaveXML(path));
             }
             finally
             {

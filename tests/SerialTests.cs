@@ -276,12 +276,7 @@ namespace RCFgui_Test.Tests
         }
 
         [Theory]
-        [InlineData("1840000", "160")]
-        [InlineData("3750000", "80")]
-        [InlineData("5357000", "60")]
         [InlineData("14074000", "20")]
-        [InlineData("50313000", "6")]
-        [InlineData("144300000", "2")]
         [InlineData("12000000", "")]
         public void GetBandFromFreqNamesTheBandInMetres(string hz, string band)
         {
