@@ -5,8 +5,10 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Windows.Forms;
 using AxShockwaveFlashObjects;
+using NAudio.Gui;
 using Station;
 using Xunit;
 
@@ -34,8 +36,12 @@ namespace RCFgui_Test.Tests
             }
         }
 
-        [Fact]
-        public void StartsFromALinkConnectsLogsInAndRunsTheRadioPanelAndVoip()
+        /// <summary>
+        /// Free ports for the station, a 440 Hz tone for its audio, and an empty user data folder
+        /// (other tests leave settings there) but for the saved login and the VoIP devices. Returns
+        /// the ports and the file of what the client plays.
+        /// </summary>
+        private static int[] Prepare(string login, out string heard)
         {
             int[] ports = new int[2];
             for (int i = 0; i < 2; i++)
@@ -46,23 +52,30 @@ namespace RCFgui_Test.Tests
                 listener.Stop();
             }
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "client" + Guid.NewGuid().ToString("N"))).FullName;
-            string tone = Path.Combine(dir, "station-in.wav"), heard = Path.Combine(dir, "client-out.wav");
+            string tone = Path.Combine(dir, "station-in.wav");
+            heard = Path.Combine(dir, "client-out.wav");
             ObviTixTests.WriteWav(tone, ObviTixTests.Tone(440, 8000));
             Environment.SetEnvironmentVariable("RCF_SOUND_IN", tone);
             Environment.SetEnvironmentVariable("RCF_SOUND_OUT", Path.Combine(dir, "station-out.wav") + ";" + heard);
-            // An empty user data folder (other tests leave settings there), but for a saved login and
-            // the VoIP devices.
             Directory.Delete(Path.GetDirectoryName(MainApp.LoginFile), true);
             Directory.CreateDirectory(Path.GetDirectoryName(MainApp.LoginFile));
-            File.WriteAllText(MainApp.LoginFile, "user,pass");
+            File.WriteAllText(MainApp.LoginFile, login);
             File.WriteAllText(MainApp.VoipDevicesFile, "Sound stand-in 1,Sound stand-in 0,100,100,false");
             // The layouts and the database script are read from the current directory.
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            return ports;
+        }
 
+        [Fact]
+        public void StartsFromALinkConnectsLogsInAndRunsTheRadioPanelAndVoip()
+        {
+            string heard;
+            int[] ports = Prepare("user,pass", out heard);
             List<string> calls = null;
             bool connected = false;
             string titles = "";
             Exception error = null;
+            var meterThreads = new System.Collections.Concurrent.ConcurrentBag<bool>();
             using (StationServer station = new StationServer("user", "pass"))
             {
                 Assert.True(station.Start(ports[0], ports[1]));
@@ -73,7 +86,11 @@ namespace RCFgui_Test.Tests
                         Form form = app.Run(new[] { "rcforb://localhost:" + ports[0] + "," + ports[1] });
                         DateTime end = DateTime.Now.AddSeconds(25);
                         bool edited = false;
-                        Timer timer = new Timer { Interval = 200 };
+                        // The level meter moves with the audio, on the UI thread only.
+                        Thread uiThread = Thread.CurrentThread;
+                        foreach (VolumeMeter meter in All<VolumeMeter>(form))
+                            meter.Invalidated += (sender, e) => meterThreads.Add(Thread.CurrentThread == uiThread);
+                        System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
                         timer.Tick += (sender, e) =>
                         {
                             AxShockwaveFlash panel = All<AxShockwaveFlash>(form).FirstOrDefault(p => p.FindForm() is FlashRadioControlWindow);
@@ -106,9 +123,61 @@ namespace RCFgui_Test.Tests
             Assert.Contains("SetRadioName: K3", calls);
             Assert.Contains("SetFrequency: 7074000", calls);
             Assert.True(ObviTixTests.Power(ObviTixTests.ReadPlayback(heard), 440) > 1e-3, "no station audio");
+            Assert.NotEmpty(meterThreads);
+            Assert.DoesNotContain(false, meterThreads);
             Assert.True(File.Exists(MainApp.SkinFolder + "skin.xml"), "skin");
             Assert.True(File.Exists(MainApp.LayoutFolder + "Default.xml"), "layout");
             Assert.True(File.Exists(MainApp.DatabaseFile), "db");
+        }
+
+        /// <summary>
+        /// The station refuses the saved login and ends the data link at once, before the radio
+        /// window has subscribed to its end: the message, then the whole connection closes.
+        /// </summary>
+        [Fact]
+        public void ARefusedLoginShowsTheMessageThenClosesTheWholeConnection()
+        {
+            string heard;
+            int[] ports = Prepare("user,wrong", out heard);
+            string message = null, title = null;
+            bool voipWasConnected = false, closed = false;
+            using (StationServer station = new StationServer("user", "pass"))
+            {
+                Assert.True(station.Start(ports[0], ports[1]));
+                DialogTests.OnUiThread(() =>
+                {
+                    using (MainApp app = new MainApp())
+                    {
+                        Form form = app.Run(new[] { "rcforb://localhost:" + ports[0] + "," + ports[1] });
+                        DateTime end = DateTime.Now.AddSeconds(20);
+                        System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+                        timer.Tick += (sender, e) =>
+                        {
+                            SystemMessageDialog dlg = Application.OpenForms.OfType<SystemMessageDialog>().FirstOrDefault();
+                            // The user reads the message while VoIP connects.
+                            if (dlg != null && dlg.Visible && app.VoipClient.IsConnected)
+                            {
+                                message = All<Label>(dlg).Single().Text;
+                                voipWasConnected = true;
+                                dlg.Close();
+                            }
+                            closed = message != null && !app.RadioClient.IsConnected && !app.VoipClient.IsConnected && !All<FlashRadioControlWindow>(form).Any();
+                            if (closed || DateTime.Now > end)
+                            {
+                                timer.Stop();
+                                title = form.Text;
+                                form.Close();
+                            }
+                        };
+                        timer.Start();
+                        Application.Run(form);
+                    }
+                });
+            }
+            Assert.Equal("Invalid Username and/or Password.", message);
+            Assert.True(voipWasConnected);
+            Assert.True(closed, "still connected");
+            Assert.Equal("RCForb (Online Remote Base) by RadioLink.example", title);
         }
     }
 }

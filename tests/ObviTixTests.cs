@@ -93,6 +93,7 @@ namespace RCFgui_Test.Tests
             listener.Stop();
 
             var ptt = new BlockingCollectionOfBool();
+            int soundThreads = SoundThreads();
             using (var server = new VoipServer(VoipAudioDevice.WaveDeviceType.WaveFunc))
             using (var client = new VoipClient(VoipAudioDevice.WaveDeviceType.WaveFunc))
             {
@@ -120,8 +121,19 @@ namespace RCFgui_Test.Tests
                 client.Disconnect();
                 server.Stop(false);
             }
+            // Every device is closed again: none is left to hold the process at exit.
+            Assert.True(SpinWait.SpinUntil(() => SoundThreads() == soundThreads, 5000), "a sound device is still open");
             GC.Collect();
             GC.WaitForPendingFinalizers();
+        }
+
+        /// <summary>
+        /// Threads named after the audio device's, whose thread opens the devices: the sound
+        /// stand-in's device threads among them.
+        /// </summary>
+        private static int SoundThreads()
+        {
+            return Directory.GetDirectories("/proc/self/task").Count(t => { try { return File.ReadAllText(t + "/comm").Trim() == "VoipAudioDevice"; } catch (IOException) { return false; } });
         }
 
         private class BlockingCollectionOfBool : System.Collections.Concurrent.BlockingCollection<bool>

@@ -205,5 +205,32 @@ namespace RCFgui_Test.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// The station ends the link within milliseconds of the connect, before the radio window
+        /// has taken the Connected event on its thread: the window still closes, which ends the
+        /// connection in MainForm.
+        /// </summary>
+        [Fact]
+        public void RadioWindowClosesForALinkEndedBeforeItSawTheConnect()
+        {
+            TcpListener station = new TcpListener(IPAddress.Loopback, 0);
+            station.Start();
+            using (FlashRadioControlWindow radio = new FlashRadioControlWindow())
+            {
+                radio.Show();
+                Assert.True(Until(() => radio.IsFlashReady));
+                RadioClient client = new RadioClient();
+                radio.Init(client, null);
+                // MainForm connects from a worker thread; this thread takes no message meanwhile.
+                System.Threading.Thread connect = new System.Threading.Thread(() => client.Connect("127.0.0.1", ((IPEndPoint)station.LocalEndpoint).Port));
+                connect.Start();
+                station.AcceptTcpClient().Close();
+                connect.Join();
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => !client.IsConnected, 5000));
+                Assert.True(Until(() => radio.IsDisposed));
+            }
+            station.Stop();
+        }
     }
 }

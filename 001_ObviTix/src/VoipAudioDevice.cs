@@ -1488,6 +1488,7 @@ namespace ObviTix
                 try
                 {
                     _capture.StopRecording();
+                    _capture.Dispose();
                 }
                 catch (Exception)
                 {

@@ -220,6 +220,7 @@ namespace ObviTix
         private delegate void StringBoolParameterDelegate(string value, bool enabled);
         private delegate void StringParameterDelegate(string value);
         private delegate void StringStringParameterDelegate(string a, string b);
+        private delegate void StreamVolumeParameterDelegate(StreamVolumeEventArgs e);
 
         #region AudioDevice Combo Boxes Population
         public void UpdateDeviceComboBoxes(string outputDevice, string inputDevice)
@@ -752,7 +753,9 @@ namespace ObviTix
         {
             try
             {
-                if (e.MaxSampleValues.Length > 1)
+                if (volumeMeter.InvokeRequired)
+                    volumeMeter.BeginInvoke(new StreamVolumeParameterDelegate(UpdateVolumeMeter), new object[] { e });
+                else if (e.MaxSampleValues.Length > 1)
                     volumeMeter.Amplitude = Math.Max(e.MaxSampleValues[0], e.MaxSampleValues[1]);
                 else
                     volumeMeter.Amplitude = e.MaxSampleValues[0];

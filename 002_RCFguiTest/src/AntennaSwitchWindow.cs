@@ -158,10 +158,10 @@ namespace RCFgui_Test
         private delegate void FuncParameterDelegate();
         private void EnableGUI()
         {
-            if (panelContainer.InvokeRequired)
+            if (InvokeRequired)
             {
                 // if the caller called BeginInvoke, then InvokeRequired will have returned true
-                panelContainer.BeginInvoke(new FuncParameterDelegate(EnableGUI));
+                BeginInvoke(new FuncParameterDelegate(EnableGUI));
             }
             else
             {
@@ -171,10 +171,10 @@ namespace RCFgui_Test
         }
         private void DisableGUI()
         {
-            if (panelContainer.InvokeRequired)
+            if (InvokeRequired)
             {
                 // if the caller called BeginInvoke, then InvokeRequired will actually return true
-                panelContainer.BeginInvoke(new FuncParameterDelegate(DisableGUI));
+                BeginInvoke(new FuncParameterDelegate(DisableGUI));
             }
             else
             {

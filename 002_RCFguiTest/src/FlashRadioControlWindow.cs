@@ -374,6 +374,8 @@ namespace RCFgui_Test
                     _client.Disconnected += new EventHandler(_client_Disconnected);
                     disconnectEventAttached = true;
 					ExternalFlashCall("Connected", new object[] { "we are connected" });
+                    // A link the station has already closed raised Disconnected before this.
+                    if (!_client.IsConnected) _client_Disconnected(sender, e);
 				}
 			}
 		}

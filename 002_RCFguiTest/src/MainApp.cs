@@ -518,9 +518,8 @@ namespace RCFgui_Test
         /// </summary>
         public bool IsConnected
         {
-            // The data link decides the state. VOIP is consulted only when there is no
-            // RadioClient.
-            get { if (RadioClient != null) return RadioClient.IsConnected; else if (VoipClient != null) return VoipClient.IsConnected; else return false; }
+            // Either link counts: VOIP may outlive a data link that the station closed.
+            get { if (RadioClient != null && RadioClient.IsConnected) return true; else if (VoipClient != null) return VoipClient.IsConnected; else return false; }
         }
 
         /// <summary>

@@ -322,6 +322,9 @@ namespace RCFgui_Test
                 }
 
                 SystemMessageDialog.ShowMessage(this, "Invalid Login", "Invalid Username and/or Password.");
+                // The station ends a refused session; under Mono the radio window can't close while
+                // the message is up, so the whole connection is closed once it has been read.
+                disconnectToolStripMenuItem_Click(this, EventArgs.Empty);
             }
         } // END FUNC
         
@@ -524,7 +527,6 @@ namespace RCFgui_Test
             int rTtl = 0;
             while (!q)
             {
-                Application.DoEvents();
                 Thread.Sleep(10);
                 q = IsSafeToInvoke;
                 if (rTtl > 1000)
@@ -613,7 +615,6 @@ namespace RCFgui_Test
             int rTtl = 0;
             while (!q)
             {
-                Application.DoEvents();
                 Thread.Sleep(10);
                 q = IsSafeToInvoke;
                 if (rTtl > 1000)
@@ -1637,7 +1638,6 @@ namespace RCFgui_Test
                     // Waits 150 passes of 10 ms, about 1.5 seconds, before connecting.
                     for (int i = 0; i < 150; i++)
                     {
-                        Application.DoEvents();
                         Thread.Sleep(10);
                     }
                     if (!_app.ConnectToRemote(_dlgHost, _dlgPort, _dlgVoipPort, _dlgUnicode))

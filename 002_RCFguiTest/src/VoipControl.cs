@@ -433,6 +433,12 @@ namespace RCFgui_Test
         {
             if (IsSafeToInvoke)
             { 
+                if (volumeMeter.InvokeRequired)
+                {
+                    volumeMeter.BeginInvoke(new ObjectParameterDelegate(DoPostVolumeMeter), new object[] { obj });
+                    return;
+                }
+
                 float[] arg = obj as float[];
                 if (arg.Length > 1)
                 {

@@ -102,14 +102,25 @@ namespace AxShockwaveFlashObjects
         }
 
         /// <summary>
-        /// Shows the call and answers it as the panel's functions do, with no value.
+        /// Shows the call and answers it as the panel's functions do, with no value. Like an
+        /// ActiveX control it may be called from any thread: the list is shown on its own.
         /// </summary>
         public string CallFunction(string request)
         {
             ExternalInterfaceCall call = ExternalInterfaceSerializer.DecodeInvoke(request);
-            _calls[call.FunctionName] = string.Join(", ", call.Arguments.Select(a => Convert.ToString(a)));
-            _callsBox.DataSource = _calls.Select(c => c.Key + ": " + c.Value).ToList();
+            lock (_calls)
+                _calls[call.FunctionName] = string.Join(", ", call.Arguments.Select(a => Convert.ToString(a)));
+            if (InvokeRequired)
+                BeginInvoke(new MethodInvoker(ShowCalls));
+            else
+                ShowCalls();
             return "<undefined/>";
+        }
+
+        private void ShowCalls()
+        {
+            lock (_calls)
+                _callsBox.DataSource = _calls.Select(c => c.Key + ": " + c.Value).ToList();
         }
 
         /// <summary>

@@ -208,6 +208,11 @@ static void release(Dev *d) {   /* called without d->mu held, once the thread ha
     pthread_mutex_lock(&table_mu); d->used = 0; pthread_mutex_unlock(&table_mu);
 }
 
+/* A callback runs on a thread of its own that ends with it: Mono waits at exit for every thread that has called
+   into it, so a device thread that did would hold the process while a device is open, which Windows' never does. */
+typedef struct { Dev *d; void *hd; HDR *h; } Call;
+static void *call(void *arg) { Call *c = arg; c->d->cb(c->hd, c->d->in ? WIM_DATA : WOM_DONE, c->d->inst, c->h, NULL); return NULL; }
+
 static void *run(void *arg) {
     Dev *d = arg; int detached;
     pthread_mutex_lock(&d->mu);
@@ -225,9 +230,9 @@ static void *run(void *arg) {
         else { write_out(d, h); d->pos += h->len; }
         h->flags = (h->flags & ~INQUEUE) | DONE;
         if (d->callback) {
-            void *hd = (void *)d->handle;
+            Call c = { d, (void *)d->handle, h }; pthread_t t;
             d->in_cb = 1; pthread_mutex_unlock(&d->mu);
-            d->cb(hd, d->in ? WIM_DATA : WOM_DONE, d->inst, h, NULL);
+            if (!pthread_create(&t, NULL, call, &c)) pthread_join(t, NULL);
             pthread_mutex_lock(&d->mu); d->in_cb = 0;
         }
     }
