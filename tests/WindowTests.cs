@@ -117,6 +117,32 @@ namespace RCFgui_Test.Tests
         }
 
         [Fact]
+        public void WindowsNotYetShownKeepWhatArrives()
+        {
+            // Auto-hidden in the default layout, these windows get the station's updates before
+            // they are first shown.
+            using (ActivityLogWindow log = new ActivityLogWindow())
+            using (MemoriesWindow memories = new MemoriesWindow())
+            using (CWKeyingWindow cw = new CWKeyingWindow())
+            {
+                RadioClient client;
+                using (Connect(out client, c => { log.Init(c); memories.Init(null, c); cw.Init(c); }))
+                {
+                    client.SetButton("TX", "1");
+                    client.SetButton("TX", "0");
+                    // MainApp hands on the paddle's decoded text from the keyer's thread.
+                    new System.Threading.Thread(() => cw.UpdateTextBoxInQueue("CQ ")).Start();
+                    TextBox text = Find<TextBox>(log, "textBox"), sent = Find<TextBox>(cw, "textBoxSent");
+                    DataGridView grid = Find<DataGridView>(memories, "dataGridView");
+                    Assert.True(Until(() => text.Text.Contains("TX off") && grid.Rows.Count == 50 && sent.Text == "CQ "), text.Text + grid.Rows.Count + sent.Text);
+                    Assert.Matches(@"(?s)Connected.*Logged in.*TX on.*TX off", text.Text);
+                    Assert.Equal("Records: 60, Pages: 2, Page: 1", Find<ToolStrip>(memories, "toolStrip2").Items["toolStripLabel1"].Text);
+                    client.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
         public void NumberPadSendsTheTypedFrequencyInItsUnitAndTheBandButtonsTuneTheBand()
         {
             using (NumBandPadWindow pad = new NumBandPadWindow())

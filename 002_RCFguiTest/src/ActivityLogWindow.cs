@@ -35,6 +35,10 @@ namespace RCFgui_Test
             RemoveEvents();
 
             _client = client;
+            // The updates need a window handle, which an auto-hidden window on Mono only gets
+            // when it is shown. Its controls still have none, and on Mono a control without one
+            // never reports InvokeRequired, so the updates ask the window.
+            if (!IsHandleCreated) CreateHandle();
             if (_client != null)
             {
                 _client.Connected += new EventHandler(_client_Connected);
@@ -124,7 +128,7 @@ namespace RCFgui_Test
         {
             if (IsSafeToInvoke)
             {
-                if (textBox.InvokeRequired)
+                if (InvokeRequired)
                     textBox.BeginInvoke(new StringParameterDelegate(AppendToTextBox), new object[] { data });
                 else
                     textBox.AppendText(data);

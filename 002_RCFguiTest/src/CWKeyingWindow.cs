@@ -59,6 +59,10 @@ namespace RCFgui_Test
             RemoveEvents();
 
             _client = client;
+            // The updates need a window handle, which an auto-hidden window on Mono only gets
+            // when it is shown. Its controls still have none, and on Mono a control without one
+            // never reports InvokeRequired, so the updates ask the window.
+            if (!IsHandleCreated) CreateHandle();
 
             // The saved size is cleared to 12 by the Reset Fonts menu.
             if (SettingsDatabase.DB != null)
@@ -104,7 +108,7 @@ namespace RCFgui_Test
         {
             if (IsSafeToInvoke)
             {
-                if (textBoxSent.InvokeRequired)
+                if (InvokeRequired)
                     textBoxSent.BeginInvoke(new StringParameterDelegate(UpdateTextBoxInQueue), new object[] { text });
                 else
                     textBoxSent.AppendText(text);

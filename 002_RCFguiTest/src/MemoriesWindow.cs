@@ -90,6 +90,10 @@ namespace RCFgui_Test
             {
                 _db = db;
                 _client = client;
+                // The updates need a window handle, which an auto-hidden window on Mono only gets
+                // when it is shown. Its controls still have none, and on Mono a control without one
+                // never reports InvokeRequired, so the updates ask the window.
+                if (!IsHandleCreated) CreateHandle();
                 _memTotal = 0;
                 _currPage = 1;
 
@@ -122,7 +126,7 @@ namespace RCFgui_Test
         {
             if (this.IsSafeToInvoke)
             {
-                if (this.toolStrip2.InvokeRequired)
+                if (this.InvokeRequired)
                 {
                     this.toolStrip2.BeginInvoke(new StringParameterDelegate(UpdateStatsText), new object[] { text });
                 }
@@ -168,7 +172,7 @@ namespace RCFgui_Test
         {
             if (this.IsSafeToInvoke)
             {
-                if (this.dataGridView.InvokeRequired)
+                if (this.InvokeRequired)
                 {
                     this.dataGridView.BeginInvoke(new StringParameterDelegate(AppendRow), new object[] { mem });
                 }
@@ -290,7 +294,7 @@ namespace RCFgui_Test
         {
             if (this.IsSafeToInvoke)
             {
-                if (this.dataGridView.InvokeRequired)
+                if (this.InvokeRequired)
                 {
                     this.dataGridView.BeginInvoke(new FuncParameterDelegate(GetMemories));
                 }
