@@ -143,6 +143,26 @@ namespace RCFgui_Test.Tests
         }
 
         [Fact]
+        public void MemoriesListTheStationsPageInFrequencyOrder()
+        {
+            using (MemoriesWindow memories = new MemoriesWindow())
+            {
+                memories.Show();
+                RadioClient client;
+                using (Connect(out client, c => memories.Init(null, c)))
+                {
+                    // The station's memories lie 5 kHz apart.
+                    DataGridView grid = Find<DataGridView>(memories, "dataGridView");
+                    Assert.True(Until(() => grid.Rows.Count == 50));
+                    double[] freqs = grid.Rows.Cast<DataGridViewRow>().Select(r => (double)r.Cells["freq"].Value).ToArray();
+                    Assert.Equal(freqs.OrderBy(f => f), freqs);
+                    Assert.Equal(SortOrder.Ascending, grid.Columns["freq"].HeaderCell.SortGlyphDirection);
+                    client.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
         public void NumberPadSendsTheTypedFrequencyInItsUnitAndTheBandButtonsTuneTheBand()
         {
             using (NumBandPadWindow pad = new NumBandPadWindow())

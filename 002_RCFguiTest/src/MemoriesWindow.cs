@@ -68,7 +68,7 @@ namespace RCFgui_Test
             this.toolStripButtonExport.Visible = false;
             this.toolStripSeparator3.Visible = false;
 
-            // AppendRow stores double values in this column, so sorting on it orders by number.
+            // AppendRow stores double values in this column and sorts the rows on them.
             this.dataGridView.Columns["freq"].ValueType = typeof(double);
 
             // Detaching on close stops the client from calling into a window that is going away.
@@ -198,8 +198,11 @@ namespace RCFgui_Test
 
                         this.dataGridView.Rows.Add(new object[] { name, info, freq, mode, filter, ctcss, dcs, shift, offset });
                         // Re-sorting after every add keeps the page in ascending frequency order
-                        // however the records arrive.
-                        this.dataGridView.Sort(this.dataGridView.Columns["freq"], ListSortDirection.Ascending);
+                        // however the records arrive. It compares the cells' double values, as the
+                        // grid on Mono compares them as whole numbers (14.005 equals 14.1); the
+                        // header still shows the ascending sort.
+                        this.dataGridView.Sort(Comparer<DataGridViewRow>.Create((a, b) => ((double)a.Cells["freq"].Value).CompareTo((double)b.Cells["freq"].Value)));
+                        this.dataGridView.Columns["freq"].HeaderCell.SortGlyphDirection = SortOrder.Ascending;
                     }
                 }
             }
