@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -185,6 +186,30 @@ namespace RCFgui_Test.Tests
             {
                 File.Delete(MainApp.CWMacroFile);
                 File.Delete(MainApp.CWUserDetailsFile);
+            }
+        }
+
+        [Fact]
+        public void AntennaSwitchShowsTheStationsAntennaAndAnotherUsersChoiceInGreen()
+        {
+            using (AntennaSwitchWindow antennas = new AntennaSwitchWindow())
+            {
+                antennas.Show();
+                RadioClient client;
+                using (Connect(out client, c => antennas.Init(c)))
+                {
+                    // The buttons drawn green, as Mono paints them.
+                    Control panel = Find<FlowLayoutPanel>(antennas, "panelContainer");
+                    Func<Control, Color> drawn = b => { using (Bitmap bmp = new Bitmap(b.Width, b.Height)) { b.DrawToBitmap(bmp, new Rectangle(Point.Empty, b.Size)); return bmp.GetPixel(2, 2); } };
+                    Func<string> green = () => string.Join(",", panel.Controls.Cast<Control>().Where(b => drawn(b).ToArgb() == Color.LightGreen.ToArgb()).Select(b => b.Text));
+                    Assert.True(Until(() => green() == "Beam"), green());
+                    // The button the user clicked last keeps the focus while another user's choice
+                    // comes back from the station.
+                    panel.Controls[2].Select();
+                    client.SetSwitchButton("Dipole", "1");
+                    Assert.True(Until(() => green() == "Dipole"), green());
+                    client.Disconnect();
+                }
             }
         }
 

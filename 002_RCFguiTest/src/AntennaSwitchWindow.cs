@@ -357,6 +357,9 @@ namespace RCFgui_Test
                         if (chk != null && chk.Text == item)
                         {
                             chk.Checked = Numeric.ToBool(data);
+                            // Mono paints CheckedBackColor on the focused button, not on the checked
+                            // one, so both colours follow the state.
+                            chk.BackColor = chk.FlatAppearance.CheckedBackColor = chk.Checked ? Color.LightGreen : Color.LightSalmon;
                             if (chk.Checked)
                                 chk.Font = new Font(new Font(FontFamily.GenericSansSerif, 16f), FontStyle.Bold);
                             else
