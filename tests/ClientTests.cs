@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using AxShockwaveFlashObjects;
 using Station;
@@ -109,6 +110,57 @@ namespace RCFgui_Test.Tests
             Assert.True(File.Exists(MainApp.SkinFolder + "skin.xml"), "skin");
             Assert.True(File.Exists(MainApp.LayoutFolder + "Default.xml"), "layout");
             Assert.True(File.Exists(MainApp.DatabaseFile), "db");
+        }
+
+        [Fact]
+        public void RemoteHeadIsWrittenTheStationsChangesDuringItsSync()
+        {
+            Func<int> freePort = () => { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int p = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return p; };
+            int dataPort = freePort();
+            Directory.Delete(Path.GetDirectoryName(MainApp.LoginFile), true);
+            Directory.CreateDirectory(Path.GetDirectoryName(MainApp.LoginFile));
+            File.WriteAllText(MainApp.LoginFile, "user,pass");
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            string heard = "";
+            using (Pty head = new Pty())
+            using (StationServer station = new StationServer("user", "pass"))
+            {
+                File.WriteAllText(MainApp.RemoteHeadFile, "<RemoteHead><EnableRemoteHead>True</EnableRemoteHead><SerialPort>" + head.Slave + "</SerialPort><SerialRate>38400</SerialRate></RemoteHead>");
+                Assert.True(station.Start(dataPort, freePort()));
+                DialogTests.OnUiThread(() =>
+                {
+                    using (MainApp app = new MainApp())
+                    {
+                        // A VoIP port of 13 skips VoIP.
+                        Form form = app.Run(new[] { "rcforb://localhost:" + dataPort + ",13" });
+                        DateTime end = DateTime.Now.AddSeconds(25);
+                        Task<string> reading = null;
+                        Timer timer = new Timer { Interval = 200 };
+                        timer.Tick += (sender, e) =>
+                        {
+                            // The head is open and the station's state is in, inside the five
+                            // seconds of the head's sync: the station changes.
+                            if (reading == null && app.RemoteHead != null && app.RemoteHead.IsConnected && app.RadioClient.GetFrequency() == "14074000")
+                            {
+                                reading = Task.Run(() => head.Receive("MD3;"));
+                                app.RadioClient.SetFrequency("7074000");
+                                app.RadioClient.SetDropdown("Mode", "CW");
+                            }
+                            if ((reading != null && reading.IsCompleted) || DateTime.Now > end)
+                            {
+                                timer.Stop();
+                                heard = reading == null ? "" : reading.Result;
+                                form.Close();
+                            }
+                        };
+                        timer.Start();
+                        Application.Run(form);
+                    }
+                });
+            }
+            File.Delete(MainApp.RemoteHeadFile);
+            Assert.Contains("FA00007074000;", heard);
+            Assert.Contains("MD3;", heard);
         }
     }
 }

@@ -1548,6 +1548,8 @@ namespace RCFgui_Test
                 RemoteHead.Button += new ItemDataEventHandler(RemoteHead_Button);
                 RemoteHead.Dropdown += new ItemDataEventHandler(RemoteHead_Dropdown);
                 RemoteHead.Slider += new ItemDataEventHandler(RemoteHead_Slider);
+                RadioClient.Frequency += new ItemDataEventHandler(RemoteHeadRadioClient_Frequency);
+                RadioClient.Dropdown += new ItemDataEventHandler(RemoteHeadRadioClient_Dropdown);
             }
 
             if (CATEmulationEnabled)
@@ -1761,6 +1763,8 @@ namespace RCFgui_Test
                     RemoteHead.Button -= new ItemDataEventHandler(RemoteHead_Button);
                     RemoteHead.Dropdown -= new ItemDataEventHandler(RemoteHead_Dropdown);
                     RemoteHead.Slider -= new ItemDataEventHandler(RemoteHead_Slider);
+                    RadioClient.Frequency -= new ItemDataEventHandler(RemoteHeadRadioClient_Frequency);
+                    RadioClient.Dropdown -= new ItemDataEventHandler(RemoteHeadRadioClient_Dropdown);
                     try
                     {
                         RemoteHead.Close();
