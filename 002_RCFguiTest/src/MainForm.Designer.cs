@@ -119,6 +119,7 @@ namespace RCFgui_Test
             this.toolStripMenuItem3 = new System.Windows.Forms.ToolStripMenuItem();
             this.getMoreReservedSlotsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripSeparator13 = new System.Windows.Forms.ToolStripSeparator();
+            this.getReservedSlotsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.activateReservedSlotToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItem2 = new System.Windows.Forms.ToolStripMenuItem();
             this.skinBrowserToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -823,6 +824,7 @@ namespace RCFgui_Test
             this.toolStripMenuItem3.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.getMoreReservedSlotsToolStripMenuItem,
             this.toolStripSeparator13,
+            this.getReservedSlotsToolStripMenuItem,
             this.activateReservedSlotToolStripMenuItem});
             this.toolStripMenuItem3.Name = "toolStripMenuItem3";
             this.toolStripMenuItem3.Size = new System.Drawing.Size(94, 20);
@@ -839,6 +841,13 @@ namespace RCFgui_Test
             // 
             this.toolStripSeparator13.Name = "toolStripSeparator13";
             this.toolStripSeparator13.Size = new System.Drawing.Size(266, 6);
+            // 
+            // getReservedSlotsToolStripMenuItem
+            // 
+            this.getReservedSlotsToolStripMenuItem.Name = "getReservedSlotsToolStripMenuItem";
+            this.getReservedSlotsToolStripMenuItem.Size = new System.Drawing.Size(269, 22);
+            this.getReservedSlotsToolStripMenuItem.Text = "Get Reserved Slot Count";
+            this.getReservedSlotsToolStripMenuItem.Click += new System.EventHandler(this.getReservedSlotsToolStripMenuItem_Click);
             // 
             // activateReservedSlotToolStripMenuItem
             // 
@@ -1048,6 +1057,7 @@ namespace RCFgui_Test
         private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem3;
         private System.Windows.Forms.ToolStripMenuItem activateReservedSlotToolStripMenuItem;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator13;
+        private System.Windows.Forms.ToolStripMenuItem getReservedSlotsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem getMoreReservedSlotsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem usersManualToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem supportForumsToolStripMenuItem;
