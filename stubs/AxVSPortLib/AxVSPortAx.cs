@@ -40,6 +40,7 @@ namespace AxVSPortLib
         [DllImport("libc")] private static extern int write(int fd, byte[] buffer, IntPtr count);
         [DllImport("libc")] private static extern int symlink(string target, string link);
         [DllImport("libc")] private static extern int unlink(string path);
+        [DllImport("libc")] private static extern int access(string path, int mode);
 
         private int _master = -1;
         private string _link;
@@ -110,7 +111,8 @@ namespace AxVSPortLib
         public bool Attach(string name)
         {
             string link = IXVALIN.ComPort.DevicePath(name);
-            if (IsCreated || System.IO.File.Exists(link))
+            // Mono's File.Exists is true for a link whose target is gone; access follows the link.
+            if (IsCreated || access(link, 0) == 0)
                 return false;
             unlink(link);
             return CreatePort(name);
