@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using AxShockwaveFlashObjects;
 using NAudio.Gui;
@@ -128,6 +129,52 @@ namespace RCFgui_Test.Tests
             Assert.True(File.Exists(MainApp.SkinFolder + "skin.xml"), "skin");
             Assert.True(File.Exists(MainApp.LayoutFolder + "Default.xml"), "layout");
             Assert.True(File.Exists(MainApp.DatabaseFile), "db");
+        }
+
+        [Fact]
+        public void RemoteHeadIsWrittenTheStationsChangesDuringItsSync()
+        {
+            string played, heard = "";
+            int[] ports = Prepare("user,pass", out played);
+            using (Pty head = new Pty())
+            using (StationServer station = new StationServer("user", "pass"))
+            {
+                File.WriteAllText(MainApp.RemoteHeadFile, "<RemoteHead><EnableRemoteHead>True</EnableRemoteHead><SerialPort>" + head.Slave + "</SerialPort><SerialRate>38400</SerialRate></RemoteHead>");
+                Assert.True(station.Start(ports[0], ports[1]));
+                DialogTests.OnUiThread(() =>
+                {
+                    using (MainApp app = new MainApp())
+                    {
+                        // A VoIP port of 13 skips VoIP.
+                        Form form = app.Run(new[] { "rcforb://localhost:" + ports[0] + ",13" });
+                        DateTime end = DateTime.Now.AddSeconds(25);
+                        Task<string> reading = null;
+                        System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+                        timer.Tick += (sender, e) =>
+                        {
+                            // The head is open and the station's state is in, inside the five
+                            // seconds of the head's sync: the station changes.
+                            if (reading == null && app.RemoteHead != null && app.RemoteHead.IsConnected && app.RadioClient.GetFrequency() == "14074000")
+                            {
+                                reading = Task.Run(() => head.Receive("MD3;"));
+                                app.RadioClient.SetFrequency("7074000");
+                                app.RadioClient.SetDropdown("Mode", "CW");
+                            }
+                            if ((reading != null && reading.IsCompleted) || DateTime.Now > end)
+                            {
+                                timer.Stop();
+                                heard = reading == null ? "" : reading.Result;
+                                form.Close();
+                            }
+                        };
+                        timer.Start();
+                        Application.Run(form);
+                    }
+                });
+            }
+            File.Delete(MainApp.RemoteHeadFile);
+            Assert.Contains("FA00007074000;", heard);
+            Assert.Contains("MD3;", heard);
         }
 
         /// <summary>

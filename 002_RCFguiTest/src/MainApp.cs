@@ -1547,6 +1547,8 @@ namespace RCFgui_Test
                 RemoteHead.Button += new ItemDataEventHandler(RemoteHead_Button);
                 RemoteHead.Dropdown += new ItemDataEventHandler(RemoteHead_Dropdown);
                 RemoteHead.Slider += new ItemDataEventHandler(RemoteHead_Slider);
+                RadioClient.Frequency += new ItemDataEventHandler(RemoteHeadRadioClient_Frequency);
+                RadioClient.Dropdown += new ItemDataEventHandler(RemoteHeadRadioClient_Dropdown);
             }
 
             if (CATEmulationEnabled)
@@ -1760,6 +1762,8 @@ namespace RCFgui_Test
                     RemoteHead.Button -= new ItemDataEventHandler(RemoteHead_Button);
                     RemoteHead.Dropdown -= new ItemDataEventHandler(RemoteHead_Dropdown);
                     RemoteHead.Slider -= new ItemDataEventHandler(RemoteHead_Slider);
+                    RadioClient.Frequency -= new ItemDataEventHandler(RemoteHeadRadioClient_Frequency);
+                    RadioClient.Dropdown -= new ItemDataEventHandler(RemoteHeadRadioClient_Dropdown);
                     try
                     {
                         RemoteHead.Close();
