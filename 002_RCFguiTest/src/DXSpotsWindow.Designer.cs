@@ -189,6 +189,7 @@ namespace RCFgui_Test
             this._mycall.Name = "_mycall";
             this._mycall.Size = new System.Drawing.Size(60, 25);
             this._mycall.TextBox.MinimumSize = new System.Drawing.Size(60, 0);
+            this._mycall.Overflow = System.Windows.Forms.ToolStripItemOverflow.Never;
             this._mycall.TextBoxTextAlign = System.Windows.Forms.HorizontalAlignment.Center;
             this._mycall.KeyDown += new System.Windows.Forms.KeyEventHandler(this._mycall_KeyDown);
             this._mycall.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this._mycall_KeyPress);
@@ -409,6 +410,7 @@ namespace RCFgui_Test
             this._send.Name = "_send";
             this._send.Size = new System.Drawing.Size(100, 25);
             this._send.TextBox.MinimumSize = new System.Drawing.Size(100, 0);
+            this._send.Overflow = System.Windows.Forms.ToolStripItemOverflow.Never;
             this._send.KeyDown += new System.Windows.Forms.KeyEventHandler(this._send_KeyDown);
             // 
             // toolStripLabel4

@@ -1695,7 +1695,7 @@ namespace RCFgui_Test
         {
             this.Text = "Radio Window Closing...";
 
-            _flRadioWindow.FormClosing -= _flRadioWindow_FormClosing;
+            ((Form)sender).FormClosing -= _flRadioWindow_FormClosing;
             if (IsSafeToInvoke)
             {
                 this.SuspendLayout();
