@@ -138,23 +138,7 @@ namespace RCFgui_Test.Tests
                     Assert.True(Until(() => text.Text.Contains("TX off") && grid.Rows.Count == 50 && sent.Text == "CQ "), text.Text + grid.Rows.Count + sent.Text);
                     Assert.Matches(@"(?s)Connected.*Logged in.*TX on.*TX off", text.Text);
                     Assert.Equal("Records: 60, Pages: 2, Page: 1", Find<ToolStrip>(memories, "toolStrip2").Items["toolStripLabel1"].Text);
-                    client.Disconnect();
-                }
-            }
-        }
-
-        [Fact]
-        public void MemoriesListTheStationsPageInFrequencyOrder()
-        {
-            using (MemoriesWindow memories = new MemoriesWindow())
-            {
-                memories.Show();
-                RadioClient client;
-                using (Connect(out client, c => memories.Init(null, c)))
-                {
-                    // The station's memories lie 5 kHz apart.
-                    DataGridView grid = Find<DataGridView>(memories, "dataGridView");
-                    Assert.True(Until(() => grid.Rows.Count == 50));
+                    // In frequency order (the station's memories lie 5 kHz apart).
                     double[] freqs = grid.Rows.Cast<DataGridViewRow>().Select(r => (double)r.Cells["freq"].Value).ToArray();
                     Assert.Equal(freqs.OrderBy(f => f), freqs);
                     Assert.Equal(SortOrder.Ascending, grid.Columns["freq"].HeaderCell.SortGlyphDirection);
