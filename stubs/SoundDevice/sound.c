@@ -276,9 +276,9 @@ static int close_dev(void *h, int in) {
     Dev *d = get(h, in); int join; pthread_t th;
     if (!d) return INVALHANDLE;
     d->handle = 0; d->closing = 1; pthread_cond_broadcast(&d->cv);
-    /* Joining from the callback thread, or while it is inside a callback that may wait for a lock the caller
-       holds, could deadlock: then the thread is left to end and release the slot by itself. */
-    join = !pthread_equal(pthread_self(), d->th) && !d->in_cb;
+    /* Joining from a callback, or while the thread waits for one that may wait for a lock the caller holds,
+       could deadlock: then the thread is left to end and release the slot by itself. */
+    join = !d->in_cb;
     d->detached = !join; th = d->th;
     pthread_mutex_unlock(&d->mu);
     if (join) { pthread_join(th, NULL); release(d); }
