@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.IO;
 using IXVALIN;
 using RalsaRex;
@@ -92,6 +93,21 @@ namespace RCFgui_Test.Tests
 
             Assert.Equal(1, _f.Db.Delete("memories", "frequency='7074000'"));
             Assert.Equal(1, _f.Db.Count("memories", null));
+        }
+
+        [Fact]
+        public void DumpRestoresIntoAnEmptyDatabase()
+        {
+            _f.Db.SaveSetting("dumpNote", "O'Neil 100%");
+            Assert.True(_f.Db.Dump());
+            string dump = Path.Combine("Dumps", DateTime.Now.ToString("MM-dd-yyyy"));
+            using (SQLiteConnection restored = new SQLiteConnection("Data Source=:memory:"))
+            {
+                restored.Open();
+                new SQLiteCommand(File.ReadAllText(dump + ".db.tables.sql") + File.ReadAllText(dump + ".db.inserts.sql"), restored).ExecuteNonQuery();
+                Assert.Equal("O'Neil 100%", _f.Db.UnEscape((string)new SQLiteCommand("SELECT value FROM settings WHERE name = 'dumpNote'", restored).ExecuteScalar()));
+            }
+            Directory.Delete("Dumps", true);
         }
 
         /// <summary>MainForm.cs:582-590 looks a remote up by name or orb id.</summary>

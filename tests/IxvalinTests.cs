@@ -85,11 +85,20 @@ namespace RCFgui_Test.Tests
         }
 
         [Theory]
-        [InlineData(0, "K1ABC")]
-        [InlineData(3, "CW")]
-        public void ProtocolElementAtSplitsMemoryRecords(int key, string expected)
+        [InlineData("K1ABC::14.025 MHz::14025000::CW", 0, "K1ABC")]
+        [InlineData("K1ABC::14.025 MHz::14025000::CW", 3, "CW")]
+        [InlineData("A::14.025 MHz::14025000::CW", 0, "A")]
+        [InlineData("A::14.025 MHz::14025000::CW", 1, "14.025 MHz")]
+        public void ProtocolElementAtSplitsMemoryRecords(string record, int key, string expected)
         {
-            Assert.Equal(expected, Protocol.ElementAt("K1ABC::14.025 MHz::14025000::CW", key));
+            Assert.Equal(expected, Protocol.ElementAt(record, key));
+        }
+
+        [Fact]
+        public void UtilsVirtualStoreCheckIsFalseWhereTheDriveRootCannotBeWritten()
+        {
+            // There is no drive C: here, so the test file can't be written at all.
+            Assert.False((bool)typeof(MainApp).Assembly.GetType("RCFgui_Test.Utils").GetProperty("IsUsingVirtualStore").GetValue(null));
         }
 
         [Fact]

@@ -19,7 +19,7 @@ namespace RCFgui_Test
 		public static Version currentVersion = null;
 		public static bool outdated = false;  
 		private static DateTime lastUpdateCheck = DateTime.Now;
-		private static bool updateCheckInProgress = false;
+		private static int updateCheckInProgress = 0;
 		private static WebClient client = null;
 		private static MainApp _app;
 		private static DateTime downloadStartTime;
@@ -39,7 +39,7 @@ namespace RCFgui_Test
 
 		public static void BeginIsUpdateAvailable( MainApp app, Form mainForm, ApplicationType type, string version, bool notifyOnOutdated = true, bool notifyOnUsingLatest = false, bool downloadAndInstall = false, bool forceDownload = false )
 		{
-			if( !updateCheckInProgress )
+			if( updateCheckInProgress == 0 )
 			{
 				Thread t = new Thread( delegate()
 				{
@@ -52,9 +52,8 @@ namespace RCFgui_Test
         
         public static bool IsUpdateAvailable( MainApp app, Form mainForm, ApplicationType type, string version, bool notifyOnOutdated = true, bool notifyOnUsingLatest = false, bool downloadAndInstall = false, bool force = false )
 		{
-            if( !updateCheckInProgress )
+            if( Interlocked.CompareExchange( ref updateCheckInProgress, 1, 0 ) == 0 )
 			{
-                updateCheckInProgress = true;
                 if ((DateTime.Now - lastUpdateCheck) > TimeSpan.FromDays(1) || force)
                 {
                     availableVersion = null;
@@ -73,7 +72,7 @@ namespace RCFgui_Test
 
 					try
 					{
-						content = RalsaRex.API.GetUrl( "http://download.updates.example/orb/versions.txt?" + DateTime.Now.Ticks.ToString() ).Split( '\n') ;
+						content = RalsaRex.API.GetUrl( "https://download.updates.example/orb/versions.txt?" + DateTime.Now.Ticks.ToString() ).Split( '\n') ;
 					}
 					catch( Exception )
 					{
@@ -127,8 +126,7 @@ namespace RCFgui_Test
 												break;
 
 											case ApplicationType.Unknown:
-												updateCheckInProgress = false;
-												return false;
+												break;
 										}
 										break;
 								}
@@ -169,7 +167,7 @@ namespace RCFgui_Test
 								UpdateAvailable( availableUrl, EventArgs.Empty );
 						}
 
-						updateCheckInProgress = false;
+						updateCheckInProgress = 0;
 						return true;
 					}
 					else
@@ -188,7 +186,7 @@ namespace RCFgui_Test
 				}
 			}
 
-			updateCheckInProgress = false;
+			updateCheckInProgress = 0;
 			return false;
 		}
 
@@ -266,10 +264,13 @@ namespace RCFgui_Test
 
 		private static void client_DownloadFileCompleted( object sender, AsyncCompletedEventArgs e )
 		{
+			// A failed or cancelled download leaves no installer to start: nothing is run, the
+			// main form disabled for the download is given back, and the client stays open.
+			bool downloaded = e.Error == null && !e.Cancelled;
 			try
 			{
 				string path = e.UserState as string;
-				if( path != null )
+				if( path != null && downloaded )
 					Process.Start( path );
 			}
 			catch( Exception ) { }
@@ -283,6 +284,18 @@ namespace RCFgui_Test
 				}
 			}
 			catch( Exception ) { }
+			AutoUpdate._progressDialog = null;
+
+			if( !downloaded )
+			{
+				Form mainForm = _app.MainForm;
+				mainForm.BeginInvoke( new MethodInvoker( delegate
+				{
+					mainForm.Enabled = true;
+					MessageBox.Show( mainForm, "Unable to download the update." + Environment.NewLine + Environment.NewLine + ( e.Error != null ? e.Error.Message : "The download was cancelled." ), "Update Failed", MessageBoxButtons.OK, MessageBoxIcon.Error );
+				} ) );
+				return;
+			}
 
 			if( ExitRequest != null )
 				ExitRequest( null, EventArgs.Empty );

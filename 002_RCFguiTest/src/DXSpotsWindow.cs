@@ -247,10 +247,8 @@ namespace RCFgui_Test
 
         private string GetZuluTime(int minOffset = 0)
         {
-            if (DateTime.Now.ToUniversalTime().Minute + minOffset >= 0)
-                return DateTime.Now.ToUniversalTime().Hour.ToString().PadLeft(2, '0') + (DateTime.Now.ToUniversalTime().Minute + minOffset).ToString().PadLeft(2, '0');
-            else
-                return DateTime.Now.ToUniversalTime().Hour.ToString().PadLeft(2, '0') + (DateTime.Now.ToUniversalTime().Minute + 60 + minOffset).ToString().PadLeft(2, '0');
+            DateTime zulu = DateTime.Now.ToUniversalTime().AddMinutes(minOffset);
+            return zulu.Hour.ToString().PadLeft(2, '0') + zulu.Minute.ToString().PadLeft(2, '0');
         }
 
 
@@ -502,6 +500,10 @@ namespace RCFgui_Test
             if (_delayedTimerRunning == false)
             {
                 _delayedSaveUserDetailsTimer.AutoReset = false;
+                // Elapsed is raised on the UI thread, which owns the text boxes and the flag.
+                _delayedSaveUserDetailsTimer.SynchronizingObject = this;
+                _delayedSaveUserDetailsTimer.Elapsed -= new System.Timers.ElapsedEventHandler(_delayedSaveUserDetailsTimer_Elapsed);
+                _delayedSaveUserDetailsTimer.Elapsed += new ElapsedEventHandler(_delayedSaveUserDetailsTimer_Elapsed);
                 _delayedSaveUserDetailsTimer.Start();
                 _delayedTimerRunning = true;
             }
@@ -519,8 +521,8 @@ namespace RCFgui_Test
 
         private void _delayedSaveUserDetailsTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            // Runs on a timer thread. The flag is cleared before saving so the next keypress
-            // starts a new countdown.
+            // Runs on the UI thread (the timer's SynchronizingObject). The flag is cleared before
+            // saving so the next keypress starts a new countdown.
             _delayedTimerRunning = false;
             SaveUserDetails();
         }
@@ -577,8 +579,9 @@ namespace RCFgui_Test
 
         private void buttonSendSpot_Click(object sender, EventArgs e)
         {
-            if (_client != null && _dxcall.Text.Length > 0 && _mycall.Text.Length > 0)
-                _client.SendSpot(_dxcall.Text, "50125.0", _notes.Text);
+            // The spot is reported at the radio's frequency, in kHz.
+            if (_client != null && _radio != null && _radio.IsConnected && _dxcall.Text.Length > 0 && _mycall.Text.Length > 0)
+                _client.SendSpot(_dxcall.Text, Radio.ConvertFreq(Radio.FreqFormat.HzString, Radio.FreqFormat.KHzString, _radio.GetFrequency()), _notes.Text);
         }
 
         private void toolStripButton1_Click(object sender, EventArgs e)

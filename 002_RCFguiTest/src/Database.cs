@@ -140,8 +140,8 @@ namespace RCFgui_Test
 
 		/// <summary>
 		/// Can run on every load, because each step checks the current schema and only adds what is
-		/// missing. Only statements whose Query result is positive are listed in the Updated
-		/// message.
+		/// missing. Only statements that succeed (schema statements report zero rows) are listed
+		/// in the Updated message.
 		/// </summary>
 		public void UpdateOldDatabases()
 		{
@@ -152,7 +152,7 @@ namespace RCFgui_Test
 			{
 				Sql = "CREATE TABLE remotes (id INTEGER PRIMARY KEY, name TEXT, message TEXT, lat TEXT, lon TEXT, city TEXT, state TEXT, country TEXT, grid TEXT, tx TEXT, club TEXT, domain TEXT, port TEXT, voipenabled TEXT, voipport TEXT, unicode TEXT, proxyenabled TEXT, proxyhost TEXT, proxyport TEXT, lastping INTEGER DEFAULT '0');";
 				
-				if (this.Query(Sql) > 0)
+				if (this.Query(Sql) >= 0)
 				{
 					updated += Sql + Environment.NewLine;
 				}
@@ -166,7 +166,7 @@ namespace RCFgui_Test
 				{
 					Sql = "ALTER TABLE remotes ADD COLUMN lastping INTEGER DEFAULT '0';";
 
-					if (this.Query(Sql) > 0)
+					if (this.Query(Sql) >= 0)
 					{
 						updated += Sql + Environment.NewLine;
 					}
@@ -176,7 +176,7 @@ namespace RCFgui_Test
                 {
                     Sql = "ALTER TABLE remotes ADD COLUMN online INTEGER DEFAULT '0';";
 
-                    if (this.Query(Sql) > 0)
+                    if (this.Query(Sql) >= 0)
                     {
                         updated += Sql + Environment.NewLine;
                     }
@@ -186,7 +186,7 @@ namespace RCFgui_Test
                 {
                     Sql = "ALTER TABLE remotes ADD COLUMN fav INTEGER DEFAULT '0';";
 
-                    if (this.Query(Sql) > 0)
+                    if (this.Query(Sql) >= 0)
                     {
                         updated += Sql + Environment.NewLine;
                     }
@@ -196,7 +196,7 @@ namespace RCFgui_Test
                 {
                     Sql = "ALTER TABLE remotes ADD COLUMN radio TEXT;";
 
-                    if (this.Query(Sql) > 0)
+                    if (this.Query(Sql) >= 0)
                     {
                         updated += Sql + Environment.NewLine;
                     }
@@ -406,7 +406,7 @@ namespace RCFgui_Test
 		}
 		/// <summary>
 		/// Writes one INSERT per row, naming every column of the table in cid order. Values are
-		/// written between quotes as read, that is, after UnEscape.
+		/// written between quotes escaped again, as Insert stores them.
 		/// </summary>
 		private string GenerateTablesDataDump(string[] tables)
 		{
@@ -434,7 +434,7 @@ namespace RCFgui_Test
 					foreach (string content in kvp.Value)
 					{
 						if (x > 0) data += ", ";
-						data += "'" + content + "'";
+						data += "'" + Escape(content) + "'";
 						x++;
 					}
 

@@ -492,7 +492,8 @@ namespace RCFgui_Test
         public static string ElementAt(string data, int key)
         {
             int cnt = 0;
-            int delim = 0;
+            // Before the first element, so a separator at index 0 or 1 counts as well.
+            int delim = -2;
             string last = "";
 
             //in case the element ends with (key::)value.  Add on a :: to find the last element value...

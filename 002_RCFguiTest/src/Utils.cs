@@ -58,10 +58,11 @@ namespace RCFgui_Test
                 }
                 catch (Exception e)
                 {
-                    // A failure is only reported to the user, and the path is still returned even
-                    // though the folder may be missing.
+                    // A failure is reported to the user, and the old folder, which still holds the
+                    // settings, is used instead.
                     MessageBox.Show("Unable to move the config directory!" + Environment.NewLine
                         + Environment.NewLine + e.Message);
+                    return oldUserDataPath;
                 }
             }
             else if (!Directory.Exists(userDataPath))
@@ -129,16 +130,19 @@ namespace RCFgui_Test
                 RegistryKey software, adobe;
                 software = Registry.LocalMachine.OpenSubKey("Software");
                 adobe = software.OpenSubKey("Adobe");
+                software.Close();
                 if (adobe != null)
                 {
                     RegistryKey acrobatreader;
                     string[] ver;
 
                     acrobatreader = adobe.OpenSubKey("Acrobat Reader");
+                    adobe.Close();
 
                     if (acrobatreader != null)
                     {
                         ver = acrobatreader.GetSubKeyNames();
+                        acrobatreader.Close();
                         foreach (string s in ver)
                         {
                             // The first subkey found is enough, so the loop never runs past its
@@ -195,9 +199,18 @@ namespace RCFgui_Test
                 string tempFileName = "RCFORBVIRTUALSTORETEST.TXT";
 
                 //write a test file to the windows directory...
-                File.WriteAllText(windowsDriveLetter + tempFileName, "TESTING VIRTUAL STORE");
+                try
+                {
+                    File.WriteAllText(windowsDriveLetter + tempFileName, "TESTING VIRTUAL STORE");
+                }
+                catch (Exception)
+                {
+                    // Refused (or no such drive): the write was not redirected, so no
+                    // virtualization.
+                    return false;
+                }
 
-                string virtualStoreTestFile = VirtualStorePath + tempFileName.Substring(2);
+                string virtualStoreTestFile = VirtualStorePath + tempFileName;
 
                 bool bUsingVST = false;
 

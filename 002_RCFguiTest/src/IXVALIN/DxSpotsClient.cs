@@ -230,13 +230,14 @@ namespace IXVALIN
         }      
         /// <summary>
         /// Can be called repeatedly. Disconnected fires only once per successful Connect call,
-        /// because isClosed guards it. The reader gets 100 ms to exit before Abort.
+        /// because isClosed guards it. The reader gets 100 ms to exit before Abort; the reader
+        /// itself calls Close when the server ends the connection.
         /// </summary>
         public void Close()
         {
             isRunning = false;
             if (_timer != null) _timer.Enabled = false;
-            if (_readDataThread != null && _readDataThread.IsAlive && !_readDataThread.Join(100))
+            if (_readDataThread != null && _readDataThread != Thread.CurrentThread && _readDataThread.IsAlive && !_readDataThread.Join(100))
                 _readDataThread.Abort();
             if (_client != null)
                 _client.Close();
@@ -290,8 +291,8 @@ namespace IXVALIN
 	                            }
 	                            else
 	                            {
-	                                ParseData(SB.ToString());
-	                                SB.Clear();
+	                                try { ParseData(SB.ToString()); }
+	                                finally { SB.Clear(); }
 	                            }
                             }
                         }
@@ -304,20 +305,25 @@ namespace IXVALIN
 	                    //if we did not receive a delimiter and the buffer has data and it is half a second since the last read, parse the buffer
 	                    else if (_client.Available == 0 && SB.Length > 0 && (DateTime.Now - lastDataDT).TotalSeconds > 0.5)
 	                    {
-	                    	ParseData(SB.ToString());
-	                    	SB.Clear();
+	                    	try { ParseData(SB.ToString()); }
+	                    	finally { SB.Clear(); }
 	                    }
 	                    else
 	                        Thread.Sleep(10);
                     }
                     // Read exceptions are swallowed. The loop exits only when Close clears
-                    // isRunning, _client goes null, or the socket reports disconnected.
-                    isRead = isRunning && _client != null && netStream != null && _client.Connected;
+                    // isRunning, _client goes null, the socket reports disconnected, or the server
+                    // has closed it (readable with nothing to read).
+                    isRead = isRunning && _client != null && netStream != null && _client.Connected &&
+                             !(_client.Client.Poll(0, SelectMode.SelectRead) && _client.Available == 0);
                 }
                 catch (Exception)
                 {
                 }
             }
+            // Still running means the server ended the session, not Close.
+            if (isRunning)
+                Close();
         }
         /// <summary>
         /// Branch order matters. Spot lines are tested first. Login prompts are answered only once
@@ -384,8 +390,9 @@ namespace IXVALIN
             {
                 ParseSpot2(data);
             }
-            else if (data.StartsWith("Running CC Cluster software version") ||
-                     data.StartsWith("Welcome to the") && data.Contains("AR-Cluster node version"))
+            else if ((data.StartsWith("Running CC Cluster software version") ||
+                      data.StartsWith("Welcome to the") && data.Contains("AR-Cluster node version")) &&
+                     DXServerType != DXServerTypes.Unknown)
             {
                 if (Status != null)
                     Status(data, EventArgs.Empty);
@@ -672,9 +679,10 @@ namespace IXVALIN
         /// </summary>
         public void SetFilter(int band, bool allow)
         {
-            // The band is stored even when offline, so detection can replay it through
-            // RejectAllBands after the next connect.
-            _bandFilter = band;
+            // An allowed band is stored even when offline, so detection can replay it through
+            // RejectAllBands after the next connect; a rejected band is not the one to keep.
+            if (allow)
+                _bandFilter = band;
             if (IsConnected)
             {
                 switch (DXServerType)
@@ -736,6 +744,8 @@ namespace IXVALIN
             if (IsConnected)
             {
                 AllowAllBands();
+                // AllowAllBands cleared the stored band.
+                _bandFilter = except;
                 StringBuilder SB = new StringBuilder();
                 switch (DXServerType)
                 {
