@@ -106,7 +106,10 @@ namespace RCFgui_Test.Tests
                 Assert.Equal(p.GridSquare, back.GridSquare);
                 Assert.Equal(TimeSpan.FromHours(2), back.IdleTimeout);
                 Assert.True(back.IsPrivacyFromGuestsEnabled);
-                Assert.False(new Profile { Name = "A & B" }.SaveXML(path));
+                // Text the operator types is saved as typed, XML's special characters too.
+                Assert.True(new Profile { Name = "A & B", Description = "<QRV> 20m & 40m", PopUpMessage = "Tom's \"K3\"" }.SaveXML(path));
+                back = Profile.FromXML(path);
+                Assert.Equal("A & B|<QRV> 20m & 40m|Tom's \"K3\"", back.Name + "|" + back.Description + "|" + back.PopUpMessage);
             }
             finally
             {

@@ -146,6 +146,8 @@ namespace RCFgui_Test.Tests
                 // The main form's window: the hidden port control gets its window with it.
                 Assert.NotEqual(IntPtr.Zero, vport.Handle);
                 var k3 = new VirtualElecraftK3(vport, client);
+                var sets = new ConcurrentQueue<string>();
+                k3.Info += (s, e) => sets.Enqueue((string)s);
                 k3.Connect();
                 try
                 {
@@ -155,6 +157,12 @@ namespace RCFgui_Test.Tests
                         Assert.Equal("ID017;", cat.Receive(";"));
                         cat.Send("FA00007074000;");
                         Assert.True(SpinWait.SpinUntil(() => client.GetFrequency() == "7074000", 5000));
+                        // A command whose ';' comes in a later read is taken once, whole.
+                        cat.Send("ID;FA0001");
+                        Assert.Equal("ID017;", cat.Receive(";"));
+                        cat.Send("4250000;");
+                        Assert.True(SpinWait.SpinUntil(() => client.GetFrequency() == "14250000", 5000));
+                        Assert.Equal("SET: FA00007074000,SET: FA00014250000", string.Join(",", sets));
                     }
                 }
                 finally

@@ -471,7 +471,10 @@ namespace IXVALIN
                 {
                     while (_port != null && _port.IsOpen && _port.BytesToRead > 0) ProcessCommand(_port.ReadTo(";").Trim(badChars));
                 }
-                catch (Exception) { }
+                catch (Exception ex)
+                {
+                    OnError(ex.Message);
+                }
             }
         }
 
@@ -502,7 +505,8 @@ namespace IXVALIN
                     // because its length is zero.
                     ProcessCommand(str.Trim(badChars));
 
-                    more = tmp.Length > 1;
+                    // A trailing command without its ';' stays in the buffer until the rest arrives.
+                    more = _strBuffer.Contains(";");
                 }
             }
         }
@@ -856,6 +860,9 @@ namespace IXVALIN
                                 break;
                             case "K22":
                                 K2Mode = K2Modes.K22;
+                                break;
+                            case "K23":
+                                K2Mode = K2Modes.K23;
                                 break;
                         }
 

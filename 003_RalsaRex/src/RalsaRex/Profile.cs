@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using System.Text;
 using IXVALIN;
 
@@ -177,7 +178,7 @@ namespace RalsaRex
               "</IPv6Enabled>");
       buf.Append("<!-- Proxy Settings, if behind firewall/router. -->");
       buf.Append("<UseProxy>" + false.ToString() + "</UseProxy>");
-      buf.Append("<ProxyHost>" + ProxyHost + "</ProxyHost>");
+      buf.Append("<ProxyHost>" + SecurityElement.Escape(ProxyHost) + "</ProxyHost>");
       buf.Append("<ProxyPort>" + ProxyPort + "</ProxyPort>");
       buf.Append(
           "<!-- Policy Servers (Allows Flash / Silverlight based clients) -->");
@@ -194,21 +195,21 @@ namespace RalsaRex
       buf.Append("<!-- VoIP Server -->");
       buf.Append("<UseVOIP>" + true.ToString() + "</UseVOIP>");
       buf.Append("<UseDirectSound>" + UseDirectSound + "</UseDirectSound>");
-      buf.Append("<PlaybackDevice>" + PlaybackDevice + "</PlaybackDevice>");
-      buf.Append("<CaptureDevice>" + CaptureDevice + "</CaptureDevice>");
+      buf.Append("<PlaybackDevice>" + SecurityElement.Escape(PlaybackDevice) + "</PlaybackDevice>");
+      buf.Append("<CaptureDevice>" + SecurityElement.Escape(CaptureDevice) + "</CaptureDevice>");
       buf.Append("<VOIPPort>" + VOIPPort + "</VOIPPort>");
       buf.Append("<Volume>" + Volume + "</Volume>");
       buf.Append("<MicLevel>" + MicLevel + "</MicLevel>");
       buf.Append("<!-- 3rd Party Audio (Unreal Media Server,Icecast,Shoutcast,etc.) -->");
       buf.Append("<AudioType>" + AudioType + "</AudioType>");
-      buf.Append("<AudioDomain>" + AudioDomain + "</AudioDomain>");
+      buf.Append("<AudioDomain>" + SecurityElement.Escape(AudioDomain) + "</AudioDomain>");
       buf.Append("<AudioPort>" + AudioPort + "</AudioPort>");
-      buf.Append("<AudioAlias>" + AudioAlias + "</AudioAlias>");
+      buf.Append("<AudioAlias>" + SecurityElement.Escape(AudioAlias) + "</AudioAlias>");
       buf.Append("<!-- Skype Account for Radio? -->");
-      buf.Append("<AudioSkype>" + AudioSkype + "</AudioSkype>");
+      buf.Append("<AudioSkype>" + SecurityElement.Escape(AudioSkype) + "</AudioSkype>");
       buf.Append("<!-- Special Audio URL? -->");
-      buf.Append("<AudioUrl>" + AudioUrl + "</AudioUrl>");
-      buf.Append("<AudioUrlTitle>" + AudioUrlTitle + "</AudioUrlTitle>");
+      buf.Append("<AudioUrl>" + SecurityElement.Escape(AudioUrl) + "</AudioUrl>");
+      buf.Append("<AudioUrlTitle>" + SecurityElement.Escape(AudioUrlTitle) + "</AudioUrlTitle>");
       buf.Append("<!-- Basic Security -->");
       buf.Append("<RequireLogin>" + RequireLogin + "</RequireLogin>");
       buf.Append("<GuestsCantRead>" + GuestsCantRead + "</GuestsCantRead>");
@@ -227,25 +228,25 @@ namespace RalsaRex
       buf.Append("<ClubMode>" + ClubMode + "</ClubMode>");
       buf.Append("<ClubPrivacyFromGuests>" + PrivacyFromGuests +
               "</ClubPrivacyFromGuests>");
-      buf.Append("<ClubName>" + ClubName + "</ClubName>");
+      buf.Append("<ClubName>" + SecurityElement.Escape(ClubName) + "</ClubName>");
       buf.Append("<ClubID>" + ClubID + "</ClubID>");
       buf.Append("<!-- Publishing -->\n");
       buf.Append("<Publish>" + Publish + "</Publish>");
-      buf.Append("<Name>" + Name + "</Name>");
-      buf.Append("<City>" + City + "</City>");
-      buf.Append("<State>" + State + "</State>");
-      buf.Append("<Country>" + Country + "</Country>");
-      buf.Append("<Description>" + Description +
+      buf.Append("<Name>" + SecurityElement.Escape(Name) + "</Name>");
+      buf.Append("<City>" + SecurityElement.Escape(City) + "</City>");
+      buf.Append("<State>" + SecurityElement.Escape(State) + "</State>");
+      buf.Append("<Country>" + SecurityElement.Escape(Country) + "</Country>");
+      buf.Append("<Description>" + SecurityElement.Escape(Description) +
               "</Description>");
-      buf.Append("<PopUpMessage>" + PopUpMessage +
+      buf.Append("<PopUpMessage>" + SecurityElement.Escape(PopUpMessage) +
           "</PopUpMessage>");
-      buf.Append("<GridSquare>" + GridSquare + "</GridSquare>");
-      buf.Append("<Domain>" + Domain + "</Domain>");
-      buf.Append("<CustomOrbUrl>" + IxvalinUrl + "</CustomOrbUrl>");
+      buf.Append("<GridSquare>" + SecurityElement.Escape(GridSquare) + "</GridSquare>");
+      buf.Append("<Domain>" + SecurityElement.Escape(Domain) + "</Domain>");
+      buf.Append("<CustomOrbUrl>" + SecurityElement.Escape(IxvalinUrl) + "</CustomOrbUrl>");
       buf.Append("<ShortUrl>" + ShortUrl + "</ShortUrl>");
       buf.Append("<!-- Modified by RCForb - DO NOT EDIT BELOW THIS LINE -->");
       buf.Append("<Version>" + Version + "</Version>");
-      buf.Append("<RadioName>" + RadioName + "</RadioName>");
+      buf.Append("<RadioName>" + SecurityElement.Escape(RadioName) + "</RadioName>");
       buf.Append("<ORBID>" + ORBID + "</ORBID>");
       buf.Append("<LastSaved>" + DateTime.Now.ToString() + "</LastSaved>");
       buf.Append("</Profile>");
