@@ -34,8 +34,8 @@ namespace RCFgui_Test
         /// </summary>
         private bool eventsAttached = false;
         /// <summary>
-        /// Non-null while a flash thread may be running; cleared by the thread when it finishes,
-        /// and by ClearFlashingFault and DisableGUI.
+        /// Non-null while a flash thread may be running; cleared on the UI thread when that thread
+        /// finishes, and by ClearFlashingFault and DisableGUI.
         /// </summary>
         private Thread _threadFaulted = null;
         /// <summary>
@@ -220,6 +220,9 @@ namespace RCFgui_Test
                 // again.
                 this.hasReady = false;
                 this.hasWarmup = false;
+                // A fault still shown when the link ended does not keep the meters hidden on the
+                // next connection.
+                this._ampFaulted = false;
                 this.Text = "Amp";
                 // Hiding panelControls uncovers the "Not Available On Remote" label docked beneath
                 // it. The panel reappears only when the client reports AmpEnabled.
@@ -324,10 +327,10 @@ namespace RCFgui_Test
                             _faults.Visible = false;
                             _operate.Checked = true;
                             _standby.Checked = false;
-                            _operate.Font = new Font(FontFamily.GenericSansSerif,
-                                _operate.Font.Size, FontStyle.Bold);
-                            _standby.Font = new Font(FontFamily.GenericSansSerif,
-                                _standby.Font.Size, FontStyle.Regular);
+                            SetFont(_operate, new Font(FontFamily.GenericSansSerif,
+                                _operate.Font.Size, FontStyle.Bold));
+                            SetFont(_standby, new Font(FontFamily.GenericSansSerif,
+                                _standby.Font.Size, FontStyle.Regular));
                             _operate.ForeColor = Color.DarkGreen;
                             _standby.ForeColor = Color.Black;
                         }
@@ -335,10 +338,10 @@ namespace RCFgui_Test
                         {
                             _standby.Checked = true;
                             _operate.Checked = false;
-                            _operate.Font = new Font(FontFamily.GenericSansSerif,
-                                _operate.Font.Size, FontStyle.Regular);
-                            _standby.Font = new Font(FontFamily.GenericSansSerif,
-                                _standby.Font.Size, FontStyle.Bold);
+                            SetFont(_operate, new Font(FontFamily.GenericSansSerif,
+                                _operate.Font.Size, FontStyle.Regular));
+                            SetFont(_standby, new Font(FontFamily.GenericSansSerif,
+                                _standby.Font.Size, FontStyle.Bold));
                             _operate.ForeColor = Color.Black;
                             _standby.ForeColor = Color.DarkRed;
                         }
@@ -651,7 +654,7 @@ namespace RCFgui_Test
             panelIP.Visible = false;
             _faults.Visible = true;
             // Only one flash thread runs at a time, and a repeat fault while flashing does not
-            // restart it. The thread clears this field itself when done, so a later fault flashes
+            // restart it. The thread has this field cleared when done, so a later fault flashes
             // again.
             if (_threadFaulted == null)
             {
@@ -685,19 +688,44 @@ namespace RCFgui_Test
         private void FlashWindowOnFault()
         {
             Color origbg = this.BackColor;
+            Thread self = Thread.CurrentThread;
+            // Colours are applied on the UI thread only while this is still the window's flash
+            // thread, so one posted before ClearFlashingFault or DisableGUI ran can't turn the
+            // window red again, nor can this thread clear the field once a new one holds it.
+            Action<Color> flash = color => BeginInvoke((MethodInvoker)delegate
+            {
+                if (_threadFaulted == self)
+                    this.BackColor = color;
+            });
             // 25 toggles at 200 ms flash the panel for about 5 seconds. After that it stays light
             // salmon as a steady fault colour until ClearFlashingFault or DisableGUI restores the
             // default.
             for (int i = 0; i < 25; i++)
             {
                 if (this.BackColor == Color.Red)
-                    SetColor(this, origbg);
+                    flash(origbg);
                 else
-                    SetColor(this, Color.Red);
+                    flash(Color.Red);
                 Thread.Sleep(200);
             }
-            SetColor(this, Color.LightSalmon);
-            _threadFaulted = null;
+            flash(Color.LightSalmon);
+            BeginInvoke((MethodInvoker)delegate
+            {
+                if (_threadFaulted == self)
+                    _threadFaulted = null;
+            });
+        }
+
+        /// <summary>
+        /// Gives the control its own font and disposes the one it held before, unless that one is
+        /// still the control's or is inherited from its parent.
+        /// </summary>
+        private void SetFont(Control control, Font font)
+        {
+            Font old = control.Font;
+            control.Font = font;
+            if (control.Font != old && old != control.Parent.Font)
+                old.Dispose();
         }
 
         private void SetColor(Control control, Color color)
@@ -732,14 +760,14 @@ namespace RCFgui_Test
                             _ready.Checked = true;
                             // Fonts take their size from the standby button so all indicators
                             // match.
-                            _ready.Font = new Font(FontFamily.GenericSansSerif,
-                                   _standby.Font.Size, FontStyle.Bold);
+                            SetFont(_ready, new Font(FontFamily.GenericSansSerif,
+                                   _standby.Font.Size, FontStyle.Bold));
                         }
                         else
                         {
                             _ready.Checked = false;
-                            _ready.Font = new Font(FontFamily.GenericSansSerif,
-                                _standby.Font.Size, FontStyle.Regular);
+                            SetFont(_ready, new Font(FontFamily.GenericSansSerif,
+                                _standby.Font.Size, FontStyle.Regular));
                         }
                         if (!panelReady.Visible)
                             panelReady.Visible = true;
@@ -750,14 +778,14 @@ namespace RCFgui_Test
                         if (IXVALIN.Numeric.ToBool(data))
                         {
                             _warmup.Checked = true;
-                            _warmup.Font = new Font(FontFamily.GenericSansSerif,
-                                   _standby.Font.Size, FontStyle.Bold);
+                            SetFont(_warmup, new Font(FontFamily.GenericSansSerif,
+                                   _standby.Font.Size, FontStyle.Bold));
                         }
                         else
                         {
                             _warmup.Checked = false;
-                            _warmup.Font = new Font(FontFamily.GenericSansSerif,
-                                _standby.Font.Size, FontStyle.Regular);
+                            SetFont(_warmup, new Font(FontFamily.GenericSansSerif,
+                                _standby.Font.Size, FontStyle.Regular));
                         }
                         if (!panelReady.Visible)
                             panelReady.Visible = true;

@@ -48,44 +48,56 @@ namespace RCFgui_Test
             }
 
             // The first band whose width or height limit is hit wins. For example, 250x60 fails
-            // the first two bands but has height under 100, so it gets 10pt.
+            // the first two bands but has height under 100, so it gets 10pt. Each button keeps its
+            // style, bold while checked.
             if (w < 50 || h < 25)
             {
                 foreach (Control c in panelContainer.Controls)
                 {
-                    c.Font =  new Font(FontFamily.GenericSansSerif, 6f);
+                    SetFont(c, new Font(FontFamily.GenericSansSerif, 6f, c.Font.Style));
                 }
             }
             else if (w < 100 || h < 50)
             {
                 foreach (Control c in panelContainer.Controls)
                 {
-                    c.Font =  new Font(FontFamily.GenericSansSerif, 8f);
+                    SetFont(c, new Font(FontFamily.GenericSansSerif, 8f, c.Font.Style));
                 }
             }
             else if (w < 200 || h < 100)
             {
                 foreach (Control c in panelContainer.Controls)
                 {
-                    c.Font = new Font(FontFamily.GenericSansSerif, 10f);
+                    SetFont(c, new Font(FontFamily.GenericSansSerif, 10f, c.Font.Style));
                 }
             }
             else if (w < 300 || h < 150)
             {
                 foreach (Control c in panelContainer.Controls)
                 {
-                    c.Font =  new Font(FontFamily.GenericSansSerif, 12f);
+                    SetFont(c, new Font(FontFamily.GenericSansSerif, 12f, c.Font.Style));
                 }
             }
             else
             {
                 foreach (Control c in panelContainer.Controls)
                 {
-                    c.Font = new Font(FontFamily.GenericSansSerif, 14f);
+                    SetFont(c, new Font(FontFamily.GenericSansSerif, 14f, c.Font.Style));
                 }
             }
 
             this.ResumeLayout();
+        }
+        /// <summary>
+        /// Gives the control its own font and disposes the one it held before, unless that one is
+        /// still the control's or is inherited from its parent.
+        /// </summary>
+        private static void SetFont(Control control, Font font)
+        {
+            Font old = control.Font;
+            control.Font = font;
+            if (control.Font != old && old != control.Parent.Font)
+                old.Dispose();
         }
         void AntennaSwitchWindow_FormClosing(object sender, FormClosingEventArgs e)
         {            
@@ -308,8 +320,16 @@ namespace RCFgui_Test
                 }
                 else
                 {
-                    // Every rebuilt button starts unchecked until the station sends its state.
+                    // Every rebuilt button starts unchecked until the station sends its state. The
+                    // old buttons are released with their fonts.
+                    Control[] old = new Control[panelContainer.Controls.Count];
+                    panelContainer.Controls.CopyTo(old, 0);
                     panelContainer.Controls.Clear();
+                    foreach (Control c in old)
+                    {
+                        c.Dispose();
+                        c.Font.Dispose();
+                    }
                     string[] names = CommaSeparatedValues.Split(data);
                     foreach (string name in names)
                     {
@@ -361,15 +381,15 @@ namespace RCFgui_Test
                             // one, so both colours follow the state.
                             chk.BackColor = chk.FlatAppearance.CheckedBackColor = chk.Checked ? Color.LightGreen : Color.LightSalmon;
                             if (chk.Checked)
-                                chk.Font = new Font(new Font(FontFamily.GenericSansSerif, 16f), FontStyle.Bold);
+                                SetFont(chk, new Font(FontFamily.GenericSansSerif, 16f, FontStyle.Bold));
                             else
-                                chk.Font = new Font(new Font(FontFamily.GenericSansSerif, 14f), FontStyle.Regular);
+                                SetFont(chk, new Font(FontFamily.GenericSansSerif, 14f, FontStyle.Regular));
                         }
                     }
 
                     this.ResumeLayout();
                     // Reapplies orientation and the size-based font to every button after the
-                    // state change.
+                    // state change, keeping the bold of the checked ones.
                     AntennaSwitchWindow_Resize(this, EventArgs.Empty);
                 }
             }
