@@ -9,6 +9,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using AxShockwaveFlashObjects;
+using IXVALIN;
 using NAudio.Gui;
 using Station;
 using Xunit;
@@ -175,6 +176,63 @@ namespace RCFgui_Test.Tests
             File.Delete(MainApp.RemoteHeadFile);
             Assert.Contains("FA00007074000;", heard);
             Assert.Contains("MD3;", heard);
+        }
+
+        /// <summary>
+        /// A paddle without external PTT: the station's mode and Test button changes switch the
+        /// keyer, and the connection stays.
+        /// </summary>
+        [Fact]
+        public void PaddleWithoutExternalPttFollowsTheModeAndTestButton()
+        {
+            string played;
+            int[] ports = Prepare("user,pass", out played);
+            string keyer = "";
+            bool connected = false;
+            using (Pty pad = new Pty())
+            using (StationServer station = new StationServer("user", "pass"))
+            {
+                File.WriteAllText(MainApp.ExternalPADFile, "<Radio><EnableExternalPAD>True</EnableExternalPAD><SerialPort>" + pad.Slave + "</SerialPort></Radio>");
+                Assert.True(station.Start(ports[0], ports[1]));
+                DialogTests.OnUiThread(() =>
+                {
+                    using (MainApp app = new MainApp())
+                    {
+                        Form form = app.Run(new[] { "rcforb://localhost:" + ports[0] + ",13" });
+                        DateTime end = DateTime.Now.AddSeconds(25), opened = DateTime.MaxValue;
+                        System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+                        timer.Tick += (sender, e) =>
+                        {
+                            // The paddle's handlers follow its port's opening on the same thread.
+                            if (opened == DateTime.MaxValue && app.ExternalPAD != null && app.ExternalPAD.IsOpen)
+                                opened = DateTime.Now;
+                            if (keyer == "" && opened < DateTime.Now.AddSeconds(-1))
+                            {
+                                keyer = "CW:";
+                                app.RadioClient.SetDropdown("Mode", "CW");
+                            }
+                            if (keyer == "CW:" && CwSideTone.KeyEnabled)
+                            {
+                                keyer += "on,Test:";
+                                app.RadioClient.SetButton("Test", "1");
+                            }
+                            if (keyer.EndsWith("Test:") && !CwSideTone.KeyEnabled)
+                                keyer += "off";
+                            if (keyer.EndsWith("off") || DateTime.Now > end)
+                            {
+                                timer.Stop();
+                                connected = app.RadioClient.IsConnected;
+                                form.Close();
+                            }
+                        };
+                        timer.Start();
+                        Application.Run(form);
+                    }
+                });
+            }
+            File.Delete(MainApp.ExternalPADFile);
+            Assert.Equal("CW:on,Test:off", keyer);
+            Assert.True(connected);
         }
 
         /// <summary>

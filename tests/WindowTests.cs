@@ -47,9 +47,10 @@ namespace RCFgui_Test.Tests
 
         /// <summary>
         /// The station stand-in on free loopback ports and a client of it; the client logs in as
-        /// MainForm does, when the station shows its ID. Before connecting, init wires windows.
+        /// MainForm does, when the station shows its ID. Before connecting, init wires windows
+        /// (after voip, given the station's VoIP port, has connected).
         /// </summary>
-        private static StationServer Connect(out RadioClient client, Action<RadioClient> init)
+        private static StationServer Connect(out RadioClient client, Action<RadioClient> init, Action<int> voip = null)
         {
             int[] ports = new int[2];
             for (int i = 0; i < 2; i++)
@@ -61,6 +62,8 @@ namespace RCFgui_Test.Tests
             }
             StationServer station = new StationServer("user", "pass");
             Assert.True(station.Start(ports[0], ports[1]));
+            if (voip != null)
+                voip(ports[1]);
             RadioClient c = client = new RadioClient();
             bool open = false;
             c.ServerID += (s, e) => c.Login("user", RalsaRex.API.md5("pass"));
@@ -170,6 +173,89 @@ namespace RCFgui_Test.Tests
             }
         }
 
+        /// <summary>
+        /// From the station's second page, Local shows the local memories from their first page;
+        /// back on the station's, Clone of the selected memory with none selected, or none there,
+        /// stores nothing.
+        /// </summary>
+        [Fact]
+        public void MemoriesShowTheOtherSourceFromItsFirstPageAndCloneOnlyASelectedMemory()
+        {
+            string[] cols = { "name", "description", "frequency", "mode", "filter", "ctcss", "dcs", "rptOff", "rptShift" };
+            _f.Db.UpdateOrInsert("memories", cols, new[] { "30m", "10.133 MHz", "10133000", "CW", "", "", "", "", "" }, "frequency = '10133000'");
+            int local = _f.Db.Count("memories", null);
+            try
+            {
+                using (MemoriesWindow memories = new MemoriesWindow())
+                {
+                    memories.Show();
+                    RadioClient client;
+                    using (Connect(out client, c => memories.Init(_f.Db, c)))
+                    {
+                        DataGridView grid = Find<DataGridView>(memories, "dataGridView");
+                        ToolStrip tools = Find<ToolStrip>(memories, "toolStrip1"), paging = Find<ToolStrip>(memories, "toolStrip2");
+                        ToolStripItemCollection source = ((ToolStripDropDownButton)tools.Items["toolStripDropDownButton1"]).DropDownItems;
+                        Func<string> status = () => paging.Items["toolStripLabel1"].Text;
+                        Assert.True(Until(() => grid.Rows.Count == 50), status());
+                        paging.Items["toolStripButton2"].PerformClick();
+                        Assert.True(Until(() => status() == "Records: 60, Pages: 2, Page: 2" && grid.Rows.Count == 10), status());
+
+                        source["localMemoriesToolStripMenuItem"].PerformClick();
+                        Assert.Equal(local, grid.Rows.Count);
+                        Assert.Equal("Records: " + local + ", Pages: 1, Page: 1", status());
+
+                        source["remoteMemoriesToolStripMenuItem"].PerformClick();
+                        Assert.True(Until(() => grid.Rows.Count == 50), status());
+                        ((ToolStripComboBox)tools.Items["toolStripComboBoxCloneMode"]).SelectedIndex = 0; // Selected Memory
+                        grid.ClearSelection();
+                        tools.Items["toolStripButtonClone"].PerformClick();
+                        grid.Rows.Clear();
+                        tools.Items["toolStripButtonClone"].PerformClick();
+                        Assert.Equal(local, _f.Db.Count("memories", null));
+                        client.Disconnect();
+                    }
+                }
+            }
+            finally
+            {
+                _f.Db.Delete("memories", "frequency='10133000'");
+            }
+        }
+
+        /// <summary>
+        /// The VoIP bar takes the station's audio meters before it has a window (as on a page not
+        /// yet shown); once shown, its level meter moves.
+        /// </summary>
+        [Fact]
+        public void VoipBarMetersMoveOnceShownAfterAudioCameBefore()
+        {
+            using (VoipControl bar = new VoipControl())
+            using (ObviTix.VoipClient voip = new ObviTix.VoipClient(ObviTix.VoipAudioDevice.WaveDeviceType.WaveFunc))
+            using (Form form = new Form())
+            {
+                int meters = 0, moved = 0;
+                voip.AudioDevice.PostVolumeMeter += (sender, e) => System.Threading.Interlocked.Increment(ref meters);
+                RadioClient client;
+                using (Connect(out client, c => bar.Init(voip, c), port =>
+                {
+                    voip.SetDevices("Sound stand-in 0", "Sound stand-in 0");
+                    voip.Username = "user";
+                    voip.Password = RalsaRex.API.md5("pass");
+                    Assert.True(voip.Connect("127.0.0.1", port));
+                }))
+                {
+                    Assert.True(System.Threading.SpinWait.SpinUntil(() => meters > 20, 10000), "no audio");
+                    Assert.False(bar.IsHandleCreated);
+                    form.Controls.Add(bar);
+                    form.Show();
+                    Find<NAudio.Gui.VolumeMeter>(bar, "volumeMeter").Invalidated += (sender, e) => moved++;
+                    Assert.True(Until(() => moved > 0));
+                    client.Disconnect();
+                    voip.Disconnect();
+                }
+            }
+        }
+
         [Fact]
         public void ChatSendsTheTypedLineAndShowsWhatTheStationRelays()
         {
@@ -259,6 +345,41 @@ namespace RCFgui_Test.Tests
                     client.Disconnect();
                 }
             }
+        }
+
+        /// <summary>
+        /// The client connects before the radio panel has reported it is ready: that call only
+        /// goes to the debug log, and no message box holds the window.
+        /// </summary>
+        [Fact]
+        public void RadioWindowLogsACallBeforeThePanelIsReadyWithoutAMessageBox()
+        {
+            int boxes = 0;
+            string notes = "";
+            // A message box runs its own loop on this thread: the timer closes any and counts it.
+            using (Timer timer = new Timer { Interval = 100 })
+            using (FlashRadioControlWindow radio = new FlashRadioControlWindow())
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                    {
+                        boxes++;
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                radio.DebugInfo += (sender, e) => notes += sender + "\n";
+                RadioClient client;
+                // Shown, its panel comes up only once this thread takes messages again.
+                using (Connect(out client, c => { radio.Show(); radio.Init(c, null); }))
+                {
+                    Assert.True(Until(() => radio.IsFlashReady));
+                    client.Disconnect();
+                }
+            }
+            Assert.Equal(0, boxes);
+            Assert.Contains("ExternalCalledWhenNotReady: Connected", notes);
         }
 
         /// <summary>

@@ -175,8 +175,8 @@ namespace RCFgui_Test
 		}
 		/// <summary>
 		/// Sends a named function call with arguments to the panel through the ExternalInterface
-		/// encoding and decodes its reply. Before the panel has reported OnAdded, it shows a
-		/// message box and returns an empty string. A missing control or a failed call also yields
+		/// encoding and decodes its reply. Before the panel has reported OnAdded, it writes a
+		/// debug note and returns an empty string. A missing control or a failed call also yields
 		/// an empty string.
 		/// </summary>
 		public object ExternalFlashCall(string name, object[] args)
@@ -195,7 +195,7 @@ namespace RCFgui_Test
 			}
 			else
 			{
-				MessageBox.Show("ExternalCalledWhenNotReady: " + name);
+				OnDebugInfo("ExternalCalledWhenNotReady: " + name);
 			}
 
 			return "";
@@ -360,11 +360,12 @@ namespace RCFgui_Test
 			if (this.IsSafeToInvoke)
 			{
 				// Client events arrive off the UI thread. The handler re-posts itself to the
-				// control's thread and re-checks IsSafeToInvoke there, because the window may have
-				// closed in between.
-				if (axShockwaveFlash1.InvokeRequired)
+				// window's thread and re-checks IsSafeToInvoke there, because the window may have
+				// closed in between. The handlers ask the window, not the Flash control: closing
+				// sets the control field to null on the UI thread while a handler may be here.
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectEventParameterDelegate(_client_Connected), new object[] { sender, e });
+					BeginInvoke(new ObjectEventParameterDelegate(_client_Connected), new object[] { sender, e });
 				}
 				else
 				{
@@ -384,9 +385,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Status), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Status), new object[] { sender, e });
 				}
 				else
 				{
@@ -398,9 +399,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Message), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Message), new object[] { sender, e });
 				}
 				else
 				{
@@ -415,9 +416,9 @@ namespace RCFgui_Test
 
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Slider), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Slider), new object[] { sender, e });
 				}
 				else
 				{
@@ -429,9 +430,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Dropdown), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Dropdown), new object[] { sender, e });
 				}
 				else
 				{
@@ -443,9 +444,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Button), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Button), new object[] { sender, e });
 				}
 				else
 				{
@@ -466,9 +467,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Range), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Range), new object[] { sender, e });
 				}
 				else
 				{
@@ -480,9 +481,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_List), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_List), new object[] { sender, e });
 				}
 				else
 				{
@@ -494,9 +495,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_SmeterB), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_SmeterB), new object[] { sender, e });
 				}
 				else
 				{
@@ -508,9 +509,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Smeter), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Smeter), new object[] { sender, e });
 				}
 				else
 				{
@@ -522,9 +523,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_FrequencyB), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_FrequencyB), new object[] { sender, e });
 				}
 				else
 				{
@@ -536,9 +537,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Frequency), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Frequency), new object[] { sender, e });
 				}
 				else
 				{
@@ -551,9 +552,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Statuses), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Statuses), new object[] { sender, e });
 				}
 				else
 				{
@@ -565,9 +566,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Messages), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Messages), new object[] { sender, e });
 				}
 				else
 				{
@@ -579,9 +580,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Sliders), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Sliders), new object[] { sender, e });
 				}
 				else
 				{
@@ -594,9 +595,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Dropdowns), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Dropdowns), new object[] { sender, e });
 				}
 				else
 				{
@@ -608,9 +609,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Buttons), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Buttons), new object[] { sender, e });
 				}
 				else
 				{
@@ -623,9 +624,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_LastTuner), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_LastTuner), new object[] { sender, e });
 				}
 				else
 				{
@@ -637,9 +638,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_TOT), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_TOT), new object[] { sender, e });
 				}
 				else
 				{
@@ -651,9 +652,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Radio), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Radio), new object[] { sender, e });
 				}
 				else
 				{
@@ -665,9 +666,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Driver), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Driver), new object[] { sender, e });
 				}
 				else
 				{
@@ -679,9 +680,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Version), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Version), new object[] { sender, e });
 				}
 				else
 				{
@@ -693,9 +694,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_ServerID), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_ServerID), new object[] { sender, e });
 				}
 				else
 				{
@@ -707,9 +708,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Heartbeat), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Heartbeat), new object[] { sender, e });
 				}
 				else
 				{
@@ -724,9 +725,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Time), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Time), new object[] { sender, e });
 				}
 				else
 				{
@@ -738,9 +739,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_Alpha), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_Alpha), new object[] { sender, e });
 				}
 				else
 				{
@@ -752,9 +753,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_RadioClosed), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_RadioClosed), new object[] { sender, e });
 				}
 				else
 				{
@@ -766,9 +767,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_RadioInUse), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_RadioInUse), new object[] { sender, e });
 				}
 				else
 				{
@@ -780,9 +781,9 @@ namespace RCFgui_Test
 		{
 			if (this.IsSafeToInvoke)
 			{
-				if (axShockwaveFlash1.InvokeRequired)
+				if (this.InvokeRequired)
 				{
-					axShockwaveFlash1.BeginInvoke(new ObjectItemDataParameterDelegate(_client_RadioOpen), new object[] { sender, e });
+					BeginInvoke(new ObjectItemDataParameterDelegate(_client_RadioOpen), new object[] { sender, e });
 				}
 				else
 				{
@@ -809,7 +810,7 @@ namespace RCFgui_Test
 					case "OnAdded":
 						// The ready flag must be set before the setup calls below.
 						// ExternalFlashCall refuses every call until it is true, so these calls
-						// would only raise message boxes otherwise.
+						// would only write debug notes otherwise.
 						_flashExternalInterfaceReady = true;
                         if (FlashExternalReady != null)
                             FlashExternalReady(this, EventArgs.Empty);
@@ -817,7 +818,8 @@ namespace RCFgui_Test
 						string sb = "http://localhost:" + MainApp.WebServerRandomPort + "/skins/skin.png";
 						ExternalFlashCall("SetSkinBgPath", new object[] { sb });
 						// The whole skin file is read again here and passed as text. A read
-						// failure lands in the outer catch, and the remaining setup is skipped.
+						// failure lands in the outer catch, which logs it, and the remaining setup
+						// is skipped.
 						ExternalFlashCall("SetSkinXML", new object[] { System.IO.File.ReadAllText(MainApp.SkinFile) });
 						OnDebugInfo("FlashTrace -> Ready");
 						break;
@@ -924,11 +926,13 @@ namespace RCFgui_Test
 						break;
 				}
 				// Every decoded call, including unknown names, answers the panel with true. If
-				// anything above throws, the catch swallows it and no return value is set.
+				// anything above throws, the catch writes it to the debug log and no return value
+				// is set.
 				axShockwaveFlash1.SetReturnValue(ExternalInterfaceSerializer.EncodeResult(true));
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				OnDebugInfo("FlashCallError: " + ex.Message);
 			}
 		}
 		#endregion

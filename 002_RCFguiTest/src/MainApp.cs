@@ -595,19 +595,19 @@ namespace RCFgui_Test
                 {
                     if (content[0].Contains("jpeg") || content[0].Contains("jpg"))
                     {
-                        File.Copy(SkinFolder + imageName, SkinFolder + imageName + ".jpg");
+                        File.Copy(SkinFolder + imageName, SkinFolder + imageName + ".jpg", true);
                     }
                     if (content[0].Contains("png"))
                     {
-                        File.Copy(SkinFolder + imageName, SkinFolder + imageName + ".png");
+                        File.Copy(SkinFolder + imageName, SkinFolder + imageName + ".png", true);
                     }
                     if (content[0].Contains("gif"))
                     {
-                        File.Copy(SkinFolder + imageName, SkinFolder + imageName + ".gif");
+                        File.Copy(SkinFolder + imageName, SkinFolder + imageName + ".gif", true);
                     }
                     if (content[0].Contains("bmp"))
                     {
-                        File.Copy(SkinFolder + imageName, SkinFolder + imageName + ".bmp");
+                        File.Copy(SkinFolder + imageName, SkinFolder + imageName + ".bmp", true);
                     }
                     File.Delete(SkinFolder + imageName);
                 }
@@ -681,9 +681,11 @@ namespace RCFgui_Test
 
             // Port 8080 is tried first. If it is taken, a random port from 1024 to 8999 is picked,
             // because the upper bound of Next is exclusive. Only active TCP listeners are checked.
+            // One generator serves every try, so a taken port is not drawn again and again.
             WebServerRandomPort = 8080;
+            Random random = new Random();
             while (!IsPortAvailable(WebServerRandomPort))
-                WebServerRandomPort = new Random((DateTime.Now.Second * DateTime.Now.Minute)).Next(1024, 9000);
+                WebServerRandomPort = random.Next(1024, 9000);
 
             // The web server listens on loopback only.
             WebServer = new WebServer(WebServerRandomPort, IPAddress.Loopback);
@@ -958,6 +960,8 @@ namespace RCFgui_Test
                     
                     RadioClient.UnicodeDataStream = unicode;
 
+                    // Detached first, so repeated connects keep one subscription.
+                    RadioClient.Buttons -= RadioClient_Buttons;
                     RadioClient.Buttons += RadioClient_Buttons;
 
                     // If the data link fails, VOIP and the local devices are not started.
@@ -1016,35 +1020,48 @@ namespace RCFgui_Test
         /// </summary>
         private void K30SyncTimerCallback(Object t)
         {
-            if (RemoteHeadEnabled && RadioClient != null && RadioClient.IsConnected)
+            // Stop and a disconnect null these fields on their own threads while a tick may be
+            // running here, so the tick reads each once; a timer that Stop has disposed throws on
+            // Change, and the tick then ends.
+            System.Threading.Timer syncTimer = _syncK30Timer;
+            K3 k3ZeroRemoteHead = _k3ZeroRemoteHead;
+            Radio remoteHead = RemoteHead;
+            if (syncTimer == null) return;
+            try
             {
-                if (_k3ZeroRemoteHead != null)
+                if (RemoteHeadEnabled && RadioClient != null && RadioClient.IsConnected)
                 {
-                    // K3ZeroMode follows the station's radio name on every tick, so it is switched
-                    // off when the connected radio isn't a K3.
-                    _k3ZeroRemoteHead.K3ZeroMode = _radioClientRadio.StartsWith("K3");
-
-                    if (_radioClientRadio.StartsWith("K3"))
+                    if (k3ZeroRemoteHead != null)
                     {
-                        if (RemoteHead != null && RemoteHead.IsConnected)
+                        // K3ZeroMode follows the station's radio name on every tick, so it is
+                        // switched off when the connected radio isn't a K3.
+                        k3ZeroRemoteHead.K3ZeroMode = _radioClientRadio.StartsWith("K3");
+
+                        if (_radioClientRadio.StartsWith("K3"))
                         {
-                            if (RadioClient != null && RadioClient.IsConnected) RadioClient.SendK3TermCmd("RRR;");
-                        }
-                        else
-                        {
-                            _syncK30Timer.Change(500, 500);
-                            return;
+                            if (remoteHead != null && remoteHead.IsConnected)
+                            {
+                                if (RadioClient != null && RadioClient.IsConnected) RadioClient.SendK3TermCmd("RRR;");
+                            }
+                            else
+                            {
+                                syncTimer.Change(500, 500);
+                                return;
+                            }
                         }
                     }
+                    else
+                    {
+                        syncTimer.Change(500, 500);
+                        return;
+                    }
                 }
-                else
-                {
-                    _syncK30Timer.Change(500, 500);
-                    return;
-                }
-            }
 
-            _syncK30Timer.Change(-1, -1);
+                syncTimer.Change(-1, -1);
+            }
+            catch (ObjectDisposedException)
+            {
+            }
         }
 
         /// <summary>

@@ -1352,7 +1352,8 @@ namespace RCFgui_Test
                 {
                     // The match key leaves out the name, so the same host and ports under another
                     // name count as the same entry. The match is a substring test against the
-                    // whole file text.
+                    // whole file text; the entry then moved is the one that starts with the key,
+                    // so another host ending in the same text stays.
                     string cString_a = _dlgHost + " | " + _dlgPort.ToString() + " | " + _dlgVoipPort.ToString() + " | " + _dlgUnicode.ToString();
                     string text = File.ReadAllText(_historyFile);
                     string[] history = CommaSeparatedValues.Split(text);
@@ -1379,7 +1380,7 @@ namespace RCFgui_Test
                         {
                             // Present: the other entries keep their order below the new first one.
                             // With A, B, C, D, reconnecting to C gives C, A, B, D.
-                            if (!history_item.Contains(cString_a) && (i_b < 9)) // place at 0 and move down 0 - 9
+                            if (!history_item.StartsWith(cString_a) && (i_b < 9)) // place at 0 and move down 0 - 9
                             {
                                 newHistory[i_b + 1] = history_item.TrimEnd('|');
                                 i_b++;
@@ -1663,6 +1664,7 @@ namespace RCFgui_Test
                     return;
                 }
 
+                string RemoteName = _dlgRemoteName;
                 // close the window
                 if (_flRadioWindow != null)
                 {
@@ -1670,9 +1672,10 @@ namespace RCFgui_Test
                     _flRadioWindow.Close();
                     _flRadioWindow = null;
                     _flConnecting = false;
+                    // Closing the window clears the remote's name; the retry keeps it.
+                    _dlgRemoteName = RemoteName;
                 }
 
-                string RemoteName = _dlgRemoteName;
                 // Long names are cut for the caption: "Station Alpha" becomes "Station...".
                 if (RemoteName.Length > 7) RemoteName = RemoteName.Substring(0, 7) + "...";
 

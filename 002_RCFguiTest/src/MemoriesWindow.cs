@@ -231,6 +231,8 @@ namespace RCFgui_Test
             this.toolStripButtonImport.Visible = false;
             this.toolStripButtonExport.Visible = false;
 
+            // The other source may have fewer pages, so it opens on its first.
+            _currPage = 1;
             this.GetMemories();
         }
 
@@ -254,6 +256,7 @@ namespace RCFgui_Test
             this.toolStripButtonImport.Visible = false;
             this.toolStripButtonExport.Visible = false;
 
+            _currPage = 1;
             this.GetMemories();
         }
 
@@ -317,12 +320,12 @@ namespace RCFgui_Test
 
                         SortedDictionary<int, string[]> mems = _db.Select("*", "memories", null, "frequency ASC", "50", start.ToString());
 
-                        // An empty page leaves the status text and the paging buttons as they
-                        // were.
+                        // The status text and the paging buttons follow the table even when it
+                        // is empty, so the remote's counts do not stay behind.
+                        this.UpdateStatsText("Records: " + _memTotal.ToString() + ", Pages: " + Math.Ceiling((double)_memTotal / 50).ToString() + ", Page: " + _currPage.ToString());
+
                         if (mems != null && mems.Count > 0)
                         {
-                            this.UpdateStatsText("Records: " + _memTotal.ToString() + ", Pages: " + Math.Ceiling((double)_memTotal / 50).ToString() + ", Page: " + _currPage.ToString());
-
                             for (int i = 0; i < mems.Count; i++)
                             {
                                 // Database columns 1 to 9 are joined into one string in the field
@@ -477,7 +480,10 @@ namespace RCFgui_Test
                         pdlg.Close();
                     }
                 }
-                catch (Exception) { }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(this, "The memory could not be applied: " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
 
                 this.Cursor = Cursors.Arrow;
                 this.UseWaitCursor = false;
@@ -701,6 +707,8 @@ namespace RCFgui_Test
                 // SelectedFrequencyHertz.
                 if (this.toolStripComboBoxCloneMode.SelectedIndex == 0) // Selected Memory
                 {
+                    // Without a selected row there is nothing to copy.
+                    if (this.SelectedIndex < 0) return;
                     vals = new string[] 
                     { 
                         this.SelectedName, 

@@ -449,8 +449,17 @@ namespace RCFgui_Test
                     Amplitude = arg[0];
                 }
 
-                // The count is lowered only after the meter has been updated. When the control is
-                // no longer safe to invoke, this step is skipped as well.
+                // The count is lowered only after the meter has been updated. An update dropped
+                // while the control is not safe to invoke (no handle yet) lowers it below.
+                lock (dobuffercountlock)
+                {
+                    if (dobuffercount > 0)
+                        dobuffercount--;
+                }
+            }
+            else
+            {
+                // The update is dropped, but it no longer counts as pending.
                 lock (dobuffercountlock)
                 {
                     if (dobuffercount > 0)
@@ -489,6 +498,15 @@ namespace RCFgui_Test
                     AddMax(arg[0], _voipClient.InRX ? GetRXColor(arg[0]) : GetTXColor(arg[0]));
                 }
 
+                lock (dobuffercountlock)
+                {
+                    if (dobuffercount > 0)
+                        dobuffercount--;
+                }
+            }
+            else
+            {
+                // The update is dropped, but it no longer counts as pending.
                 lock (dobuffercountlock)
                 {
                     if (dobuffercount > 0)
@@ -651,6 +669,15 @@ namespace RCFgui_Test
                     _delay.Text = "Delay: " + delay + "s";
                 }
             }
+            else
+            {
+                // The update is dropped, but it no longer counts as pending.
+                lock (dobuffercountlock)
+                {
+                    if (dobuffercount > 0)
+                        dobuffercount--;
+                }
+            }
         }
 
         private void DoBufferedDurationLoading(object obj)
@@ -670,6 +697,15 @@ namespace RCFgui_Test
                     }
 
                     _delay.Text = "Wait: " + (Math.Round(((TimeSpan)obj).TotalSeconds, 2)).ToString() + "s";
+                }
+            }
+            else
+            {
+                // The update is dropped, but it no longer counts as pending.
+                lock (dobuffercountlock)
+                {
+                    if (dobuffercount > 0)
+                        dobuffercount--;
                 }
             }
         }
