@@ -503,7 +503,7 @@ namespace ObviTix
             get { return _autoBufferMaxDelay; }
             set
             {
-                _autoBufferMaxDelay = TimeSpan.FromSeconds(5);
+                _autoBufferMaxDelay = value;
                 _origBufferMaxDelay = _autoBufferMaxDelay;
             }
         }
@@ -673,6 +673,8 @@ namespace ObviTix
                 _signalThread.IsBackground = true;
                 _signalThread.Name = "VoipAudioDeviceSignalThread";
                 _signalThread.Priority = ThreadPriority.Normal;
+                // Set before the start, so a Dispose that comes first is not overwritten.
+                isRunning = true;
                 _signalThread.Start();
             }
         }
@@ -685,7 +687,6 @@ namespace ObviTix
         /// </summary>
         private void SignalListenerThread()
         {
-            isRunning = true;
             try
             {
                 var localIsRunning = true;
@@ -797,7 +798,6 @@ namespace ObviTix
                                     // turns on.
                                     if (n >= 0 && !processingTimedOut && DevicesActive && _bufferIsLiveAndStreaming && !_bufferIsLiveAndStreamingToggledOn)
                                     {
-                                        _bufferLossed = false;
                                         if (n > 0)
                                         {
                                             if (n > 2 && KeepBufferLive == true && _bufferLossed)
@@ -840,6 +840,9 @@ namespace ObviTix
                                                     OnInfo("3DecodeAndPlayFailed!");
                                             }
                                         }
+                                        // Cleared once the first packets after a loss have
+                                        // had their fast-forward check.
+                                        _bufferLossed = false;
                                     }
                                     break;
                                 // Local monitor audio. With KeepBufferLive on, only the newest
@@ -1373,7 +1376,7 @@ namespace ObviTix
         {
             get
             {
-                return 300 / Single.Parse(SilenceLevel.ToString());
+                return Single.Parse(SilenceLevel.ToString()) / 300;
             }
             // Setter range maps to SilenceLevel between 3 and 900. For example, 0.5 gives 150 and
             // 3 gives 900.

@@ -375,8 +375,7 @@ namespace ObviTix
                 _client.SendTimeout = 30000;
 
                 // make sure lingering connections are shutdown hard.
-                _client.LingerState.Enabled = true;
-                _client.LingerState.LingerTime = 0;
+                _client.LingerState = new LingerOption(true, 0);
             }
             catch (Exception ex)
             {
@@ -563,7 +562,8 @@ namespace ObviTix
             }
             catch (Exception ex)
             {
-                return System.Net.IPAddress.Loopback;
+                // no address: BeginConnect throws and Connect fails
+                return null;
             }
         }
 
@@ -742,6 +742,8 @@ namespace ObviTix
                 while (args.bytesMultiRead < args.bytesTotalToRead && args.tcpClient.Connected && isRunning)
                 {
                     args.bytesRead = _clientStream.Read(args.lb, args.bytesMultiRead, args.bytesToRead);
+                    if (args.bytesRead == 0)
+                        return -1; // the server closed the connection
                     args.bytesToRead -= args.bytesRead;
                     args.bytesMultiRead += args.bytesRead;
                 }
@@ -766,7 +768,8 @@ namespace ObviTix
                         args.bytesRead = _clientStream.Read(args.read, args.bytesMultiRead, args.bytesToRead);
                         args.bytesToRead -= args.bytesRead;
                         args.bytesMultiRead += args.bytesRead;
-                        if (args.bytesMultiRead < args.bytesTotalToRead)
+                        // a body may come in many segments; a read of 0 (closed) ends it short
+                        while (args.bytesMultiRead < args.bytesTotalToRead && args.bytesRead > 0)
                         {
                             args.bytesRead = _clientStream.Read(args.read, args.bytesMultiRead, args.bytesToRead);
                             args.bytesToRead -= args.bytesRead;
@@ -886,9 +889,10 @@ namespace ObviTix
                 byte[] header = Encoding.ASCII.GetBytes(info);
                 int n = header.Length;
 
-                if (packet == null || packet.Length < n + 10)
-                    packet = new byte[n + 10];
-                lb = BitConverter.GetBytes(n);
+                // locals: the keep-alive timer's pool thread sends this while the capture thread
+                // fills the packet field in SendAudioPacket
+                byte[] packet = new byte[n + 10];
+                byte[] lb = BitConverter.GetBytes(n);
                 Array.Copy(lb, 0, packet, 0, 4);
                 if (_inRX)
                     packet[4] = 2;

@@ -476,8 +476,8 @@ namespace ObviTix
 
         private void DoConnect()
         {
-            // Port returns -1 when the text is not a number, so any port of 12 or less is skipped
-            // and the thread ends without connecting or reporting an error.
+            // Port returns -1 when the text is not a number, so any port of 12 or less is not
+            // connected to; it is reported and closed like a failed connect.
             if (Port > 12)
             {
                 if (!_client.Connect(Host, Port))
@@ -498,6 +498,11 @@ namespace ObviTix
                 {
                     _connectedAt = DateTime.Now;
                 }
+            }
+            else
+            {
+                textBoxStatus.Invoke(new StringParameterDelegate(UpdateStatus), new object[] { "Error: Invalid port " + Port.ToString() });
+                this.Invoke(new FuncParameterDelegate(Close));
             }
             // Clearing connectThread here lets the connect button start a new attempt once this
             // one has finished.

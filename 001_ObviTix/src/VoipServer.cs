@@ -540,7 +540,7 @@ namespace ObviTix
                         if (e.Args._buffer.Length < e.Length) e.Args._buffer = new byte[e.Length];
                         Array.Copy(e.Data, 0, e.Args._buffer, 0, e.Length);
                         e.Args._buffer[4] = 0x02;
-                        _server.SendBytesToAllExcept(e.IPEndPoint, e.Data, e.Length);
+                        _server.SendBytesToAllExcept(e.IPEndPoint, e.Args._buffer, e.Length);
                     }
                     else
                     {
@@ -559,7 +559,7 @@ namespace ObviTix
                 string sessionId = GetSessionID(e.Data);
                 if (!_clientSessionIDs.ContainsValue(sessionId))
                 {
-                    _clientSessionIDs.Add(e.IPEndPoint.ToString(), sessionId);
+                    _clientSessionIDs[e.IPEndPoint.ToString()] = sessionId;
                 }
                 else
                 {
@@ -572,7 +572,7 @@ namespace ObviTix
                     if (oldKey != "")
                         _clientSessionIDs.Remove(oldKey);
 
-                    _clientSessionIDs.Add(e.IPEndPoint.ToString(), sessionId);
+                    _clientSessionIDs[e.IPEndPoint.ToString()] = sessionId;
                     _recvingFromIPEndPoint = null;
                 }
                 _server.SendBytes(e.IPEndPoint, e.Data, e.Length);
@@ -674,8 +674,10 @@ namespace ObviTix
         {
             byte[] b = Encoding.ASCII.GetBytes(info);
             int bL = b.Length;
-            if (packet == null || packet.Length < bL + 10) packet = new byte[bL + 10];
-            lb = BitConverter.GetBytes(bL);
+            // Locals: talk control goes out from callers' threads while the capture thread fills
+            // the packet field in SendAudioPacket.
+            byte[] packet = new byte[bL + 10];
+            byte[] lb = BitConverter.GetBytes(bL);
             Array.Copy(lb, 0, packet, 0, 4);
             if (_inTX)
                 packet[4] = 0x02;
@@ -704,7 +706,7 @@ namespace ObviTix
             if (length > 0)
                 Array.Copy(data, 0, packet, 10, length);
             if (_server != null && _recvingFromIPEndPoint == null && !_inTX)
-                return _server.SendBytesToAll(packet, packet.Length);
+                return _server.SendBytesToAll(packet, length + 10);
             return 0;
         }
 

@@ -546,10 +546,12 @@ namespace ObviTix
                 args.bytesToRead = args.bytesTotalToRead;
                 args.bytesMultiRead = 0;
                 // Read may return fewer bytes than asked, so this loops until all 4 prefix bytes
-                // arrive.
+                // arrive. A read of 0 means the peer closed, which drops the client.
                 while (args.bytesMultiRead < args.bytesTotalToRead && args.tcpClient.Connected && isRunning == true)
                 {
                     args.bytesRead = args.networkStream.Read(args.lb, args.bytesMultiRead, args.bytesToRead);
+                    if (args.bytesRead == 0)
+                        return -1;
 
                     args.bytesToRead -= args.bytesRead;
                     args.bytesMultiRead += args.bytesRead;
@@ -573,14 +575,14 @@ namespace ObviTix
 
                         args.bytesToRead = args.bytesTotalToRead;
                         args.bytesMultiRead = 0;
-                        // At most three Read calls are made for the body. A body still short after
-                        // that is reported as lost.
+                        // The body is read until complete, however many segments it comes in. A
+                        // read of 0 (the peer closed) leaves it short, and it is reported as lost.
                         args.bytesRead = args.networkStream.Read(args.read, args.bytesMultiRead, args.bytesToRead);
                         args.bytesToRead -= args.bytesRead;
                         args.bytesMultiRead += args.bytesRead;
 
                         // Continue reading if still not complete packet
-                        if (args.bytesMultiRead < args.bytesTotalToRead)
+                        while (args.bytesMultiRead < args.bytesTotalToRead && args.bytesRead > 0)
                         {
                             args.bytesRead = args.networkStream.Read(args.read, args.bytesMultiRead, args.bytesToRead);
                             args.bytesToRead -= args.bytesRead;
@@ -729,9 +731,11 @@ namespace ObviTix
         public int SendBytesToAll(byte[] data, int length)
         {
             int processed = 0;
-            for (int i = 0; i < _clients.Count; i++)
+            // A snapshot, since receive threads remove clients from the list meanwhile.
+            var clients = GetCopyOfClientsList();
+            for (int i = 0; i < clients.Length; i++)
             {
-                if (SendBytes(_clients[i].Stream, data, length))
+                if (SendBytes(clients[i].Stream, data, length))
                     processed++;
             }
             return processed;
@@ -740,11 +744,12 @@ namespace ObviTix
         public int SendBytesToAllExcept(IPEndPoint client, byte[] data, int length)
         {
             int processed = 0;
-            for (int i = 0; i < _clients.Count; i++)
+            var clients = GetCopyOfClientsList();
+            for (int i = 0; i < clients.Length; i++)
             {
                 // Matched by endpoint string, so the sender is left out of the relay.
-                if (_clients[i].IpEndPoint.ToString() != client.ToString())
-                    if (SendBytes(_clients[i].Stream, data, length))
+                if (clients[i].IpEndPoint.ToString() != client.ToString())
+                    if (SendBytes(clients[i].Stream, data, length))
                         processed++;
             }
             return processed;

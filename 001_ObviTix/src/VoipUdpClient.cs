@@ -184,12 +184,13 @@ namespace ObviTix
             }
 
             System.Net.IPEndPoint ep;
-            // An empty AddressList throws here and is reported as a lookup failure.
+            // The first IPv4 address is taken. None (an empty list, or IPv6 only) throws here and is
+            // reported as a lookup failure.
             try
             {
                 // DON'T CHANGE
                 // Do not change to parse IPAddress. Server supports host names that change IP periodically.
-                ep = new System.Net.IPEndPoint(System.Net.Dns.GetHostEntry(host).AddressList[0], port);
+                ep = new System.Net.IPEndPoint(Array.Find(System.Net.Dns.GetHostEntry(host).AddressList, a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork), port);
             }
             catch (Exception)
             {

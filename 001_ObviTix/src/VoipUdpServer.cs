@@ -153,6 +153,7 @@ namespace ObviTix
             catch (SocketException ex)
             {
                 OnError("Could not bind the UdpListener. " + ex.Message);
+                _udpListener.Close();
                 return false;
             }
 
@@ -202,33 +203,45 @@ namespace ObviTix
             while (!_disposed && _udpListener != null && isRunning)
             {
                 clientEP = null;
+                // A local copy, since Stop clears the field from another thread.
+                Socket listener = _udpListener;
 
-                if (!_disposed && _udpListener != null)
+                if (!_disposed && listener != null)
                 {
                     // Checking Available avoids blocking in ReceiveFrom, so the loop keeps seeing
-                    // Stop. One datagram is read per pass with a 100 ms sleep after it, so at most
-                    // about 10 are taken per second.
-                    if (_udpListener.Available > 0)
+                    // Stop. Every queued datagram is read before the 100 ms sleep. A socket that
+                    // Stop closes meanwhile, or a receive error, ends the reading for this pass.
+                    try
                     {
-                        int recv = _udpListener.ReceiveFrom(buffer, ref epSender);
-
-                        // handle the client in a new thread
-                        if (clientEP != null)
+                        while (listener.Available > 0)
                         {
-                            try
+                            int recv = listener.ReceiveFrom(buffer, ref epSender);
+
+                            // handle the client in a new thread
+                            if (clientEP != null)
                             {
-                                workerThread = new Thread(
-                                    new ParameterizedThreadStart(RecvDataFromTcpClientThread)
-                                    );
-                                workerThread.Priority = ThreadPriority.Normal;
-                                workerThread.IsBackground = true;
-                                workerThread.Start((object)clientEP);
-                            }
-                            catch (Exception)
-                            {
-                                workerThread = null;
+                                try
+                                {
+                                    workerThread = new Thread(
+                                        new ParameterizedThreadStart(RecvDataFromTcpClientThread)
+                                        );
+                                    workerThread.Priority = ThreadPriority.Normal;
+                                    workerThread.IsBackground = true;
+                                    workerThread.Start((object)clientEP);
+                                }
+                                catch (Exception)
+                                {
+                                    workerThread = null;
+                                }
                             }
                         }
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
+                    catch (SocketException ex)
+                    {
+                        OnError("Could not receive from the UdpListener. " + ex.Message);
                     }
                     // This is re-read after the receive because Stop may have run meanwhile. No
                     // tick or sleep happens once stopping.
