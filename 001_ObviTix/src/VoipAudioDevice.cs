@@ -227,7 +227,7 @@ namespace ObviTix
                     try
                     {
                         var caps = WaveOut.GetCapabilities(n);
-                        if (name.StartsWith(caps.ProductName.Replace(',', ' ')))
+                        if (name.Replace(',', ' ').StartsWith(caps.ProductName.Replace(',', ' ')))
                             return n;
                         if (caps.ProductName.Replace(',', ' ').StartsWith(name.Replace(',', ' ')))
                             return n;
@@ -310,7 +310,7 @@ namespace ObviTix
                     try
                     {
                         var caps = WaveIn.GetCapabilities(n);
-                        if (name.StartsWith(caps.ProductName.Replace(',', ' ')))
+                        if (name.Replace(',', ' ').StartsWith(caps.ProductName.Replace(',', ' ')))
                             return n;
                     }
                     catch (Exception)

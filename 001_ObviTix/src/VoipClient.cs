@@ -194,7 +194,7 @@ namespace ObviTix
 
         ~VoipClient()
         {
-            Dispose(true);
+            Dispose(false);
         }
 
         #region "Properties"

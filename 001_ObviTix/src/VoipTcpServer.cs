@@ -659,9 +659,9 @@ namespace ObviTix
             {
                 // List.Remove on an item already gone is a no-op, so concurrent drops of the same
                 // client do no harm.
-                if (_clients.Contains(client))
+                lock (_clientsLock)
                 {
-                    lock (_clientsLock)
+                    if (_clients.Contains(client))
                     {
                         _clients.Remove(client);
                     }
