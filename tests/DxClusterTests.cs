@@ -182,14 +182,7 @@ namespace RCFgui_Test.Tests
         [Fact]
         public void WindowSendsASpotAtTheRadiosFrequency()
         {
-            int[] ports = new int[2];
-            for (int i = 0; i < 2; i++)
-            {
-                TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-                free.Start();
-                ports[i] = ((IPEndPoint)free.LocalEndpoint).Port;
-                free.Stop();
-            }
+            int[] ports = { LocalServicesTests.FreePort(), LocalServicesTests.FreePort() };
             ConcurrentQueue<string> cc = new ConcurrentQueue<string>();
             using (StationServer station = new StationServer("user", "pass"))
             using (DxSpotsWindow window = new DxSpotsWindow())

@@ -23,7 +23,7 @@ namespace RCFgui_Test.Tests
             return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rcf" + Guid.NewGuid().ToString("N"))).FullName;
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

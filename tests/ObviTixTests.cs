@@ -129,15 +129,6 @@ namespace RCFgui_Test.Tests
             GC.WaitForPendingFinalizers();
         }
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         /// <summary>The talk packet: length 3, flag 2 (the talk goes to the client), "123".</summary>
         private static readonly byte[] Talk = { 3, 0, 0, 0, 2, 0, 0, 0, 0, 0, (byte)'1', (byte)'2', (byte)'3' };
 
@@ -246,7 +237,7 @@ namespace RCFgui_Test.Tests
         [Fact]
         public void TcpServerReadsAPacketInManySegmentsAndDropsAPeerThatClosesInsideALength()
         {
-            int port = FreePort();
+            int port = LocalServicesTests.FreePort();
             var lengths = new System.Collections.Concurrent.BlockingCollection<int>();
             var userOut = new ManualResetEventSlim();
             using (var server = new VoipTcpServer())
@@ -275,7 +266,7 @@ namespace RCFgui_Test.Tests
         [Fact]
         public void ServerSendsWholeFramesAfterItsCaptureChunksShrink()
         {
-            int port = FreePort();
+            int port = LocalServicesTests.FreePort();
             using (var server = new VoipServer(VoipAudioDevice.WaveDeviceType.WaveFunc))
             {
                 Assert.True(server.Start(port));

@@ -327,9 +327,9 @@ namespace RCFgui_Test
                             _faults.Visible = false;
                             _operate.Checked = true;
                             _standby.Checked = false;
-                            SetFont(_operate, new Font(FontFamily.GenericSansSerif,
+                            Utils.SetFont(_operate, new Font(FontFamily.GenericSansSerif,
                                 _operate.Font.Size, FontStyle.Bold));
-                            SetFont(_standby, new Font(FontFamily.GenericSansSerif,
+                            Utils.SetFont(_standby, new Font(FontFamily.GenericSansSerif,
                                 _standby.Font.Size, FontStyle.Regular));
                             _operate.ForeColor = Color.DarkGreen;
                             _standby.ForeColor = Color.Black;
@@ -338,9 +338,9 @@ namespace RCFgui_Test
                         {
                             _standby.Checked = true;
                             _operate.Checked = false;
-                            SetFont(_operate, new Font(FontFamily.GenericSansSerif,
+                            Utils.SetFont(_operate, new Font(FontFamily.GenericSansSerif,
                                 _operate.Font.Size, FontStyle.Regular));
-                            SetFont(_standby, new Font(FontFamily.GenericSansSerif,
+                            Utils.SetFont(_standby, new Font(FontFamily.GenericSansSerif,
                                 _standby.Font.Size, FontStyle.Bold));
                             _operate.ForeColor = Color.Black;
                             _standby.ForeColor = Color.DarkRed;
@@ -716,18 +716,6 @@ namespace RCFgui_Test
             });
         }
 
-        /// <summary>
-        /// Gives the control its own font and disposes the one it held before, unless that one is
-        /// still the control's or is inherited from its parent.
-        /// </summary>
-        private void SetFont(Control control, Font font)
-        {
-            Font old = control.Font;
-            control.Font = font;
-            if (control.Font != old && old != control.Parent.Font)
-                old.Dispose();
-        }
-
         private void SetColor(Control control, Color color)
         {
             if (InvokeRequired)
@@ -760,13 +748,13 @@ namespace RCFgui_Test
                             _ready.Checked = true;
                             // Fonts take their size from the standby button so all indicators
                             // match.
-                            SetFont(_ready, new Font(FontFamily.GenericSansSerif,
+                            Utils.SetFont(_ready, new Font(FontFamily.GenericSansSerif,
                                    _standby.Font.Size, FontStyle.Bold));
                         }
                         else
                         {
                             _ready.Checked = false;
-                            SetFont(_ready, new Font(FontFamily.GenericSansSerif,
+                            Utils.SetFont(_ready, new Font(FontFamily.GenericSansSerif,
                                 _standby.Font.Size, FontStyle.Regular));
                         }
                         if (!panelReady.Visible)
@@ -778,13 +766,13 @@ namespace RCFgui_Test
                         if (IXVALIN.Numeric.ToBool(data))
                         {
                             _warmup.Checked = true;
-                            SetFont(_warmup, new Font(FontFamily.GenericSansSerif,
+                            Utils.SetFont(_warmup, new Font(FontFamily.GenericSansSerif,
                                    _standby.Font.Size, FontStyle.Bold));
                         }
                         else
                         {
                             _warmup.Checked = false;
-                            SetFont(_warmup, new Font(FontFamily.GenericSansSerif,
+                            Utils.SetFont(_warmup, new Font(FontFamily.GenericSansSerif,
                                 _standby.Font.Size, FontStyle.Regular));
                         }
                         if (!panelReady.Visible)

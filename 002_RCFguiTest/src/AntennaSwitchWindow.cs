@@ -54,50 +54,39 @@ namespace RCFgui_Test
             {
                 foreach (Control c in panelContainer.Controls)
                 {
-                    SetFont(c, new Font(FontFamily.GenericSansSerif, 6f, c.Font.Style));
+                    Utils.SetFont(c, new Font(FontFamily.GenericSansSerif, 6f, c.Font.Style));
                 }
             }
             else if (w < 100 || h < 50)
             {
                 foreach (Control c in panelContainer.Controls)
                 {
-                    SetFont(c, new Font(FontFamily.GenericSansSerif, 8f, c.Font.Style));
+                    Utils.SetFont(c, new Font(FontFamily.GenericSansSerif, 8f, c.Font.Style));
                 }
             }
             else if (w < 200 || h < 100)
             {
                 foreach (Control c in panelContainer.Controls)
                 {
-                    SetFont(c, new Font(FontFamily.GenericSansSerif, 10f, c.Font.Style));
+                    Utils.SetFont(c, new Font(FontFamily.GenericSansSerif, 10f, c.Font.Style));
                 }
             }
             else if (w < 300 || h < 150)
             {
                 foreach (Control c in panelContainer.Controls)
                 {
-                    SetFont(c, new Font(FontFamily.GenericSansSerif, 12f, c.Font.Style));
+                    Utils.SetFont(c, new Font(FontFamily.GenericSansSerif, 12f, c.Font.Style));
                 }
             }
             else
             {
                 foreach (Control c in panelContainer.Controls)
                 {
-                    SetFont(c, new Font(FontFamily.GenericSansSerif, 14f, c.Font.Style));
+                    Utils.SetFont(c, new Font(FontFamily.GenericSansSerif, 14f, c.Font.Style));
                 }
             }
 
             this.ResumeLayout();
-        }
-        /// <summary>
-        /// Gives the control its own font and disposes the one it held before, unless that one is
-        /// still the control's or is inherited from its parent.
-        /// </summary>
-        private static void SetFont(Control control, Font font)
-        {
-            Font old = control.Font;
-            control.Font = font;
-            if (control.Font != old && old != control.Parent.Font)
-                old.Dispose();
         }
         void AntennaSwitchWindow_FormClosing(object sender, FormClosingEventArgs e)
         {            
@@ -381,9 +370,9 @@ namespace RCFgui_Test
                             // one, so both colours follow the state.
                             chk.BackColor = chk.FlatAppearance.CheckedBackColor = chk.Checked ? Color.LightGreen : Color.LightSalmon;
                             if (chk.Checked)
-                                SetFont(chk, new Font(FontFamily.GenericSansSerif, 16f, FontStyle.Bold));
+                                Utils.SetFont(chk, new Font(FontFamily.GenericSansSerif, 16f, FontStyle.Bold));
                             else
-                                SetFont(chk, new Font(FontFamily.GenericSansSerif, 14f, FontStyle.Regular));
+                                Utils.SetFont(chk, new Font(FontFamily.GenericSansSerif, 14f, FontStyle.Regular));
                         }
                     }
 

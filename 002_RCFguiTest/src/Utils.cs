@@ -229,5 +229,17 @@ namespace RCFgui_Test
                 return bUsingVST;
             }
         }
+
+        /// <summary>
+        /// Gives the control its own font and disposes the one it held before, unless that one is
+        /// still the control's or is inherited from its parent.
+        /// </summary>
+        public static void SetFont(Control control, System.Drawing.Font font)
+        {
+            System.Drawing.Font old = control.Font;
+            control.Font = font;
+            if (control.Font != old && old != control.Parent.Font)
+                old.Dispose();
+        }
     }
 }

@@ -448,23 +448,14 @@ namespace RCFgui_Test
                 {
                     Amplitude = arg[0];
                 }
-
-                // The count is lowered only after the meter has been updated. An update dropped
-                // while the control is not safe to invoke (no handle yet) lowers it below.
-                lock (dobuffercountlock)
-                {
-                    if (dobuffercount > 0)
-                        dobuffercount--;
-                }
             }
-            else
+
+            // The count is lowered only after the meter has been updated, or when the update is
+            // dropped because the control is not safe to invoke (no handle yet).
+            lock (dobuffercountlock)
             {
-                // The update is dropped, but it no longer counts as pending.
-                lock (dobuffercountlock)
-                {
-                    if (dobuffercount > 0)
-                        dobuffercount--;
-                }
+                if (dobuffercount > 0)
+                    dobuffercount--;
             }
         }
 
@@ -497,21 +488,13 @@ namespace RCFgui_Test
                 {
                     AddMax(arg[0], _voipClient.InRX ? GetRXColor(arg[0]) : GetTXColor(arg[0]));
                 }
-
-                lock (dobuffercountlock)
-                {
-                    if (dobuffercount > 0)
-                        dobuffercount--;
-                }
             }
-            else
+
+            // A dropped update no longer counts as pending either.
+            lock (dobuffercountlock)
             {
-                // The update is dropped, but it no longer counts as pending.
-                lock (dobuffercountlock)
-                {
-                    if (dobuffercount > 0)
-                        dobuffercount--;
-                }
+                if (dobuffercount > 0)
+                    dobuffercount--;
             }
         }
 
