@@ -190,7 +190,7 @@ namespace ObviTix
 
             // ReceiveFrom overwrites epSender with each datagram's source address.
             IPEndPoint sender = new IPEndPoint(IPAddress.Any, 0);
-            EndPoint epSender = (EndPoint)sender;
+            EndPoint epSender = sender;
             IPEndPoint clientEP;
             // The 1024-byte receive buffer is reused on every pass.
             byte[] buffer = new byte[1024];
@@ -223,11 +223,11 @@ namespace ObviTix
                                 try
                                 {
                                     workerThread = new Thread(
-                                        new ParameterizedThreadStart(RecvDataFromTcpClientThread)
+                                        new ParameterizedThreadStart(RecvDataFromClientThread)
                                         );
                                     workerThread.Priority = ThreadPriority.Normal;
                                     workerThread.IsBackground = true;
-                                    workerThread.Start((object)clientEP);
+                                    workerThread.Start(clientEP);
                                 }
                                 catch (Exception)
                                 {
@@ -268,7 +268,7 @@ namespace ObviTix
         #endregion
         #region Reading, Writing, Sending and Disconnecting
 
-        private void RecvDataFromTcpClientThread(object obj)
+        private void RecvDataFromClientThread(object obj)
         {
         }
 
@@ -391,8 +391,7 @@ namespace ObviTix
 
         public int SendBytesToAll(byte[] data, int length)
         {
-            int bytes = 0;
-            return bytes;
+            return 0;
         }
 
         /// <summary>
@@ -404,8 +403,7 @@ namespace ObviTix
         /// <returns>The total number of bytes sent.</returns>
         public int SendBytesToAllExcept(System.Net.IPEndPoint client, byte[] data, int length)
         {
-            int bytes = 0;
-            return bytes;
+            return 0;
         }
         #endregion
         #endregion
