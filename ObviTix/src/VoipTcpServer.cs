@@ -384,8 +384,8 @@ namespace ObviTix
                         var readNextCallArgs = new ReadNextCallArgs(newClient.TcpClient, newClient.Stream);
                         var dataRecvdSenderArgs = new DataRecvdSenderArgs();
 
-                        bool tests = true;
-                        int sameCoutReads = 0;
+                        bool keepReading = true;
+                        int exceptionsInARow = 0;
                         int lastRead = 0;
                         DateTime lastHeartbeat = DateTime.Now;
 
@@ -395,7 +395,7 @@ namespace ObviTix
                         }
                         OnUserIn(newClient.IpEndPoint);
                         
-                        while (tests && !_disposed)
+                        while (keepReading && !_disposed)
                         {
                             // Reset vars
                             lastRead = 0;
@@ -461,14 +461,14 @@ namespace ObviTix
                                 }
 
                                 // Reset counter
-                                sameCoutReads = 0;
+                                exceptionsInARow = 0;
                             }
                             catch (Exception e)
                             {
-                                // sameCoutReads goes 0 to 1 to 2 over two exceptions in a row,
+                                // exceptionsInARow goes 0 to 1 to 2 over two exceptions in a row,
                                 // which are retried. The third in a row drops the client. Any pass
                                 // without an exception resets it.
-                                if (sameCoutReads > 1)
+                                if (exceptionsInARow > 1)
                                 {
                                     OnError("Exception handling client connection. Exception: " + e.Message);
                                     lastRead = -1; // drop this client
@@ -479,23 +479,23 @@ namespace ObviTix
                                     lastRead = 0;
                                 }
 
-                                sameCoutReads++;
+                                exceptionsInARow++;
                             }
 
                             // Should break the loop maintain this thread alive?
                             if (lastRead < 0)
                             {
-                                tests = false;
+                                keepReading = false;
                             }
                             else
                             {
                                 if (tcpClient == null || tcpClient.Connected == false)
                                 {
-                                    tests = false;
+                                    keepReading = false;
                                 }
                                 else
                                 {
-                                    tests = isRunning && !_disposed;
+                                    keepReading = isRunning && !_disposed;
                                 }
                             }
                         }
@@ -691,9 +691,9 @@ namespace ObviTix
             {
                 // An unknown endpoint gives null here. The resulting exception is caught and
                 // reported as false.
-                VoipTcpServerClient _client = GetVoipTcpServerClientFromIPEndPoint(client.ToString());
+                VoipTcpServerClient serverClient = GetVoipTcpServerClientFromIPEndPoint(client.ToString());
 
-                return SendBytes(_client.Stream, data, length);
+                return SendBytes(serverClient.Stream, data, length);
             }
             catch (Exception)
             {
@@ -704,16 +704,16 @@ namespace ObviTix
         /// <summary>
         /// With async, true means the write was queued by BeginWrite, not that it completed.
         /// </summary>
-        public bool SendBytes(NetworkStream client, byte[] data, int length, bool async = false)
+        public bool SendBytes(NetworkStream stream, byte[] data, int length, bool async = false)
         {
             try
             {
-                if (client != null)
+                if (stream != null)
                 {
                     if (async)
-                        client.BeginWrite(data, 0, length, null, null);
+                        stream.BeginWrite(data, 0, length, null, null);
                     else
-                        client.Write(data, 0, length);
+                        stream.Write(data, 0, length);
                     return true;
                 }
 
