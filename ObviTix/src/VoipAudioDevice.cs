@@ -989,7 +989,7 @@ namespace ObviTix
                             {
                                 WaveOut waveOut = new WaveOut(WaveCallbackInfo.FunctionCallback());
                                 waveOut.DeviceNumber = GetWaveOutDevice(PlaybackDevice);
-                                waveOut.NumberOfBuffers = Int32.Parse(NumberOfBuffers.ToString());
+                                waveOut.NumberOfBuffers = NumberOfBuffers;
                                 waveOut.DesiredLatency = Int32.Parse(DeviceBufferLatency.TotalMilliseconds.ToString());
                                 if (waveOut != null)
                                     _player = waveOut;
@@ -1004,7 +1004,7 @@ namespace ObviTix
                             {
                                 WaveOutEvent waveOut = new WaveOutEvent();
                                 waveOut.DeviceNumber = GetWaveOutDevice(PlaybackDevice);
-                                waveOut.NumberOfBuffers = Int32.Parse(NumberOfBuffers.ToString());
+                                waveOut.NumberOfBuffers = NumberOfBuffers;
                                 waveOut.DesiredLatency = Int32.Parse(DeviceBufferLatency.TotalMilliseconds.ToString());
                                 if (waveOut != null)
                                     _player = waveOut;
@@ -1152,7 +1152,7 @@ namespace ObviTix
                                 {
                                     waveIn.DeviceNumber = GetWaveInDevice(CaptureDevice);
                                     waveIn.WaveFormat = _codec.RecordFormat;
-                                    waveIn.NumberOfBuffers = Int32.Parse(CaptureNumberOfBuffers.ToString());
+                                    waveIn.NumberOfBuffers = CaptureNumberOfBuffers;
                                     waveIn.BufferMilliseconds = Int32.Parse(CaptureDeviceBufferLatency.TotalMilliseconds.ToString());
                                 }
                                 catch (Exception)
@@ -1178,7 +1178,7 @@ namespace ObviTix
                                 {
                                     waveIn.DeviceNumber = GetWaveInDevice(CaptureDevice);
                                     waveIn.WaveFormat = _codec.RecordFormat;
-                                    waveIn.NumberOfBuffers = Int32.Parse(CaptureNumberOfBuffers.ToString());
+                                    waveIn.NumberOfBuffers = CaptureNumberOfBuffers;
                                     waveIn.BufferMilliseconds = Int32.Parse(CaptureDeviceBufferLatency.TotalMilliseconds.ToString());
                                 }
                                 catch (Exception)
@@ -1285,7 +1285,7 @@ namespace ObviTix
         {
             set
             {
-                var tmpValue = Math.Max(Math.Min(value, 100), 0);
+                var percent = Math.Max(Math.Min(value, 100), 0);
                 try
                 {
                     if (Environment.OSVersion.Version.Major >= 6)
@@ -1300,7 +1300,7 @@ namespace ObviTix
                                     {
                                         case MixerControlType.Volume:
                                             UnsignedMixerControl umc = (UnsignedMixerControl)mc;
-                                            umc.Percent = tmpValue;
+                                            umc.Percent = percent;
                                             break;
                                     }
                                 }
@@ -1313,7 +1313,7 @@ namespace ObviTix
                                     {
                                         case MixerControlType.Volume:
                                             UnsignedMixerControl umc = (UnsignedMixerControl)mc;
-                                            umc.Percent = tmpValue;
+                                            umc.Percent = percent;
                                             break;
                                     }
                                 }
@@ -1322,8 +1322,8 @@ namespace ObviTix
                     }
                     else
                     {
-                        Mixer mixer2 = new Mixer(GetWaveInDevice(CaptureDevice));
-                        foreach (var dest in mixer2.Destinations)
+                        Mixer mixer = new Mixer(GetWaveInDevice(CaptureDevice));
+                        foreach (var dest in mixer.Destinations)
                         {
                             if (dest.ComponentType == MixerLineComponentType.DestinationWaveIn)
                             {
@@ -1337,7 +1337,7 @@ namespace ObviTix
                                             {
                                                 case MixerControlType.Volume:
                                                     UnsignedMixerControl umc = (UnsignedMixerControl)mc;
-                                                    umc.Percent = tmpValue;
+                                                    umc.Percent = percent;
                                                     break;
                                             }
                                         }
@@ -1357,9 +1357,9 @@ namespace ObviTix
                 {
                     MicLevelAdj = Math.Max(((float)value - 100f) / 10f, 1);
                 }
-                else if (tmpValue < 10)
+                else if (percent < 10)
                 {
-                    MicLevelAdj = Math.Max((float)tmpValue / 10f, .5f);
+                    MicLevelAdj = Math.Max((float)percent / 10f, .5f);
                 }
                 else
                 {
@@ -1376,18 +1376,18 @@ namespace ObviTix
         {
             get
             {
-                return Single.Parse(SilenceLevel.ToString()) / 300;
+                return (float)SilenceLevel / SilenceFactor;
             }
             // Setter range maps to SilenceLevel between 3 and 900. For example, 0.5 gives 150 and
             // 3 gives 900.
             set
             {
                 if (value < 0.01f)
-                    SilenceLevel = Convert.ToInt16(Math.Min(3f, (float)short.MaxValue));
+                    SilenceLevel = Convert.ToInt16(Math.Min(3f, short.MaxValue));
                 else if (value > 3)
-                    SilenceLevel = Convert.ToInt16(Math.Min(900f, (float)short.MaxValue));
+                    SilenceLevel = Convert.ToInt16(Math.Min(900f, short.MaxValue));
                 else
-                    SilenceLevel = Convert.ToInt16(Math.Min(300f * value, (float)short.MaxValue));
+                    SilenceLevel = Convert.ToInt16(Math.Min(SilenceFactor * value, short.MaxValue));
             }
         }
 
