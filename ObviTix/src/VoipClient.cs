@@ -578,7 +578,7 @@ namespace ObviTix
                 IPEndPoint ipendpoint = GetIPEndPointFromTcpClient(_client);
 
                 _args = new ReadNextCallArgs(_client, _clientStream);
-                _argsB = new DataRecvdSenderArgs();
+                _dataRecvdSenderArgs = new DataRecvdSenderArgs();
 
                 bool cont = true;
                 int nextFail = 0;
@@ -604,7 +604,7 @@ namespace ObviTix
                                 {
                                     iResult = ReadNext(_args);
                                     if (iResult > 0)
-                                        OnDataRecvd(_argsB, _args.buffer, iResult, ipendpoint);
+                                        OnDataRecvd(_dataRecvdSenderArgs, _args.buffer, iResult, ipendpoint);
                                 }
                                 else
                                 {
@@ -652,24 +652,24 @@ namespace ObviTix
             }
         }
 
-        private void OnDataRecvd(DataRecvdSenderArgs _argsB, byte[] data, int length, IPEndPoint _ipendpoint)
+        private void OnDataRecvd(DataRecvdSenderArgs senderArgs, byte[] data, int length, IPEndPoint endPoint)
         {
             if (length > 24 && length != 64 && length < 1024)
             {
-                Array.Copy(data, 0, _argsB.lengthBytes, 0, 4);
-                _argsB._length = BitConverter.ToInt32(_argsB.lengthBytes, 0);
-                if (_argsB._buffer.Length < _argsB._length)
-                    _argsB._buffer = new byte[_argsB._length];
-                if ((length - 10) == _argsB._length)
+                Array.Copy(data, 0, senderArgs.lengthBytes, 0, 4);
+                senderArgs._length = BitConverter.ToInt32(senderArgs.lengthBytes, 0);
+                if (senderArgs._buffer.Length < senderArgs._length)
+                    senderArgs._buffer = new byte[senderArgs._length];
+                if ((length - 10) == senderArgs._length)
                 {
-                    _argsB._inSync = data[5] == 0 && data[6] == 0 && data[7] == 0 && data[8] == 0 && data[9] == 0;
-                    if (_argsB._inSync)
+                    senderArgs._inSync = data[5] == 0 && data[6] == 0 && data[7] == 0 && data[8] == 0 && data[9] == 0;
+                    if (senderArgs._inSync)
                     {
-                        _argsB._inTX = (data[4] == 2);
+                        senderArgs._inTX = (data[4] == 2);
                         if (inRX)
                         {
-                            Array.Copy(data, 10, _argsB._buffer, 0, _argsB._length);
-                            _audio.PushSpeexAudio((byte[])_argsB._buffer.Clone(), 0, _argsB._length);
+                            Array.Copy(data, 10, senderArgs._buffer, 0, senderArgs._length);
+                            _audio.PushSpeexAudio((byte[])senderArgs._buffer.Clone(), 0, senderArgs._length);
                         }
                     }
                     else
@@ -693,15 +693,15 @@ namespace ObviTix
             }
             else if (length == 13)
             {
-                _argsB._inTX = (data[4] == 2);
-                if (_argsB._inTX != inRX)
+                senderArgs._inTX = (data[4] == 2);
+                if (senderArgs._inTX != inRX)
                 {
                     // ignore and wait for opportunity to change context.
                 }
                 else
                 {
-                    inRX = !_argsB._inTX;
-                    OnPTT(_ipendpoint, _argsB._inTX);
+                    inRX = !senderArgs._inTX;
+                    OnPTT(endPoint, senderArgs._inTX);
                 }
             }
             else if (length == 12)
@@ -840,11 +840,11 @@ namespace ObviTix
 
         private string GetSessionID(byte[] _packet)
         {
-            byte[] packetId = new byte[4];
-            Array.Copy(_packet, 4, packetId, 0, 4);
-            int length = BitConverter.ToInt32(packetId, 0);
+            byte[] lengthBytes = new byte[4];
+            Array.Copy(_packet, 4, lengthBytes, 0, 4);
+            int length = BitConverter.ToInt32(lengthBytes, 0);
             if (length < 55)
-                return Encoding.ASCII.GetString(_packet, 8, BitConverter.ToInt32(packetId, 0));
+                return Encoding.ASCII.GetString(_packet, 8, BitConverter.ToInt32(lengthBytes, 0));
             else
                 return "Guest,Guest";
         }
@@ -886,8 +886,8 @@ namespace ObviTix
         {
             try
             {
-                byte[] header = Encoding.ASCII.GetBytes(info);
-                int n = header.Length;
+                byte[] body = Encoding.ASCII.GetBytes(info);
+                int n = body.Length;
 
                 // locals: the keep-alive timer's pool thread sends this while the capture thread
                 // fills the packet field in SendAudioPacket
@@ -905,7 +905,7 @@ namespace ObviTix
                 }
 
                 if (n > 0)
-                    Array.Copy(header, 0, packet, 10, n);
+                    Array.Copy(body, 0, packet, 10, n);
 
                 if (_client != null)
                     return SendBytes(packet, n + 10, false);
@@ -971,7 +971,7 @@ namespace ObviTix
             _timerImAlive.Start();
         }
 
-        DataRecvdSenderArgs _argsB;
+        DataRecvdSenderArgs _dataRecvdSenderArgs;
         byte[] _encodeBuffer;
         
 
