@@ -472,10 +472,10 @@ namespace ObviTix
         public bool DropSessionId(string id)
         {
             string ipep = GetIPEndPointOfSessionID(id);
-            IPEndPoint sess = _server.GetClientIPEndPoint(ipep);
-            if (sess != null)
+            IPEndPoint endPoint = _server.GetClientIPEndPoint(ipep);
+            if (endPoint != null)
             {
-                _server.DropClient(_server.GetVoipTcpServerClientFromIPEndPoint(sess.ToString()));
+                _server.DropClient(_server.GetVoipTcpServerClientFromIPEndPoint(endPoint.ToString()));
                 return true;
             }
             return false;
@@ -506,11 +506,11 @@ namespace ObviTix
         {
             if (!clientBufferRecalled)
             {
-                VoipTcpServerClient ss = _server.GetVoipTcpServerClientFromIPEndPoint(ipEndPoint);
-                if (ss != null && Math.Round(ss.LastBufferDelay.TotalMilliseconds, 0) > 0)
+                VoipTcpServerClient client = _server.GetVoipTcpServerClientFromIPEndPoint(ipEndPoint);
+                if (client != null && Math.Round(client.LastBufferDelay.TotalMilliseconds, 0) > 0)
                 {
                     clientBufferRecalled = true;
-                    _audio.DesiredMaxDelay = ss.LastBufferDelay;
+                    _audio.DesiredMaxDelay = client.LastBufferDelay;
                     OnError("Restored latency settings for client, " + _audio.DesiredMaxDelay.ToString() + "ms");
                 }
             }
