@@ -213,7 +213,7 @@ namespace ObviTix
         private delegate void BoolParameterDelegate(bool value);
         private delegate void ColorParameterDelegate(Color value);
         private delegate void FuncParameterDelegate();
-        private delegate void StringIntStringStringParameterDelegate(string c, int d, string e, string f);
+        private delegate void StringIntStringStringParameterDelegate(string host, int port, string user, string pass);
         private delegate void IntIntParameterDelegate(int a, int b);
         private delegate void IntParameterDelegate(int a);
         private delegate void TimeSpanParameterDelegate(TimeSpan value);
@@ -810,9 +810,9 @@ namespace ObviTix
             labelBuffered.Text = data;
         }
 
-        private void UpdateBufferedDuration(TimeSpan _duration)
+        private void UpdateBufferedDuration(TimeSpan duration)
         {
-            labelBuffered.Text = "Delay: " + _duration.TotalSeconds.ToString() + "s";
+            labelBuffered.Text = "Delay: " + duration.TotalSeconds.ToString() + "s";
         }
 
         private void UpdateRXTXStatus(bool value)
