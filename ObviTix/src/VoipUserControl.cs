@@ -10,7 +10,7 @@ namespace ObviTix
         {
             InitializeComponent();
 
-            IntializeInternals();
+            InitializeInternals();
         }
 
 
@@ -31,7 +31,7 @@ namespace ObviTix
         }
 
 
-        internal void IntializeInternals()
+        internal void InitializeInternals()
         {
             // The voice client is created with the control. Host, Port, Username and Password are
             // only stored here.
