@@ -438,17 +438,15 @@ namespace ObviTix
         }
         private void Reconnect(bool force)
         {
-            bool _force = force;
-
             // A reconnect is forced once the link has stayed up longer than 3 seconds, so a drop
             // within 3 seconds of connecting only reconnects when the caller forces it; this keeps
             // a server that accepts and then drops at once from looping.
             if ((DateTime.Now - _connectedAt) > TimeSpan.FromSeconds(3))
             {
-                _force = true;
+                force = true;
             }
 
-            if (_force)
+            if (force)
             {
                 // Counting the attempt before Close and ConnectClose lets _client_Disconnected see
                 // it if the old client raises Disconnected while it is torn down.
