@@ -1977,7 +1977,7 @@ namespace ObviTix
                     }
                     else
                     {
-                        if (MonitorRecordingWaveForm && _previousVolume != 0 && MonitorRecordingWaveForm)
+                        if (MonitorRecordingWaveForm && _previousVolume != 0)
                         {
                             Volume = _previousVolume;
                             _previousVolume = 0;
