@@ -1575,10 +1575,10 @@ namespace IXVALIN
         private string GenerateIF_RSP()
         {
             string freq = "0";
-            string first_zero = "0"; //tx
-            string offset_RIT_force_front_panel_reset = "0"; //split 
-            string fifteen = "0";
-            string tmp_Mode = "2"; //default USB
+            string txFlag = "0";
+            string splitFlag = "0";
+            string dataSubMode = "0";
+            string modeDigit = "2"; //default USB
 
             if (_radio != null)
             {
@@ -1586,8 +1586,8 @@ namespace IXVALIN
             }
 
             if (_radio != null){
-                if	(Numeric.ToBool(_radio.GetButton("TX"))) first_zero = "1";
-                else if (Numeric.ToBool(_radio.GetButton("TXd"))) first_zero = "1";
+                if	(Numeric.ToBool(_radio.GetButton("TX"))) txFlag = "1";
+                else if (Numeric.ToBool(_radio.GetButton("TXd"))) txFlag = "1";
             }
 
             if (_radio != null) {
@@ -1608,7 +1608,7 @@ namespace IXVALIN
                     }
                 }
 
-                if (splitOn) offset_RIT_force_front_panel_reset = "1";
+                if (splitOn) splitFlag = "1";
             }
 			
             if (_radio != null) {	
@@ -1616,52 +1616,52 @@ namespace IXVALIN
                 if	(_radio.GetDropdown("Mode") == "DATA" || _radio.GetDropdown("Mode") == "DATA-R") {
                     switch (_radio.GetDropdown("Data Mode")) {
                         case "DATA":
-                            fifteen = "0";	
+                            dataSubMode = "0";	
                             break;			
                         case "AFSK":
-                            fifteen = "1";	
+                            dataSubMode = "1";	
                             break;			
                         case "FSK":
-                            fifteen = "2";	
+                            dataSubMode = "2";	
                             break;			
                         case "PSK":
-                            fifteen = "3";	
+                            dataSubMode = "3";	
                             break;									
                     }			
                 }
             }
 
-            tmp_Mode = "2";
+            modeDigit = "2";
             if (_radio != null)
             {
                 switch (_radio.GetDropdown("Mode"))
                 {
                     case "AM":
-                        tmp_Mode = "5";
+                        modeDigit = "5";
                         break;
                     case "FM":
-                        tmp_Mode = "4";
+                        modeDigit = "4";
                         break;
                     case "LSB":
-                        tmp_Mode = "1";
+                        modeDigit = "1";
                         break;
                     case "USB":
-                        tmp_Mode = "2";
+                        modeDigit = "2";
                         break;
                     case "CW":
-                        tmp_Mode = "3";
+                        modeDigit = "3";
                         break;
                     case "DATA":
-                        tmp_Mode = "6";
+                        modeDigit = "6";
                         break;
                     case "DATA-R":
-                        tmp_Mode = "9";
+                        modeDigit = "9";
                         break;
                     case "CW-R":
-                        tmp_Mode = "7";
+                        modeDigit = "7";
                         break;
                     default:
-                        tmp_Mode = "2";
+                        modeDigit = "2";
                         break;
                 }
             }
@@ -1672,7 +1672,7 @@ namespace IXVALIN
             // value longer than its slot shifts all later fields and the host will misread them.
             // Example: 14.074 MHz in USB, receiving, no split, gives "IF00014074000     +000000
             // 000200000 1 ;" style framing with the digits in those slots.
-            return "IF" + freq + "     +000000 00" + first_zero + tmp_Mode + "00" + offset_RIT_force_front_panel_reset + "0" + fifteen + "1 ;";
+            return "IF" + freq + "     +000000 00" + txFlag + modeDigit + "00" + splitFlag + "0" + dataSubMode + "1 ;";
         }
 
         private string GenerateFW_RSP(bool sub)
