@@ -43,13 +43,13 @@ namespace IXVALIN
         private object vPortLock = new object();
 
         public volatile int UpDnStepSize = 10;
-        private int tmpzystep = 1;
-        private double tmpzyfreq = 0;
+        private int stepCount = 1;
+        private double newFrequency = 0;
         
-        private double lastzyfreq = 0;
-        private double tmpzybfreq = 0;
+        private double lastFrequency = 0;
+        private double newFrequencyB = 0;
 
-        private double lastzybfreq = 0;
+        private double lastFrequencyB = 0;
         private DateTime lastfreqchange = DateTime.MinValue;
         
         private object lockcmdsToSent = new object();
@@ -644,20 +644,20 @@ namespace IXVALIN
                         // step size 10: DN5 moves down 500 Hz, DN moves down 100 Hz.
                         if (read.Length > 2 && Numeric.IsNumeric(read[2].ToString()) && Numeric.ToInt(read[2].ToString()) > 1)
                         {
-                            tmpzystep = Numeric.ToInt(read[2].ToString());
+                            stepCount = Numeric.ToInt(read[2].ToString());
                             // Uses the radio's last reported frequency, not the last value sent,
                             // so fast repeated steps can stack on a stale base; this line requires
                             // _radio to be set.
-                            tmpzyfreq = Numeric.ToDouble(_radio.RadioState.frequency) - (UpDnStepSize * (tmpzystep * 10));
+                            newFrequency = Numeric.ToDouble(_radio.RadioState.frequency) - (UpDnStepSize * (stepCount * 10));
 
-                            SetFrequency(tmpzyfreq.ToString());
+                            SetFrequency(newFrequency.ToString());
                         }
                         else
                         {
-                            tmpzystep = 10;
-                            tmpzyfreq = Numeric.ToDouble(_radio.RadioState.frequency) - (UpDnStepSize * tmpzystep);
+                            stepCount = 10;
+                            newFrequency = Numeric.ToDouble(_radio.RadioState.frequency) - (UpDnStepSize * stepCount);
 
-                            SetFrequency(tmpzyfreq.ToString());
+                            SetFrequency(newFrequency.ToString());
                         }
                         break;
                     case "DT":
@@ -1211,17 +1211,17 @@ namespace IXVALIN
                         //change frequency +10hZ / 3Khz
                         if (read.Length > 2 && Numeric.IsNumeric(read[2].ToString()) && Numeric.ToInt(read[2].ToString()) > 1)
                         {
-                            tmpzystep = Numeric.ToInt(read[2].ToString());
-                            tmpzyfreq = Numeric.ToDouble(_radio.RadioState.frequency) + (UpDnStepSize * (tmpzystep * 10));
+                            stepCount = Numeric.ToInt(read[2].ToString());
+                            newFrequency = Numeric.ToDouble(_radio.RadioState.frequency) + (UpDnStepSize * (stepCount * 10));
 
-                            SetFrequency(tmpzyfreq.ToString());
+                            SetFrequency(newFrequency.ToString());
                         }
                         else
                         {
-                            tmpzystep = 10;
-                            tmpzyfreq = Numeric.ToDouble(_radio.RadioState.frequency) + (UpDnStepSize * tmpzystep);
+                            stepCount = 10;
+                            newFrequency = Numeric.ToDouble(_radio.RadioState.frequency) + (UpDnStepSize * stepCount);
 
-                            SetFrequency(tmpzyfreq.ToString());
+                            SetFrequency(newFrequency.ToString());
                         }
                         break;
                     case "VX": //PowerSDR? - no such command
@@ -1262,10 +1262,10 @@ namespace IXVALIN
                     case "Z9":
                         // Zn and Yn step by UpDnStepSize times n; U0 and D0 step by UpDnStepSize
                         // times 3. Example with step size 10: Z4 adds 40 Hz, D0 subtracts 30 Hz.
-                        tmpzystep = Numeric.ToInt(read[1].ToString());
-                        if (read[0].ToString().ToUpper() == "U") tmpzystep = 3;
-                        tmpzyfreq = Numeric.ToDouble(_radio.RadioState.frequency) + (UpDnStepSize * tmpzystep);
-                        SetFrequency(tmpzyfreq.ToString());
+                        stepCount = Numeric.ToInt(read[1].ToString());
+                        if (read[0].ToString().ToUpper() == "U") stepCount = 3;
+                        newFrequency = Numeric.ToDouble(_radio.RadioState.frequency) + (UpDnStepSize * stepCount);
+                        SetFrequency(newFrequency.ToString());
                         break;
                     case "D0":
                     case "Y1":
@@ -1277,10 +1277,10 @@ namespace IXVALIN
                     case "Y7":
                     case "Y8":
                     case "Y9":
-                        tmpzystep = Numeric.ToInt(read[1].ToString());
-                        if (read[0].ToString().ToUpper() == "D") tmpzystep = 3;
-                        tmpzyfreq = Numeric.ToDouble(_radio.RadioState.frequency) - (UpDnStepSize * tmpzystep);
-                        SetFrequency(tmpzyfreq.ToString());
+                        stepCount = Numeric.ToInt(read[1].ToString());
+                        if (read[0].ToString().ToUpper() == "D") stepCount = 3;
+                        newFrequency = Numeric.ToDouble(_radio.RadioState.frequency) - (UpDnStepSize * stepCount);
+                        SetFrequency(newFrequency.ToString());
                         break;
                     default:
                         OnInfo("UNKOWN: " + readUpper);
@@ -1295,15 +1295,15 @@ namespace IXVALIN
                     case 'U':
                     case 'Z':
                         // A single U/Z or D/Y steps by exactly one UpDnStepSize.
-                        tmpzystep = 1;
-                        tmpzyfreq = Numeric.ToDouble(_radio.RadioState.frequency) + (UpDnStepSize * tmpzystep);
-                        SetFrequency(tmpzyfreq.ToString());
+                        stepCount = 1;
+                        newFrequency = Numeric.ToDouble(_radio.RadioState.frequency) + (UpDnStepSize * stepCount);
+                        SetFrequency(newFrequency.ToString());
                         break;
                     case 'D':
                     case 'Y':
-                        tmpzystep = 1;
-                        tmpzyfreq = Numeric.ToDouble(_radio.RadioState.frequency) - (UpDnStepSize * tmpzystep);
-                        SetFrequency(tmpzyfreq.ToString());
+                        stepCount = 1;
+                        newFrequency = Numeric.ToDouble(_radio.RadioState.frequency) - (UpDnStepSize * stepCount);
+                        SetFrequency(newFrequency.ToString());
                         break;
                 }
             }
@@ -1758,28 +1758,28 @@ namespace IXVALIN
 
         private void SetFrequency(string freq)
         {
-            tmpzyfreq = Numeric.ToDouble(freq);
+            newFrequency = Numeric.ToDouble(freq);
             // A repeated identical frequency is dropped unless more than one second has passed
             // since the last accepted change, so a stream of the same step from the host does not
             // flood the queue. The timestamp is shared with VFO B, so a change on either VFO
             // resets the window for both.
-            if (lastzyfreq != tmpzyfreq || (DateTime.Now - lastfreqchange).TotalSeconds > 1)
+            if (lastFrequency != newFrequency || (DateTime.Now - lastfreqchange).TotalSeconds > 1)
             {
                 lastfreqchange = DateTime.Now;
-                lastzyfreq = tmpzyfreq;
+                lastFrequency = newFrequency;
                 SetCommand("freq", "freq", freq);
             }
         }
 
         private void SetFrequencyB(string freq)
         {
-            tmpzybfreq = Numeric.ToDouble(freq);
+            newFrequencyB = Numeric.ToDouble(freq);
             // Same one-second dedupe as VFO A, keyed on the last VFO B value but sharing
             // lastfreqchange with VFO A.
-            if (lastzybfreq != tmpzybfreq || (DateTime.Now - lastfreqchange).TotalSeconds > 1)
+            if (lastFrequencyB != newFrequencyB || (DateTime.Now - lastfreqchange).TotalSeconds > 1)
             {
                 lastfreqchange = DateTime.Now;
-                lastzybfreq = tmpzybfreq;
+                lastFrequencyB = newFrequencyB;
                 SetCommand("freqb", "freqb", freq);
             }
         }
