@@ -1450,9 +1450,7 @@ namespace IXVALIN
             // result truncates toward zero. OldRange of zero divides by zero; the only caller
             // makes the old maximum greater than the value first, which keeps OldRange above zero
             // when the value is not negative.
-            int NewValue = (((OldValue - OldMin) * NewRange) / OldRange) + NewMin;
-
-            return NewValue;
+            return (((OldValue - OldMin) * NewRange) / OldRange) + NewMin;
         }
 
         private string GenerateAN_RSP()
