@@ -1727,23 +1727,23 @@ namespace IXVALIN
             int val = Numeric.ToInt(CommaSeparatedValues.ElementAt(sm, 1));
             //Values from 0-15 (13-18 are used when the receiver input is approaching 
             //strong signal levels. 16-30 are used for strong signal levels.)
-            int val2 = Numeric.ToInt(CommaSeparatedValues.ElementAt(sm, 2));
+            int maximum = Numeric.ToInt(CommaSeparatedValues.ElementAt(sm, 2));
             //make sure the maximum is above the value
-            while (val2 <= val)
+            while (maximum <= val)
             {
-                val2++;
+                maximum++;
             }
 
             // Scales the raw S-meter value into the K3 range 0..15 by integer division. Example:
             // val 7 with maximum 14 gives (7*15)/14 = 7; val 14 with maximum 15 gives 14.
-            int max = GetNewValueFromNewRange(val, val2, 0, 15, 0);
+            int scaled = GetNewValueFromNewRange(val, maximum, 0, 15, 0);
 
             //KX3?
             if (K3Mode == K3Modes.K31)
-                max = GetNewValueFromNewRange(val, val2, 0, 21, 0);
+                scaled = GetNewValueFromNewRange(val, maximum, 0, 21, 0);
 
-            if (sub) return "SM$" + (max.ToString().PadLeft(4, '0')) + ";";
-            else return "SM" + (max.ToString().PadLeft(4, '0')) + ";";
+            if (sub) return "SM$" + (scaled.ToString().PadLeft(4, '0')) + ";";
+            else return "SM" + (scaled.ToString().PadLeft(4, '0')) + ";";
         }
 
         /// <summary>
