@@ -37,7 +37,7 @@ namespace RalsaRex
         }
 
         /// <summary>
-        /// The key is issued by the sign-in service, which is not rebuilt: there is none.
+        /// The key is issued by the sign-in service, which this client does not reach, so it is empty.
         /// </summary>
         public static string GetApiKey()
         {
@@ -45,8 +45,8 @@ namespace RalsaRex
         }
 
         /// <summary>
-        /// Stand-in for the sign-in service's presence report: that service is not rebuilt and
-        /// the code names no address for it, so there is no server to tell and nothing is sent.
+        /// The sign-in service's presence report: the client knows no address for that service,
+        /// so there is no server to tell and nothing is sent.
         /// </summary>
         public static void LogUserOnline(string username, string md5Password, out string error, string orbId)
         {
