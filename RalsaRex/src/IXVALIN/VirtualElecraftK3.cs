@@ -43,13 +43,13 @@ namespace IXVALIN
         private object vPortLock = new object();
 
         public volatile int UpDnStepSize = 10;
-        private int tmpzystep = 1;
-        private double tmpzyfreq = 0;
+        private int stepCount = 1;
+        private double newFrequency = 0;
         
-        private double lastzyfreq = 0;
-        private double tmpzybfreq = 0;
+        private double lastFrequency = 0;
+        private double newFrequencyB = 0;
 
-        private double lastzybfreq = 0;
+        private double lastFrequencyB = 0;
         private DateTime lastfreqchange = DateTime.MinValue;
         
         private object lockcmdsToSent = new object();
@@ -644,20 +644,20 @@ namespace IXVALIN
                         // step size 10: DN5 moves down 500 Hz, DN moves down 100 Hz.
                         if (read.Length > 2 && Numeric.IsNumeric(read[2].ToString()) && Numeric.ToInt(read[2].ToString()) > 1)
                         {
-                            tmpzystep = Numeric.ToInt(read[2].ToString());
+                            stepCount = Numeric.ToInt(read[2].ToString());
                             // Uses the radio's last reported frequency, not the last value sent,
                             // so fast repeated steps can stack on a stale base; this line requires
                             // _radio to be set.
-                            tmpzyfreq = Numeric.ToDouble(_radio.RadioState.frequency) - (UpDnStepSize * (tmpzystep * 10));
+                            newFrequency = Numeric.ToDouble(_radio.RadioState.frequency) - (UpDnStepSize * (stepCount * 10));
 
-                            SetFrequency(tmpzyfreq.ToString());
+                            SetFrequency(newFrequency.ToString());
                         }
                         else
                         {
-                            tmpzystep = 10;
-                            tmpzyfreq = Numeric.ToDouble(_radio.RadioState.frequency) - (UpDnStepSize * tmpzystep);
+                            stepCount = 10;
+                            newFrequency = Numeric.ToDouble(_radio.RadioState.frequency) - (UpDnStepSize * stepCount);
 
-                            SetFrequency(tmpzyfreq.ToString());
+                            SetFrequency(newFrequency.ToString());
                         }
                         break;
                     case "DT":
@@ -1211,17 +1211,17 @@ namespace IXVALIN
                         //change frequency +10hZ / 3Khz
                         if (read.Length > 2 && Numeric.IsNumeric(read[2].ToString()) && Numeric.ToInt(read[2].ToString()) > 1)
                         {
-                            tmpzystep = Numeric.ToInt(read[2].ToString());
-                            tmpzyfreq = Numeric.ToDouble(_radio.RadioState.frequency) + (UpDnStepSize * (tmpzystep * 10));
+                            stepCount = Numeric.ToInt(read[2].ToString());
+                            newFrequency = Numeric.ToDouble(_radio.RadioState.frequency) + (UpDnStepSize * (stepCount * 10));
 
-                            SetFrequency(tmpzyfreq.ToString());
+                            SetFrequency(newFrequency.ToString());
                         }
                         else
                         {
-                            tmpzystep = 10;
-                            tmpzyfreq = Numeric.ToDouble(_radio.RadioState.frequency) + (UpDnStepSize * tmpzystep);
+                            stepCount = 10;
+                            newFrequency = Numeric.ToDouble(_radio.RadioState.frequency) + (UpDnStepSize * stepCount);
 
-                            SetFrequency(tmpzyfreq.ToString());
+                            SetFrequency(newFrequency.ToString());
                         }
                         break;
                     case "VX": //PowerSDR? - no such command
@@ -1262,10 +1262,10 @@ namespace IXVALIN
                     case "Z9":
                         // Zn and Yn step by UpDnStepSize times n; U0 and D0 step by UpDnStepSize
                         // times 3. Example with step size 10: Z4 adds 40 Hz, D0 subtracts 30 Hz.
-                        tmpzystep = Numeric.ToInt(read[1].ToString());
-                        if (read[0].ToString().ToUpper() == "U") tmpzystep = 3;
-                        tmpzyfreq = Numeric.ToDouble(_radio.RadioState.frequency) + (UpDnStepSize * tmpzystep);
-                        SetFrequency(tmpzyfreq.ToString());
+                        stepCount = Numeric.ToInt(read[1].ToString());
+                        if (read[0].ToString().ToUpper() == "U") stepCount = 3;
+                        newFrequency = Numeric.ToDouble(_radio.RadioState.frequency) + (UpDnStepSize * stepCount);
+                        SetFrequency(newFrequency.ToString());
                         break;
                     case "D0":
                     case "Y1":
@@ -1277,10 +1277,10 @@ namespace IXVALIN
                     case "Y7":
                     case "Y8":
                     case "Y9":
-                        tmpzystep = Numeric.ToInt(read[1].ToString());
-                        if (read[0].ToString().ToUpper() == "D") tmpzystep = 3;
-                        tmpzyfreq = Numeric.ToDouble(_radio.RadioState.frequency) - (UpDnStepSize * tmpzystep);
-                        SetFrequency(tmpzyfreq.ToString());
+                        stepCount = Numeric.ToInt(read[1].ToString());
+                        if (read[0].ToString().ToUpper() == "D") stepCount = 3;
+                        newFrequency = Numeric.ToDouble(_radio.RadioState.frequency) - (UpDnStepSize * stepCount);
+                        SetFrequency(newFrequency.ToString());
                         break;
                     default:
                         OnInfo("UNKOWN: " + readUpper);
@@ -1295,15 +1295,15 @@ namespace IXVALIN
                     case 'U':
                     case 'Z':
                         // A single U/Z or D/Y steps by exactly one UpDnStepSize.
-                        tmpzystep = 1;
-                        tmpzyfreq = Numeric.ToDouble(_radio.RadioState.frequency) + (UpDnStepSize * tmpzystep);
-                        SetFrequency(tmpzyfreq.ToString());
+                        stepCount = 1;
+                        newFrequency = Numeric.ToDouble(_radio.RadioState.frequency) + (UpDnStepSize * stepCount);
+                        SetFrequency(newFrequency.ToString());
                         break;
                     case 'D':
                     case 'Y':
-                        tmpzystep = 1;
-                        tmpzyfreq = Numeric.ToDouble(_radio.RadioState.frequency) - (UpDnStepSize * tmpzystep);
-                        SetFrequency(tmpzyfreq.ToString());
+                        stepCount = 1;
+                        newFrequency = Numeric.ToDouble(_radio.RadioState.frequency) - (UpDnStepSize * stepCount);
+                        SetFrequency(newFrequency.ToString());
                         break;
                 }
             }
@@ -1450,9 +1450,7 @@ namespace IXVALIN
             // result truncates toward zero. OldRange of zero divides by zero; the only caller
             // makes the old maximum greater than the value first, which keeps OldRange above zero
             // when the value is not negative.
-            int NewValue = (((OldValue - OldMin) * NewRange) / OldRange) + NewMin;
-
-            return NewValue;
+            return (((OldValue - OldMin) * NewRange) / OldRange) + NewMin;
         }
 
         private string GenerateAN_RSP()
@@ -1575,10 +1573,10 @@ namespace IXVALIN
         private string GenerateIF_RSP()
         {
             string freq = "0";
-            string first_zero = "0"; //tx
-            string offset_RIT_force_front_panel_reset = "0"; //split 
-            string fifteen = "0";
-            string tmp_Mode = "2"; //default USB
+            string txFlag = "0";
+            string splitFlag = "0";
+            string dataSubMode = "0";
+            string modeDigit = "2"; //default USB
 
             if (_radio != null)
             {
@@ -1586,8 +1584,8 @@ namespace IXVALIN
             }
 
             if (_radio != null){
-                if	(Numeric.ToBool(_radio.GetButton("TX"))) first_zero = "1";
-                else if (Numeric.ToBool(_radio.GetButton("TXd"))) first_zero = "1";
+                if	(Numeric.ToBool(_radio.GetButton("TX"))) txFlag = "1";
+                else if (Numeric.ToBool(_radio.GetButton("TXd"))) txFlag = "1";
             }
 
             if (_radio != null) {
@@ -1608,7 +1606,7 @@ namespace IXVALIN
                     }
                 }
 
-                if (splitOn) offset_RIT_force_front_panel_reset = "1";
+                if (splitOn) splitFlag = "1";
             }
 			
             if (_radio != null) {	
@@ -1616,52 +1614,52 @@ namespace IXVALIN
                 if	(_radio.GetDropdown("Mode") == "DATA" || _radio.GetDropdown("Mode") == "DATA-R") {
                     switch (_radio.GetDropdown("Data Mode")) {
                         case "DATA":
-                            fifteen = "0";	
+                            dataSubMode = "0";	
                             break;			
                         case "AFSK":
-                            fifteen = "1";	
+                            dataSubMode = "1";	
                             break;			
                         case "FSK":
-                            fifteen = "2";	
+                            dataSubMode = "2";	
                             break;			
                         case "PSK":
-                            fifteen = "3";	
+                            dataSubMode = "3";	
                             break;									
                     }			
                 }
             }
 
-            tmp_Mode = "2";
+            modeDigit = "2";
             if (_radio != null)
             {
                 switch (_radio.GetDropdown("Mode"))
                 {
                     case "AM":
-                        tmp_Mode = "5";
+                        modeDigit = "5";
                         break;
                     case "FM":
-                        tmp_Mode = "4";
+                        modeDigit = "4";
                         break;
                     case "LSB":
-                        tmp_Mode = "1";
+                        modeDigit = "1";
                         break;
                     case "USB":
-                        tmp_Mode = "2";
+                        modeDigit = "2";
                         break;
                     case "CW":
-                        tmp_Mode = "3";
+                        modeDigit = "3";
                         break;
                     case "DATA":
-                        tmp_Mode = "6";
+                        modeDigit = "6";
                         break;
                     case "DATA-R":
-                        tmp_Mode = "9";
+                        modeDigit = "9";
                         break;
                     case "CW-R":
-                        tmp_Mode = "7";
+                        modeDigit = "7";
                         break;
                     default:
-                        tmp_Mode = "2";
+                        modeDigit = "2";
                         break;
                 }
             }
@@ -1672,7 +1670,7 @@ namespace IXVALIN
             // value longer than its slot shifts all later fields and the host will misread them.
             // Example: 14.074 MHz in USB, receiving, no split, gives "IF00014074000     +000000
             // 000200000 1 ;" style framing with the digits in those slots.
-            return "IF" + freq + "     +000000 00" + first_zero + tmp_Mode + "00" + offset_RIT_force_front_panel_reset + "0" + fifteen + "1 ;";
+            return "IF" + freq + "     +000000 00" + txFlag + modeDigit + "00" + splitFlag + "0" + dataSubMode + "1 ;";
         }
 
         private string GenerateFW_RSP(bool sub)
@@ -1729,23 +1727,23 @@ namespace IXVALIN
             int val = Numeric.ToInt(CommaSeparatedValues.ElementAt(sm, 1));
             //Values from 0-15 (13-18 are used when the receiver input is approaching 
             //strong signal levels. 16-30 are used for strong signal levels.)
-            int val2 = Numeric.ToInt(CommaSeparatedValues.ElementAt(sm, 2));
+            int maximum = Numeric.ToInt(CommaSeparatedValues.ElementAt(sm, 2));
             //make sure the maximum is above the value
-            while (val2 <= val)
+            while (maximum <= val)
             {
-                val2++;
+                maximum++;
             }
 
             // Scales the raw S-meter value into the K3 range 0..15 by integer division. Example:
             // val 7 with maximum 14 gives (7*15)/14 = 7; val 14 with maximum 15 gives 14.
-            int max = GetNewValueFromNewRange(val, val2, 0, 15, 0);
+            int scaled = GetNewValueFromNewRange(val, maximum, 0, 15, 0);
 
             //KX3?
             if (K3Mode == K3Modes.K31)
-                max = GetNewValueFromNewRange(val, val2, 0, 21, 0);
+                scaled = GetNewValueFromNewRange(val, maximum, 0, 21, 0);
 
-            if (sub) return "SM$" + (max.ToString().PadLeft(4, '0')) + ";";
-            else return "SM" + (max.ToString().PadLeft(4, '0')) + ";";
+            if (sub) return "SM$" + (scaled.ToString().PadLeft(4, '0')) + ";";
+            else return "SM" + (scaled.ToString().PadLeft(4, '0')) + ";";
         }
 
         /// <summary>
@@ -1758,28 +1756,28 @@ namespace IXVALIN
 
         private void SetFrequency(string freq)
         {
-            tmpzyfreq = Numeric.ToDouble(freq);
+            newFrequency = Numeric.ToDouble(freq);
             // A repeated identical frequency is dropped unless more than one second has passed
             // since the last accepted change, so a stream of the same step from the host does not
             // flood the queue. The timestamp is shared with VFO B, so a change on either VFO
             // resets the window for both.
-            if (lastzyfreq != tmpzyfreq || (DateTime.Now - lastfreqchange).TotalSeconds > 1)
+            if (lastFrequency != newFrequency || (DateTime.Now - lastfreqchange).TotalSeconds > 1)
             {
                 lastfreqchange = DateTime.Now;
-                lastzyfreq = tmpzyfreq;
+                lastFrequency = newFrequency;
                 SetCommand("freq", "freq", freq);
             }
         }
 
         private void SetFrequencyB(string freq)
         {
-            tmpzybfreq = Numeric.ToDouble(freq);
+            newFrequencyB = Numeric.ToDouble(freq);
             // Same one-second dedupe as VFO A, keyed on the last VFO B value but sharing
             // lastfreqchange with VFO A.
-            if (lastzybfreq != tmpzybfreq || (DateTime.Now - lastfreqchange).TotalSeconds > 1)
+            if (lastFrequencyB != newFrequencyB || (DateTime.Now - lastfreqchange).TotalSeconds > 1)
             {
                 lastfreqchange = DateTime.Now;
-                lastzybfreq = tmpzybfreq;
+                lastFrequencyB = newFrequencyB;
                 SetCommand("freqb", "freqb", freq);
             }
         }
