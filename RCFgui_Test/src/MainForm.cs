@@ -521,19 +521,19 @@ namespace RCFgui_Test
         /// roughly 10 seconds, then calls the thread-safe method anyway. If the handle still does
         /// not exist, that call does nothing.
         /// </summary>
-        private void LookupOrbDetailsWhenReady(object sender)
+        private void LookupOrbDetailsWhenReady(object state)
         {
-            bool q = false;
-            int rTtl = 0;
-            while (!q)
+            bool ready = false;
+            int polls = 0;
+            while (!ready)
             {
                 Thread.Sleep(10);
-                q = IsSafeToInvoke;
-                if (rTtl > 1000)
+                ready = IsSafeToInvoke;
+                if (polls > 1000)
                 {
-                    q = true;
+                    ready = true;
                 }
-                rTtl++;
+                polls++;
             }
             LookupOrbDetailsThreadSafe();
         } // END FUNC
@@ -552,19 +552,19 @@ namespace RCFgui_Test
                     return;
                 }
 
-                ProgressDialog _progressDlg = new ProgressDialog(this, FormStartPosition.CenterScreen);
-                _progressDlg.StartPosition = FormStartPosition.CenterScreen;
-                _progressDlg.Owner = this;
-                _progressDlg.Text = "Loading Remote Details";
-                _progressDlg.SetInfo("Looking up Remote Details for '" + RemoteToLookup + "'.");
-                _progressDlg.SetMax(100);
-                _progressDlg.Simulate(5);
-                _progressDlg.SimulateStart();
-                _progressDlg.Show(this);
-                _progressDlg.Update();
+                ProgressDialog progressDlg = new ProgressDialog(this, FormStartPosition.CenterScreen);
+                progressDlg.StartPosition = FormStartPosition.CenterScreen;
+                progressDlg.Owner = this;
+                progressDlg.Text = "Loading Remote Details";
+                progressDlg.SetInfo("Looking up Remote Details for '" + RemoteToLookup + "'.");
+                progressDlg.SetMax(100);
+                progressDlg.Simulate(5);
+                progressDlg.SimulateStart();
+                progressDlg.Show(this);
+                progressDlg.Update();
                 Thread t = new Thread(() =>
                 {
-                    LookupOrbDetailsThread(_progressDlg);
+                    LookupOrbDetailsThread(progressDlg);
                 });
                 // A background thread does not keep the process alive if the user exits during the
                 // lookup.
@@ -579,7 +579,7 @@ namespace RCFgui_Test
         /// Domain, Port, VoipPort and Unicode before the connect is queued, so the radio window is
         /// titled with the remote's name.
         /// </summary>
-        private void LookupOrbDetailsThread(ProgressDialog _progressDlg)
+        private void LookupOrbDetailsThread(ProgressDialog progressDlg)
         {
             XmlDocument doc = API.GetOrbDetails(RemoteToLookup);
             if (doc != null)
@@ -590,14 +590,14 @@ namespace RCFgui_Test
                 _dlgPort = orb.GetInt("Port");
                 _dlgVoipPort = orb.GetInt("VoipPort");
                 _dlgUnicode = orb.GetBool("Unicode");
-                _progressDlg.SimulateStop();
-                _progressDlg.CloseSafe();
+                progressDlg.SimulateStop();
+                progressDlg.CloseSafe();
                 ThreadPool.QueueUserWorkItem(new WaitCallback(ConnectToRemoteWhenReady));
             }
             else
             {
-                _progressDlg.SimulateStop();
-                _progressDlg.CloseSafe();
+                progressDlg.SimulateStop();
+                progressDlg.CloseSafe();
                 // A null document is treated as no results; the message box is shown from this
                 // background thread without an owner.
                 MessageBox.Show("Search for '" + RemoteToLookup + "' returned no results.");
@@ -609,19 +609,19 @@ namespace RCFgui_Test
         /// Same handle wait as LookupOrbDetailsWhenReady: 10 ms polls, at most 1002 of them, then
         /// the connect is posted to the UI thread.
         /// </summary>
-        private void ConnectToRemoteWhenReady(object sender)
+        private void ConnectToRemoteWhenReady(object state)
         {
-            bool q = false;
-            int rTtl = 0;
-            while (!q)
+            bool ready = false;
+            int polls = 0;
+            while (!ready)
             {
                 Thread.Sleep(10);
-                q = IsSafeToInvoke;
-                if (rTtl > 1000)
+                ready = IsSafeToInvoke;
+                if (polls > 1000)
                 {
-                    q = true;
+                    ready = true;
                 }
-                rTtl++;
+                polls++;
             }
             ConnectToRemoteThreadSafe();
         } // END FUNC
