@@ -66,7 +66,7 @@ namespace RCFgui_Test
         private delegate void ObjectParameterDelegate(object sender);
         private delegate void ObjectEventParameterDelegate(object sender, EventArgs e);
         private delegate void ObjectItemDataParameterDelegate(object sender, ItemDataEventArgs e);
-        private delegate void ObjectElapsedEventArgsDeleate(object sender, ElapsedEventArgs e);
+        private delegate void ObjectElapsedEventArgsDelegate(object sender, ElapsedEventArgs e);
 
         /// <summary>
         /// BeginInvoke needs a live window handle, so the marshaling handlers check this first.
@@ -423,14 +423,14 @@ namespace RCFgui_Test
             bool status = false;
             message = "";
             // check flash ActiveX for IE 64-bit
-            Microsoft.Win32.RegistryKey uninstallKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Macromedia\FlashPlayerActiveX");
-            if (uninstallKey != null)
+            Microsoft.Win32.RegistryKey flashKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Macromedia\FlashPlayerActiveX");
+            if (flashKey != null)
                 return true;
             else
             {
                 // check flash ActiveX for IE 32-bit
-                uninstallKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Macromedia\FlashPlayer");
-                if (uninstallKey != null) return true;
+                flashKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Macromedia\FlashPlayer");
+                if (flashKey != null) return true;
                 message = "Adobe Flash Player (ActiveX) is not installed.";
                 return status;
             }
@@ -1089,15 +1089,15 @@ namespace RCFgui_Test
                 }
 
                 // Check size
-                int _left = SystemInformation.VirtualScreen.Left;
-                int _top = SystemInformation.VirtualScreen.Top;
+                int screenLeft = SystemInformation.VirtualScreen.Left;
+                int screenTop = SystemInformation.VirtualScreen.Top;
 
                 // Only the top-left corner is checked against the whole virtual desktop. A
                 // position saved on a monitor no longer attached, such as left 2500 on a desktop
                 // spanning 0 to 1920, centers the window instead. Width and height are applied
                 // either way.
-                if (left < _left || left >= SystemInformation.VirtualScreen.Right) CenterToScreen();
-                else if (top < _top || top >= SystemInformation.VirtualScreen.Bottom) CenterToScreen();
+                if (left < screenLeft || left >= SystemInformation.VirtualScreen.Right) CenterToScreen();
+                else if (top < screenTop || top >= SystemInformation.VirtualScreen.Bottom) CenterToScreen();
                 else Location = new Point(left, top);
 
                 this.Width = width;
@@ -1226,11 +1226,11 @@ namespace RCFgui_Test
         /// when the user picked a file and the download finished without error or cancel; the saved
         /// file is then started. A cancelled save dialog returns false.
         /// </summary>
-        private bool DownloadFileAs(string adress)
+        private bool DownloadFileAs(string address)
         {
             using (SaveFileDialog save = new SaveFileDialog())
             {
-                save.FileName = Path.GetFileName(adress);
+                save.FileName = Path.GetFileName(address);
                 if (save.ShowDialog(this) == DialogResult.OK)
                 {
                     // Reset before each download because the completion handlers only ever set
@@ -1242,7 +1242,7 @@ namespace RCFgui_Test
                     {
                         try
                         {
-                            pd.Text = "Downloading: " + Path.GetFileName(adress);
+                            pd.Text = "Downloading: " + Path.GetFileName(address);
                             // The bar's maximum is 18 × 1024 × 1024 = 18874368, and it is fed raw
                             // byte counts.
                             pd.SetMax(18874368);
@@ -1260,7 +1260,7 @@ namespace RCFgui_Test
                                     // the UI thread's synchronization context. They run only when
                                     // DoEvents below pumps messages, and without that
                                     // downloadComplete would never become true.
-                                    wclient.DownloadFileAsync(new Uri(adress), save.FileName);
+                                    wclient.DownloadFileAsync(new Uri(address), save.FileName);
                                     // Wait until the download is complete ...
                                     bool waitingForDownload = true;
                                     while (waitingForDownload)
@@ -1354,19 +1354,19 @@ namespace RCFgui_Test
                     // name count as the same entry. The match is a substring test against the
                     // whole file text; the entry then moved is the one that starts with the key,
                     // so another host ending in the same text stays.
-                    string cString_a = _dlgHost + " | " + _dlgPort.ToString() + " | " + _dlgVoipPort.ToString() + " | " + _dlgUnicode.ToString();
+                    string entryKey = _dlgHost + " | " + _dlgPort.ToString() + " | " + _dlgVoipPort.ToString() + " | " + _dlgUnicode.ToString();
                     string text = File.ReadAllText(_historyFile);
                     string[] history = CommaSeparatedValues.Split(text);
                     string[] newHistory = new string[10];
                     // Not present: the new entry goes first and at most nine old ones follow, so
                     // the oldest drops off. With ten entries A..J, connecting to K gives K, A..I.
-                    if (!text.Contains(cString_a))
+                    if (!text.Contains(entryKey))
                     {
                         // add it ...
-                        int i_b = history.Length;
-                        if (history.Length > 9) i_b = 9;
-                        newHistory[0] = cString_a + " | " + Uri.EscapeDataString(_dlgRemoteName);
-                        for (int i = 0; i < i_b; i++)
+                        int kept = history.Length;
+                        if (history.Length > 9) kept = 9;
+                        newHistory[0] = entryKey + " | " + Uri.EscapeDataString(_dlgRemoteName);
+                        for (int i = 0; i < kept; i++)
                         {
                             if(history[i].Length > 0) newHistory[i+1] = history[i].TrimEnd('|');
                         }
@@ -1374,16 +1374,16 @@ namespace RCFgui_Test
                     else
                     {
                         // move it to top position ...
-                        newHistory[0] = cString_a + " | " + Uri.EscapeDataString(_dlgRemoteName);
-                        int i_b = 0;
-                        foreach (string history_item in history)
+                        newHistory[0] = entryKey + " | " + Uri.EscapeDataString(_dlgRemoteName);
+                        int kept = 0;
+                        foreach (string entry in history)
                         {
                             // Present: the other entries keep their order below the new first one.
                             // With A, B, C, D, reconnecting to C gives C, A, B, D.
-                            if (!history_item.StartsWith(cString_a) && (i_b < 9)) // place at 0 and move down 0 - 9
+                            if (!entry.StartsWith(entryKey) && (kept < 9)) // place at 0 and move down 0 - 9
                             {
-                                newHistory[i_b + 1] = history_item.TrimEnd('|');
-                                i_b++;
+                                newHistory[kept + 1] = entry.TrimEnd('|');
+                                kept++;
                             }
                         }
                     }
@@ -1664,7 +1664,7 @@ namespace RCFgui_Test
                     return;
                 }
 
-                string RemoteName = _dlgRemoteName;
+                string remoteName = _dlgRemoteName;
                 // close the window
                 if (_flRadioWindow != null)
                 {
@@ -1673,14 +1673,14 @@ namespace RCFgui_Test
                     _flRadioWindow = null;
                     _flConnecting = false;
                     // Closing the window clears the remote's name; the retry keeps it.
-                    _dlgRemoteName = RemoteName;
+                    _dlgRemoteName = remoteName;
                 }
 
                 // Long names are cut for the caption: "Station Alpha" becomes "Station...".
-                if (RemoteName.Length > 7) RemoteName = RemoteName.Substring(0, 7) + "...";
+                if (remoteName.Length > 7) remoteName = remoteName.Substring(0, 7) + "...";
 
                 if (MessageBox.Show(this, "A connection could not be established to the remote host (" + _dlgHost + ":" + _dlgPort + "," + _dlgVoipPort + ").",
-                    "Connection Failed to " + RemoteName, 
+                    "Connection Failed to " + remoteName, 
                     MessageBoxButtons.RetryCancel, MessageBoxIcon.Error) == DialogResult.Retry) ConnectToRemote();
             }
         } // END FUNC
@@ -2274,9 +2274,9 @@ namespace RCFgui_Test
 
                             // Commas and pipes in the name are blanked so they cannot form extra
                             // fields when the item text is split on "|" again.
-                            string health_text = item_host + " | " + item_port.ToString() + " | " + item_voip_port.ToString() + " | " + item_unicode.ToString() + " | " + Uri.UnescapeDataString(item_rname).Replace(',', ' ').Replace('|', ' ');
+                            string details = item_host + " | " + item_port.ToString() + " | " + item_voip_port.ToString() + " | " + item_unicode.ToString() + " | " + Uri.UnescapeDataString(item_rname).Replace(',', ' ').Replace('|', ' ');
 
-                            HistoryDropdownItem item = new HistoryDropdownItem(item_rname, health_text);
+                            HistoryDropdownItem item = new HistoryDropdownItem(item_rname, details);
                             item.Click += new EventHandler(onRecentClick);
                             recentConnectionsToolStripMenuItem.DropDownItems.Add(item);
                         }
@@ -2412,16 +2412,16 @@ namespace RCFgui_Test
         {
             if ((_app.RadioClient != null) && _app.RadioClient.IsConnected)
             {
-                int i = 0;
-                int ii = 0;
+                int current = 0;
+                int next = 0;
                 if (_app.RadioClient.RadioState.list.ContainsKey("Mode"))
                 {
-                    i = _app.RadioClient.RadioState.GetKeyByDropdownList("Mode", _app.RadioClient.GetDropdown("Mode"));
-                    ii = i + 1;
-                    if (ii >= CommaSeparatedValues.Count(_app.RadioClient.RadioState.list["Mode"])) ii = 0;
-                    _app.RadioClient.SetDropdown("Mode", CommaSeparatedValues.ElementAt(_app.RadioClient.RadioState.list["Mode"], ii));
+                    current = _app.RadioClient.RadioState.GetKeyByDropdownList("Mode", _app.RadioClient.GetDropdown("Mode"));
+                    next = current + 1;
+                    if (next >= CommaSeparatedValues.Count(_app.RadioClient.RadioState.list["Mode"])) next = 0;
+                    _app.RadioClient.SetDropdown("Mode", CommaSeparatedValues.ElementAt(_app.RadioClient.RadioState.list["Mode"], next));
                     _app.TextToSpeech?.Say("set mode");
-                    _app.TextToSpeech?.Say(CommaSeparatedValues.ElementAt(_app.RadioClient.RadioState.list["Mode"], ii).ToCharArray());
+                    _app.TextToSpeech?.Say(CommaSeparatedValues.ElementAt(_app.RadioClient.RadioState.list["Mode"], next).ToCharArray());
                 }
             }
             else
@@ -2659,8 +2659,8 @@ namespace RCFgui_Test
                 {
                     // save ext-cat.xml
                     string xml = "<?xml version=\"1.0\" encoding=\"utf-8\" ?><Radio>";
-                    bool CATEmulationEnabled = (catDlg.VirtualSerialPort != "Disabled" || catDlg.SerialPort != "Disabled") && catDlg.CATEmulationEnabled;
-                    xml += "<CATEmulationEnabled>" + CATEmulationEnabled.ToString() + "</CATEmulationEnabled>";
+                    bool emulationEnabled = (catDlg.VirtualSerialPort != "Disabled" || catDlg.SerialPort != "Disabled") && catDlg.CATEmulationEnabled;
+                    xml += "<CATEmulationEnabled>" + emulationEnabled.ToString() + "</CATEmulationEnabled>";
                     if (catDlg.VirtualSerialPort != "Disabled")
                     {
                         xml += "<VSPort>" + catDlg.VirtualSerialPort + "</VSPort>";
@@ -2768,7 +2768,7 @@ namespace RCFgui_Test
             foreach (string layout in layoutList)
             {
                 ldi = new LayoutDropdownItem(layout.Substring(layout.LastIndexOf(Path.DirectorySeparatorChar) + 1), layout);
-                ldi.Click += new EventHandler(i_Click);
+                ldi.Click += new EventHandler(layoutItem_Click);
                 restoreSavedLayoutToolStripMenuItem.DropDownItems.Add(ldi);
             }
         }
@@ -2782,7 +2782,7 @@ namespace RCFgui_Test
         /// Copies the chosen file over MainApp.LayoutFile, so it also becomes the startup layout,
         /// then rebuilds. The source path is the clicked item's ToString().
         /// </summary>
-        private void i_Click(object sender, EventArgs e)
+        private void layoutItem_Click(object sender, EventArgs e)
         {
             Console.WriteLine("Clicked:" + sender.ToString());
             this.SuspendLayout();
