@@ -420,7 +420,6 @@ namespace RCFgui_Test
         /// </summary>
         public bool IsFlashActiveXAvailable(int majorVer, out string message)
         {
-            bool status = false;
             message = "";
             // check flash ActiveX for IE 64-bit
             Microsoft.Win32.RegistryKey flashKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Macromedia\FlashPlayerActiveX");
@@ -432,7 +431,7 @@ namespace RCFgui_Test
                 flashKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Macromedia\FlashPlayer");
                 if (flashKey != null) return true;
                 message = "Adobe Flash Player (ActiveX) is not installed.";
-                return status;
+                return false;
             }
         }
         #endregion Generic Stuff
@@ -1876,7 +1875,7 @@ namespace RCFgui_Test
         {
             using (IpServerDialog iDlg = new IpServerDialog())
             {
-                DialogResult result = iDlg.ShowDialog(this);
+                iDlg.ShowDialog(this);
             }
         } // END FUNC
 
@@ -2259,7 +2258,7 @@ namespace RCFgui_Test
                 {
                     foreach (string history_item in CommaSeparatedValues.Split(text))
                     {
-                        string[] args = history_item.ToString().Split('|');
+                        string[] args = history_item.Split('|');
                         if (args.Length >= 3) {
                             string item_host = "";
                             int item_port = 4525;
@@ -2725,9 +2724,7 @@ namespace RCFgui_Test
         {
             if (font != null)
             {
-                float sizeInPoints = font.Size;
-
-                if (sizeInPoints != fontSize)
+                if (font.Size != fontSize)
                 {
                     font = new Font(
                         font.Name, fontSize, font.Style, unit, font.GdiCharSet, font.GdiVerticalFont);
@@ -2838,7 +2835,7 @@ namespace RCFgui_Test
                 FileInfo info_after = new FileInfo(MainApp.DatabaseFile);
                 long nSize = info_after.Length;
                 if (oSize > nSize)
-                    MessageBox.Show("Database shrunk from " + Math.Round((double)oSize / 1024.0 / 1024.0, 2).ToString() + "MB to " + Math.Round((double)nSize / 1024.0 / 1024.0, 2).ToString() + "MB");
+                    MessageBox.Show("Database shrunk from " + Math.Round(oSize / 1024.0 / 1024.0, 2).ToString() + "MB to " + Math.Round(nSize / 1024.0 / 1024.0, 2).ToString() + "MB");
                 else MessageBox.Show("Database Vacuum Complete.");
             }
         }
