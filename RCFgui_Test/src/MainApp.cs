@@ -1354,7 +1354,7 @@ namespace RCFgui_Test
                             catch (Exception)
                             {
                             }
-                            ExternalPAD.PinChanged += new System.IO.Ports.SerialPinChangedEventHandler(_padPort_PinChanged);
+                            ExternalPAD.PinChanged += new System.IO.Ports.SerialPinChangedEventHandler(ExternalPAD_PinChanged);
                             RadioClient.Button += new ItemDataEventHandler(RadioClient_Button);
                             RadioClient.Dropdown += new ItemDataEventHandler(RadioClient_Dropdown);
                         }
@@ -1534,9 +1534,9 @@ namespace RCFgui_Test
 
         private void BeginConnectOtherDevices()
         {
-            ComPort _catPort = null;
-            ComPort _pttPort = null;
-            ComPort _padPort = null;
+            ComPort catPort = null;
+            ComPort pttPort = null;
+            ComPort padPort = null;
 
             // The IP server is created once per connection and disposed in DisconnectOtherDevices.
             if (IpServerEnabled && HrdIpServer == null)
@@ -1577,8 +1577,8 @@ namespace RCFgui_Test
                     // name skips virtual emulation. Each one is independent of the other.
                     if (cfg.SerialPort.Length > 0)
                     {
-                        _catPort = new ComPort(cfg.SerialPort, cfg.SerialBaudRate);
-                        EmulateK3 = new VirtualElecraftK3(_catPort, RadioClient);
+                        catPort = new ComPort(cfg.SerialPort, cfg.SerialBaudRate);
+                        EmulateK3 = new VirtualElecraftK3(catPort, RadioClient);
                         EmulateK3.Info += new EventHandler(MainForm._debugWindow.OnDebugLog);
                         EmulateK3.Error += new EventHandler(MainForm._debugWindow.OnDebugLog);
                     }
@@ -1600,22 +1600,22 @@ namespace RCFgui_Test
             {
                 // The PTT detector reuses the CAT port when both name the same serial port, so the
                 // two never open it twice. A shared port keeps the CAT baud rate.
-                if (_catPort != null && _catPort.PortName == ExternalPTTComPort)
+                if (catPort != null && catPort.PortName == ExternalPTTComPort)
                 {
-                    _pttPort = _catPort;
+                    pttPort = catPort;
                 }
                 else
                 {
-                    _pttPort = new ComPort(ExternalPTTComPort, 38400);
+                    pttPort = new ComPort(ExternalPTTComPort, 38400);
                     // Only pin states matter on a dedicated port, so received bytes are read and
                     // discarded.
-                    _pttPort.DataReceived += (o, e) =>
+                    pttPort.DataReceived += (o, e) =>
                         {
-                            while (_pttPort.BytesToRead > 0)
-                                _pttPort.ReadAllBytes();
+                            while (pttPort.BytesToRead > 0)
+                                pttPort.ReadAllBytes();
                         };
                 }
-                ExternalPTT = new PTTDetect(_pttPort, ExternalPTTComPortPin, ExternalPTTUseRTS);
+                ExternalPTT = new PTTDetect(pttPort, ExternalPTTComPortPin, ExternalPTTUseRTS);
                 ExternalPTT.PTTOn += new EventHandler(ExternalPTT_PTTOn);
                 ExternalPTT.PTTOff += new EventHandler(ExternalPTT_PTTOff);
             }
@@ -1623,30 +1623,30 @@ namespace RCFgui_Test
             if (ExternalPADEnabled && ExternalPAD == null)
             {
                 // The paddle shares the CAT port first, then the PTT port, before opening its own.
-                if (_catPort != null && _catPort.PortName == ExternalPADComPort)
+                if (catPort != null && catPort.PortName == ExternalPADComPort)
                 {
-                    _padPort = _catPort;
+                    padPort = catPort;
                 }
-                else if (_pttPort != null && _pttPort.PortName == ExternalPADComPort)
+                else if (pttPort != null && pttPort.PortName == ExternalPADComPort)
                 {
-                    _padPort = _pttPort;
+                    padPort = pttPort;
                 }
                 else
                 {
-                    _padPort = new ComPort(ExternalPADComPort, 115200);
-                    _padPort.DataReceived += (o, e) =>
+                    padPort = new ComPort(ExternalPADComPort, 115200);
+                    padPort.DataReceived += (o, e) =>
                     {
-                        while (_padPort.BytesToRead > 0)
-                            _padPort.ReadAllBytes();
+                        while (padPort.BytesToRead > 0)
+                            padPort.ReadAllBytes();
                     };
                 }
-                ExternalPAD = _padPort;
+                ExternalPAD = padPort;
             }
 
             ConnectToRemoteHeadAndOtherServices();
         }
 
-        private void _padPort_PinChanged(object sender, System.IO.Ports.SerialPinChangedEventArgs e)
+        private void ExternalPAD_PinChanged(object sender, System.IO.Ports.SerialPinChangedEventArgs e)
         {
             // Pin events can arrive after the port has been closed or removed, so every exception
             // here is swallowed.
@@ -1821,7 +1821,7 @@ namespace RCFgui_Test
                         CwSideTone.StopSideToneGeneration();
                         RadioClient.Button -= new ItemDataEventHandler(RadioClient_Button);
                         RadioClient.Dropdown -= new ItemDataEventHandler(RadioClient_Dropdown);
-                        ExternalPAD.PinChanged -= new System.IO.Ports.SerialPinChangedEventHandler(_padPort_PinChanged);
+                        ExternalPAD.PinChanged -= new System.IO.Ports.SerialPinChangedEventHandler(ExternalPAD_PinChanged);
                         if (ExternalPAD.IsOpen) ExternalPAD.Close();
                         ExternalPAD = null;
                     }
