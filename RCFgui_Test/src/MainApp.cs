@@ -570,7 +570,7 @@ namespace RCFgui_Test
             string url = doc["skin"]["bgimage"].InnerText.Replace("<![CDATA[", "").Replace("]]>", "");
 
             int slashpos = skinToCopy.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
-            string imageName = skinToCopy.Substring(slashpos + 1).ToString();
+            string imageName = skinToCopy.Substring(slashpos + 1);
             int dotpos = imageName.LastIndexOf('.');
             // "Blue.xml" becomes "Blue.image" in the skin folder.
             imageName = imageName.Substring(0, dotpos) + ".image";
@@ -902,7 +902,7 @@ namespace RCFgui_Test
                 {
                     // The timer is stopped before it is disposed, so a pending callback doesn't
                     // restart it.
-                    _syncK30Timer.Change(-1, -1);
+                    _syncK30Timer.Change(Timeout.Infinite, Timeout.Infinite);
                     _syncK30Timer.Dispose();
                     _syncK30Timer = null;
                 }
@@ -1005,7 +1005,7 @@ namespace RCFgui_Test
             // The timer is created stopped, and each Radio event with the remote head enabled
             // restarts it with a one-second delay.
             if (_syncK30Timer == null)
-                _syncK30Timer = new System.Threading.Timer(new TimerCallback(K30SyncTimerCallback), null, -1, -1);
+                _syncK30Timer = new System.Threading.Timer(new TimerCallback(K30SyncTimerCallback), null, Timeout.Infinite, Timeout.Infinite);
             // The K3 check in the sync callback reads this value. It is cleared on disconnect, so
             // a later tick won't treat the link as K3.
             _radioClientRadio = e.Data;
@@ -1057,7 +1057,7 @@ namespace RCFgui_Test
                     }
                 }
 
-                syncTimer.Change(-1, -1);
+                syncTimer.Change(Timeout.Infinite, Timeout.Infinite);
             }
             catch (ObjectDisposedException)
             {
