@@ -13,7 +13,7 @@ namespace RCFgui_Test
     /// </summary>
     static class Utils
     {
-        private static WebBrowser _navigateTo = null;
+        private static WebBrowser _browser = null;
 
         /// <summary>
         /// Any platform other than macOS, Xbox or Unix counts as Windows, so every Windows NT
@@ -105,12 +105,12 @@ namespace RCFgui_Test
         /// </summary>
         public static bool OpenUrlInIE(string url)
         {
-            if (_navigateTo == null) _navigateTo = new WebBrowser();
+            if (_browser == null) _browser = new WebBrowser();
             try
             {
                 // The second argument asks for a new window, so the link opens outside this
                 // application.
-                _navigateTo.Navigate(url, true);
+                _browser.Navigate(url, true);
                 return true;
             }
             catch (Exception)
@@ -158,8 +158,6 @@ namespace RCFgui_Test
         }
         public static void Open(string file, string args = "")
         {
-            string path = file;
-
             using (Process process = new Process())
             {
                 process.StartInfo.FileName = file;
@@ -169,11 +167,9 @@ namespace RCFgui_Test
         }
         public static void Open(string folder)
         {
-            string path = folder;
-
             using (Process process = new Process())
             {
-                process.StartInfo.FileName = path;
+                process.StartInfo.FileName = folder;
                 process.StartInfo.Arguments = "";
                 process.Start();
             }
