@@ -7,14 +7,14 @@ namespace RCFgui_Test
         private Label _label;
         private TextBox _textBox;
 
-        public void AttachLabel(Label obj)
+        public void AttachLabel(Label label)
         {
-            _label = obj;
+            _label = label;
         }
 
-        public void AttachTextBox(TextBox obj)
+        public void AttachTextBox(TextBox textBox)
         {
-            _textBox = obj;
+            _textBox = textBox;
         }
 
         /// <summary>
