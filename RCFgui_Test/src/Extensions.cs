@@ -16,7 +16,7 @@ namespace RCFgui_Test
         {
             using (var stringWriter = new StringWriter())
             {
-                var xmlTextWriter = new XmlWriterSettings()
+                var settings = new XmlWriterSettings()
                 {
                     Indent = true,
                     IndentChars = "  ", // default value is two spaces
@@ -25,7 +25,7 @@ namespace RCFgui_Test
 
                 // Over a StringWriter the output takes the writer's encoding, which is UTF-16, so
                 // the declaration says utf-16 and the UTF8 setting has no effect.
-                using (XmlWriter xmlWriter = XmlWriter.Create(stringWriter, xmlTextWriter))
+                using (XmlWriter xmlWriter = XmlWriter.Create(stringWriter, settings))
                 {
                     xmlDoc.WriteTo(xmlWriter);
                     // The writer buffers its output, so flushing is needed before the builder
