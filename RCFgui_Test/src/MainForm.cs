@@ -163,9 +163,9 @@ namespace RCFgui_Test
         /// without checking it. Each call adds another subscription to every RadioClient event, so
         /// a second call makes each dialog appear twice.
         /// </summary>
-        public void Init(MainApp AppCore)
+        public void Init(MainApp app)
         {
-            _app = AppCore;
+            _app = app;
             // Without a RadioClient nothing is wired. The VoIP bar is initialised only when both
             // clients exist.
             if (_app.RadioClient != null)
@@ -2656,7 +2656,7 @@ namespace RCFgui_Test
             {
                 if (catDlg.ShowDialog(this) == DialogResult.OK)
                 {
-                    // save ext-cat.xml
+                    // save externalcat.xml
                     string xml = "<?xml version=\"1.0\" encoding=\"utf-8\" ?><Radio>";
                     bool emulationEnabled = (catDlg.VirtualSerialPort != "Disabled" || catDlg.SerialPort != "Disabled") && catDlg.CATEmulationEnabled;
                     xml += "<CATEmulationEnabled>" + emulationEnabled.ToString() + "</CATEmulationEnabled>";
