@@ -570,7 +570,7 @@ namespace RCFgui_Test
             string url = doc["skin"]["bgimage"].InnerText.Replace("<![CDATA[", "").Replace("]]>", "");
 
             int slashpos = skinToCopy.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
-            string imageName = skinToCopy.Substring(slashpos + 1).ToString();
+            string imageName = skinToCopy.Substring(slashpos + 1);
             int dotpos = imageName.LastIndexOf('.');
             // "Blue.xml" becomes "Blue.image" in the skin folder.
             imageName = imageName.Substring(0, dotpos) + ".image";
@@ -902,7 +902,7 @@ namespace RCFgui_Test
                 {
                     // The timer is stopped before it is disposed, so a pending callback doesn't
                     // restart it.
-                    _syncK30Timer.Change(-1, -1);
+                    _syncK30Timer.Change(Timeout.Infinite, Timeout.Infinite);
                     _syncK30Timer.Dispose();
                     _syncK30Timer = null;
                 }
@@ -1005,7 +1005,7 @@ namespace RCFgui_Test
             // The timer is created stopped, and each Radio event with the remote head enabled
             // restarts it with a one-second delay.
             if (_syncK30Timer == null)
-                _syncK30Timer = new System.Threading.Timer(new TimerCallback(K30SyncTimerCallback), null, -1, -1);
+                _syncK30Timer = new System.Threading.Timer(new TimerCallback(K30SyncTimerCallback), null, Timeout.Infinite, Timeout.Infinite);
             // The K3 check in the sync callback reads this value. It is cleared on disconnect, so
             // a later tick won't treat the link as K3.
             _radioClientRadio = e.Data;
@@ -1057,7 +1057,7 @@ namespace RCFgui_Test
                     }
                 }
 
-                syncTimer.Change(-1, -1);
+                syncTimer.Change(Timeout.Infinite, Timeout.Infinite);
             }
             catch (ObjectDisposedException)
             {
@@ -1354,7 +1354,7 @@ namespace RCFgui_Test
                             catch (Exception)
                             {
                             }
-                            ExternalPAD.PinChanged += new System.IO.Ports.SerialPinChangedEventHandler(_padPort_PinChanged);
+                            ExternalPAD.PinChanged += new System.IO.Ports.SerialPinChangedEventHandler(ExternalPAD_PinChanged);
                             RadioClient.Button += new ItemDataEventHandler(RadioClient_Button);
                             RadioClient.Dropdown += new ItemDataEventHandler(RadioClient_Dropdown);
                         }
@@ -1534,9 +1534,9 @@ namespace RCFgui_Test
 
         private void BeginConnectOtherDevices()
         {
-            ComPort _catPort = null;
-            ComPort _pttPort = null;
-            ComPort _padPort = null;
+            ComPort catPort = null;
+            ComPort pttPort = null;
+            ComPort padPort = null;
 
             // The IP server is created once per connection and disposed in DisconnectOtherDevices.
             if (IpServerEnabled && HrdIpServer == null)
@@ -1577,8 +1577,8 @@ namespace RCFgui_Test
                     // name skips virtual emulation. Each one is independent of the other.
                     if (cfg.SerialPort.Length > 0)
                     {
-                        _catPort = new ComPort(cfg.SerialPort, cfg.SerialBaudRate);
-                        EmulateK3 = new VirtualElecraftK3(_catPort, RadioClient);
+                        catPort = new ComPort(cfg.SerialPort, cfg.SerialBaudRate);
+                        EmulateK3 = new VirtualElecraftK3(catPort, RadioClient);
                         EmulateK3.Info += new EventHandler(MainForm._debugWindow.OnDebugLog);
                         EmulateK3.Error += new EventHandler(MainForm._debugWindow.OnDebugLog);
                     }
@@ -1600,22 +1600,22 @@ namespace RCFgui_Test
             {
                 // The PTT detector reuses the CAT port when both name the same serial port, so the
                 // two never open it twice. A shared port keeps the CAT baud rate.
-                if (_catPort != null && _catPort.PortName == ExternalPTTComPort)
+                if (catPort != null && catPort.PortName == ExternalPTTComPort)
                 {
-                    _pttPort = _catPort;
+                    pttPort = catPort;
                 }
                 else
                 {
-                    _pttPort = new ComPort(ExternalPTTComPort, 38400);
+                    pttPort = new ComPort(ExternalPTTComPort, 38400);
                     // Only pin states matter on a dedicated port, so received bytes are read and
                     // discarded.
-                    _pttPort.DataReceived += (o, e) =>
+                    pttPort.DataReceived += (o, e) =>
                         {
-                            while (_pttPort.BytesToRead > 0)
-                                _pttPort.ReadAllBytes();
+                            while (pttPort.BytesToRead > 0)
+                                pttPort.ReadAllBytes();
                         };
                 }
-                ExternalPTT = new PTTDetect(_pttPort, ExternalPTTComPortPin, ExternalPTTUseRTS);
+                ExternalPTT = new PTTDetect(pttPort, ExternalPTTComPortPin, ExternalPTTUseRTS);
                 ExternalPTT.PTTOn += new EventHandler(ExternalPTT_PTTOn);
                 ExternalPTT.PTTOff += new EventHandler(ExternalPTT_PTTOff);
             }
@@ -1623,30 +1623,30 @@ namespace RCFgui_Test
             if (ExternalPADEnabled && ExternalPAD == null)
             {
                 // The paddle shares the CAT port first, then the PTT port, before opening its own.
-                if (_catPort != null && _catPort.PortName == ExternalPADComPort)
+                if (catPort != null && catPort.PortName == ExternalPADComPort)
                 {
-                    _padPort = _catPort;
+                    padPort = catPort;
                 }
-                else if (_pttPort != null && _pttPort.PortName == ExternalPADComPort)
+                else if (pttPort != null && pttPort.PortName == ExternalPADComPort)
                 {
-                    _padPort = _pttPort;
+                    padPort = pttPort;
                 }
                 else
                 {
-                    _padPort = new ComPort(ExternalPADComPort, 115200);
-                    _padPort.DataReceived += (o, e) =>
+                    padPort = new ComPort(ExternalPADComPort, 115200);
+                    padPort.DataReceived += (o, e) =>
                     {
-                        while (_padPort.BytesToRead > 0)
-                            _padPort.ReadAllBytes();
+                        while (padPort.BytesToRead > 0)
+                            padPort.ReadAllBytes();
                     };
                 }
-                ExternalPAD = _padPort;
+                ExternalPAD = padPort;
             }
 
             ConnectToRemoteHeadAndOtherServices();
         }
 
-        private void _padPort_PinChanged(object sender, System.IO.Ports.SerialPinChangedEventArgs e)
+        private void ExternalPAD_PinChanged(object sender, System.IO.Ports.SerialPinChangedEventArgs e)
         {
             // Pin events can arrive after the port has been closed or removed, so every exception
             // here is swallowed.
@@ -1821,7 +1821,7 @@ namespace RCFgui_Test
                         CwSideTone.StopSideToneGeneration();
                         RadioClient.Button -= new ItemDataEventHandler(RadioClient_Button);
                         RadioClient.Dropdown -= new ItemDataEventHandler(RadioClient_Dropdown);
-                        ExternalPAD.PinChanged -= new System.IO.Ports.SerialPinChangedEventHandler(_padPort_PinChanged);
+                        ExternalPAD.PinChanged -= new System.IO.Ports.SerialPinChangedEventHandler(ExternalPAD_PinChanged);
                         if (ExternalPAD.IsOpen) ExternalPAD.Close();
                         ExternalPAD = null;
                     }

@@ -66,7 +66,7 @@ namespace RCFgui_Test
         private delegate void ObjectParameterDelegate(object sender);
         private delegate void ObjectEventParameterDelegate(object sender, EventArgs e);
         private delegate void ObjectItemDataParameterDelegate(object sender, ItemDataEventArgs e);
-        private delegate void ObjectElapsedEventArgsDeleate(object sender, ElapsedEventArgs e);
+        private delegate void ObjectElapsedEventArgsDelegate(object sender, ElapsedEventArgs e);
 
         /// <summary>
         /// BeginInvoke needs a live window handle, so the marshaling handlers check this first.
@@ -163,9 +163,9 @@ namespace RCFgui_Test
         /// without checking it. Each call adds another subscription to every RadioClient event, so
         /// a second call makes each dialog appear twice.
         /// </summary>
-        public void Init(MainApp AppCore)
+        public void Init(MainApp app)
         {
-            _app = AppCore;
+            _app = app;
             // Without a RadioClient nothing is wired. The VoIP bar is initialised only when both
             // clients exist.
             if (_app.RadioClient != null)
@@ -420,19 +420,18 @@ namespace RCFgui_Test
         /// </summary>
         public bool IsFlashActiveXAvailable(int majorVer, out string message)
         {
-            bool status = false;
             message = "";
             // check flash ActiveX for IE 64-bit
-            Microsoft.Win32.RegistryKey uninstallKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Macromedia\FlashPlayerActiveX");
-            if (uninstallKey != null)
+            Microsoft.Win32.RegistryKey flashKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Macromedia\FlashPlayerActiveX");
+            if (flashKey != null)
                 return true;
             else
             {
                 // check flash ActiveX for IE 32-bit
-                uninstallKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Macromedia\FlashPlayer");
-                if (uninstallKey != null) return true;
+                flashKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Macromedia\FlashPlayer");
+                if (flashKey != null) return true;
                 message = "Adobe Flash Player (ActiveX) is not installed.";
-                return status;
+                return false;
             }
         }
         #endregion Generic Stuff
@@ -521,19 +520,19 @@ namespace RCFgui_Test
         /// roughly 10 seconds, then calls the thread-safe method anyway. If the handle still does
         /// not exist, that call does nothing.
         /// </summary>
-        private void LookupOrbDetailsWhenReady(object sender)
+        private void LookupOrbDetailsWhenReady(object state)
         {
-            bool q = false;
-            int rTtl = 0;
-            while (!q)
+            bool ready = false;
+            int polls = 0;
+            while (!ready)
             {
                 Thread.Sleep(10);
-                q = IsSafeToInvoke;
-                if (rTtl > 1000)
+                ready = IsSafeToInvoke;
+                if (polls > 1000)
                 {
-                    q = true;
+                    ready = true;
                 }
-                rTtl++;
+                polls++;
             }
             LookupOrbDetailsThreadSafe();
         } // END FUNC
@@ -552,19 +551,19 @@ namespace RCFgui_Test
                     return;
                 }
 
-                ProgressDialog _progressDlg = new ProgressDialog(this, FormStartPosition.CenterScreen);
-                _progressDlg.StartPosition = FormStartPosition.CenterScreen;
-                _progressDlg.Owner = this;
-                _progressDlg.Text = "Loading Remote Details";
-                _progressDlg.SetInfo("Looking up Remote Details for '" + RemoteToLookup + "'.");
-                _progressDlg.SetMax(100);
-                _progressDlg.Simulate(5);
-                _progressDlg.SimulateStart();
-                _progressDlg.Show(this);
-                _progressDlg.Update();
+                ProgressDialog progressDlg = new ProgressDialog(this, FormStartPosition.CenterScreen);
+                progressDlg.StartPosition = FormStartPosition.CenterScreen;
+                progressDlg.Owner = this;
+                progressDlg.Text = "Loading Remote Details";
+                progressDlg.SetInfo("Looking up Remote Details for '" + RemoteToLookup + "'.");
+                progressDlg.SetMax(100);
+                progressDlg.Simulate(5);
+                progressDlg.SimulateStart();
+                progressDlg.Show(this);
+                progressDlg.Update();
                 Thread t = new Thread(() =>
                 {
-                    LookupOrbDetailsThread(_progressDlg);
+                    LookupOrbDetailsThread(progressDlg);
                 });
                 // A background thread does not keep the process alive if the user exits during the
                 // lookup.
@@ -579,7 +578,7 @@ namespace RCFgui_Test
         /// Domain, Port, VoipPort and Unicode before the connect is queued, so the radio window is
         /// titled with the remote's name.
         /// </summary>
-        private void LookupOrbDetailsThread(ProgressDialog _progressDlg)
+        private void LookupOrbDetailsThread(ProgressDialog progressDlg)
         {
             XmlDocument doc = API.GetOrbDetails(RemoteToLookup);
             if (doc != null)
@@ -590,14 +589,14 @@ namespace RCFgui_Test
                 _dlgPort = orb.GetInt("Port");
                 _dlgVoipPort = orb.GetInt("VoipPort");
                 _dlgUnicode = orb.GetBool("Unicode");
-                _progressDlg.SimulateStop();
-                _progressDlg.CloseSafe();
+                progressDlg.SimulateStop();
+                progressDlg.CloseSafe();
                 ThreadPool.QueueUserWorkItem(new WaitCallback(ConnectToRemoteWhenReady));
             }
             else
             {
-                _progressDlg.SimulateStop();
-                _progressDlg.CloseSafe();
+                progressDlg.SimulateStop();
+                progressDlg.CloseSafe();
                 // A null document is treated as no results; the message box is shown from this
                 // background thread without an owner.
                 MessageBox.Show("Search for '" + RemoteToLookup + "' returned no results.");
@@ -609,19 +608,19 @@ namespace RCFgui_Test
         /// Same handle wait as LookupOrbDetailsWhenReady: 10 ms polls, at most 1002 of them, then
         /// the connect is posted to the UI thread.
         /// </summary>
-        private void ConnectToRemoteWhenReady(object sender)
+        private void ConnectToRemoteWhenReady(object state)
         {
-            bool q = false;
-            int rTtl = 0;
-            while (!q)
+            bool ready = false;
+            int polls = 0;
+            while (!ready)
             {
                 Thread.Sleep(10);
-                q = IsSafeToInvoke;
-                if (rTtl > 1000)
+                ready = IsSafeToInvoke;
+                if (polls > 1000)
                 {
-                    q = true;
+                    ready = true;
                 }
-                rTtl++;
+                polls++;
             }
             ConnectToRemoteThreadSafe();
         } // END FUNC
@@ -1089,15 +1088,15 @@ namespace RCFgui_Test
                 }
 
                 // Check size
-                int _left = SystemInformation.VirtualScreen.Left;
-                int _top = SystemInformation.VirtualScreen.Top;
+                int screenLeft = SystemInformation.VirtualScreen.Left;
+                int screenTop = SystemInformation.VirtualScreen.Top;
 
                 // Only the top-left corner is checked against the whole virtual desktop. A
                 // position saved on a monitor no longer attached, such as left 2500 on a desktop
                 // spanning 0 to 1920, centers the window instead. Width and height are applied
                 // either way.
-                if (left < _left || left >= SystemInformation.VirtualScreen.Right) CenterToScreen();
-                else if (top < _top || top >= SystemInformation.VirtualScreen.Bottom) CenterToScreen();
+                if (left < screenLeft || left >= SystemInformation.VirtualScreen.Right) CenterToScreen();
+                else if (top < screenTop || top >= SystemInformation.VirtualScreen.Bottom) CenterToScreen();
                 else Location = new Point(left, top);
 
                 this.Width = width;
@@ -1226,11 +1225,11 @@ namespace RCFgui_Test
         /// when the user picked a file and the download finished without error or cancel; the saved
         /// file is then started. A cancelled save dialog returns false.
         /// </summary>
-        private bool DownloadFileAs(string adress)
+        private bool DownloadFileAs(string address)
         {
             using (SaveFileDialog save = new SaveFileDialog())
             {
-                save.FileName = Path.GetFileName(adress);
+                save.FileName = Path.GetFileName(address);
                 if (save.ShowDialog(this) == DialogResult.OK)
                 {
                     // Reset before each download because the completion handlers only ever set
@@ -1242,7 +1241,7 @@ namespace RCFgui_Test
                     {
                         try
                         {
-                            pd.Text = "Downloading: " + Path.GetFileName(adress);
+                            pd.Text = "Downloading: " + Path.GetFileName(address);
                             // The bar's maximum is 18 × 1024 × 1024 = 18874368, and it is fed raw
                             // byte counts.
                             pd.SetMax(18874368);
@@ -1260,7 +1259,7 @@ namespace RCFgui_Test
                                     // the UI thread's synchronization context. They run only when
                                     // DoEvents below pumps messages, and without that
                                     // downloadComplete would never become true.
-                                    wclient.DownloadFileAsync(new Uri(adress), save.FileName);
+                                    wclient.DownloadFileAsync(new Uri(address), save.FileName);
                                     // Wait until the download is complete ...
                                     bool waitingForDownload = true;
                                     while (waitingForDownload)
@@ -1354,19 +1353,19 @@ namespace RCFgui_Test
                     // name count as the same entry. The match is a substring test against the
                     // whole file text; the entry then moved is the one that starts with the key,
                     // so another host ending in the same text stays.
-                    string cString_a = _dlgHost + " | " + _dlgPort.ToString() + " | " + _dlgVoipPort.ToString() + " | " + _dlgUnicode.ToString();
+                    string entryKey = _dlgHost + " | " + _dlgPort.ToString() + " | " + _dlgVoipPort.ToString() + " | " + _dlgUnicode.ToString();
                     string text = File.ReadAllText(_historyFile);
                     string[] history = CommaSeparatedValues.Split(text);
                     string[] newHistory = new string[10];
                     // Not present: the new entry goes first and at most nine old ones follow, so
                     // the oldest drops off. With ten entries A..J, connecting to K gives K, A..I.
-                    if (!text.Contains(cString_a))
+                    if (!text.Contains(entryKey))
                     {
                         // add it ...
-                        int i_b = history.Length;
-                        if (history.Length > 9) i_b = 9;
-                        newHistory[0] = cString_a + " | " + Uri.EscapeDataString(_dlgRemoteName);
-                        for (int i = 0; i < i_b; i++)
+                        int kept = history.Length;
+                        if (history.Length > 9) kept = 9;
+                        newHistory[0] = entryKey + " | " + Uri.EscapeDataString(_dlgRemoteName);
+                        for (int i = 0; i < kept; i++)
                         {
                             if(history[i].Length > 0) newHistory[i+1] = history[i].TrimEnd('|');
                         }
@@ -1374,16 +1373,16 @@ namespace RCFgui_Test
                     else
                     {
                         // move it to top position ...
-                        newHistory[0] = cString_a + " | " + Uri.EscapeDataString(_dlgRemoteName);
-                        int i_b = 0;
-                        foreach (string history_item in history)
+                        newHistory[0] = entryKey + " | " + Uri.EscapeDataString(_dlgRemoteName);
+                        int kept = 0;
+                        foreach (string entry in history)
                         {
                             // Present: the other entries keep their order below the new first one.
                             // With A, B, C, D, reconnecting to C gives C, A, B, D.
-                            if (!history_item.StartsWith(cString_a) && (i_b < 9)) // place at 0 and move down 0 - 9
+                            if (!entry.StartsWith(entryKey) && (kept < 9)) // place at 0 and move down 0 - 9
                             {
-                                newHistory[i_b + 1] = history_item.TrimEnd('|');
-                                i_b++;
+                                newHistory[kept + 1] = entry.TrimEnd('|');
+                                kept++;
                             }
                         }
                     }
@@ -1664,7 +1663,7 @@ namespace RCFgui_Test
                     return;
                 }
 
-                string RemoteName = _dlgRemoteName;
+                string remoteName = _dlgRemoteName;
                 // close the window
                 if (_flRadioWindow != null)
                 {
@@ -1673,14 +1672,14 @@ namespace RCFgui_Test
                     _flRadioWindow = null;
                     _flConnecting = false;
                     // Closing the window clears the remote's name; the retry keeps it.
-                    _dlgRemoteName = RemoteName;
+                    _dlgRemoteName = remoteName;
                 }
 
                 // Long names are cut for the caption: "Station Alpha" becomes "Station...".
-                if (RemoteName.Length > 7) RemoteName = RemoteName.Substring(0, 7) + "...";
+                if (remoteName.Length > 7) remoteName = remoteName.Substring(0, 7) + "...";
 
                 if (MessageBox.Show(this, "A connection could not be established to the remote host (" + _dlgHost + ":" + _dlgPort + "," + _dlgVoipPort + ").",
-                    "Connection Failed to " + RemoteName, 
+                    "Connection Failed to " + remoteName, 
                     MessageBoxButtons.RetryCancel, MessageBoxIcon.Error) == DialogResult.Retry) ConnectToRemote();
             }
         } // END FUNC
@@ -1876,7 +1875,7 @@ namespace RCFgui_Test
         {
             using (IpServerDialog iDlg = new IpServerDialog())
             {
-                DialogResult result = iDlg.ShowDialog(this);
+                iDlg.ShowDialog(this);
             }
         } // END FUNC
 
@@ -2259,7 +2258,7 @@ namespace RCFgui_Test
                 {
                     foreach (string history_item in CommaSeparatedValues.Split(text))
                     {
-                        string[] args = history_item.ToString().Split('|');
+                        string[] args = history_item.Split('|');
                         if (args.Length >= 3) {
                             string item_host = "";
                             int item_port = 4525;
@@ -2274,9 +2273,9 @@ namespace RCFgui_Test
 
                             // Commas and pipes in the name are blanked so they cannot form extra
                             // fields when the item text is split on "|" again.
-                            string health_text = item_host + " | " + item_port.ToString() + " | " + item_voip_port.ToString() + " | " + item_unicode.ToString() + " | " + Uri.UnescapeDataString(item_rname).Replace(',', ' ').Replace('|', ' ');
+                            string details = item_host + " | " + item_port.ToString() + " | " + item_voip_port.ToString() + " | " + item_unicode.ToString() + " | " + Uri.UnescapeDataString(item_rname).Replace(',', ' ').Replace('|', ' ');
 
-                            HistoryDropdownItem item = new HistoryDropdownItem(item_rname, health_text);
+                            HistoryDropdownItem item = new HistoryDropdownItem(item_rname, details);
                             item.Click += new EventHandler(onRecentClick);
                             recentConnectionsToolStripMenuItem.DropDownItems.Add(item);
                         }
@@ -2412,16 +2411,16 @@ namespace RCFgui_Test
         {
             if ((_app.RadioClient != null) && _app.RadioClient.IsConnected)
             {
-                int i = 0;
-                int ii = 0;
+                int current = 0;
+                int next = 0;
                 if (_app.RadioClient.RadioState.list.ContainsKey("Mode"))
                 {
-                    i = _app.RadioClient.RadioState.GetKeyByDropdownList("Mode", _app.RadioClient.GetDropdown("Mode"));
-                    ii = i + 1;
-                    if (ii >= CommaSeparatedValues.Count(_app.RadioClient.RadioState.list["Mode"])) ii = 0;
-                    _app.RadioClient.SetDropdown("Mode", CommaSeparatedValues.ElementAt(_app.RadioClient.RadioState.list["Mode"], ii));
+                    current = _app.RadioClient.RadioState.GetKeyByDropdownList("Mode", _app.RadioClient.GetDropdown("Mode"));
+                    next = current + 1;
+                    if (next >= CommaSeparatedValues.Count(_app.RadioClient.RadioState.list["Mode"])) next = 0;
+                    _app.RadioClient.SetDropdown("Mode", CommaSeparatedValues.ElementAt(_app.RadioClient.RadioState.list["Mode"], next));
                     _app.TextToSpeech?.Say("set mode");
-                    _app.TextToSpeech?.Say(CommaSeparatedValues.ElementAt(_app.RadioClient.RadioState.list["Mode"], ii).ToCharArray());
+                    _app.TextToSpeech?.Say(CommaSeparatedValues.ElementAt(_app.RadioClient.RadioState.list["Mode"], next).ToCharArray());
                 }
             }
             else
@@ -2657,10 +2656,10 @@ namespace RCFgui_Test
             {
                 if (catDlg.ShowDialog(this) == DialogResult.OK)
                 {
-                    // save ext-cat.xml
+                    // save externalcat.xml
                     string xml = "<?xml version=\"1.0\" encoding=\"utf-8\" ?><Radio>";
-                    bool CATEmulationEnabled = (catDlg.VirtualSerialPort != "Disabled" || catDlg.SerialPort != "Disabled") && catDlg.CATEmulationEnabled;
-                    xml += "<CATEmulationEnabled>" + CATEmulationEnabled.ToString() + "</CATEmulationEnabled>";
+                    bool emulationEnabled = (catDlg.VirtualSerialPort != "Disabled" || catDlg.SerialPort != "Disabled") && catDlg.CATEmulationEnabled;
+                    xml += "<CATEmulationEnabled>" + emulationEnabled.ToString() + "</CATEmulationEnabled>";
                     if (catDlg.VirtualSerialPort != "Disabled")
                     {
                         xml += "<VSPort>" + catDlg.VirtualSerialPort + "</VSPort>";
@@ -2725,9 +2724,7 @@ namespace RCFgui_Test
         {
             if (font != null)
             {
-                float sizeInPoints = font.Size;
-
-                if (sizeInPoints != fontSize)
+                if (font.Size != fontSize)
                 {
                     font = new Font(
                         font.Name, fontSize, font.Style, unit, font.GdiCharSet, font.GdiVerticalFont);
@@ -2768,7 +2765,7 @@ namespace RCFgui_Test
             foreach (string layout in layoutList)
             {
                 ldi = new LayoutDropdownItem(layout.Substring(layout.LastIndexOf(Path.DirectorySeparatorChar) + 1), layout);
-                ldi.Click += new EventHandler(i_Click);
+                ldi.Click += new EventHandler(layoutItem_Click);
                 restoreSavedLayoutToolStripMenuItem.DropDownItems.Add(ldi);
             }
         }
@@ -2782,7 +2779,7 @@ namespace RCFgui_Test
         /// Copies the chosen file over MainApp.LayoutFile, so it also becomes the startup layout,
         /// then rebuilds. The source path is the clicked item's ToString().
         /// </summary>
-        private void i_Click(object sender, EventArgs e)
+        private void layoutItem_Click(object sender, EventArgs e)
         {
             Console.WriteLine("Clicked:" + sender.ToString());
             this.SuspendLayout();
@@ -2838,7 +2835,7 @@ namespace RCFgui_Test
                 FileInfo info_after = new FileInfo(MainApp.DatabaseFile);
                 long nSize = info_after.Length;
                 if (oSize > nSize)
-                    MessageBox.Show("Database shrunk from " + Math.Round((double)oSize / 1024.0 / 1024.0, 2).ToString() + "MB to " + Math.Round((double)nSize / 1024.0 / 1024.0, 2).ToString() + "MB");
+                    MessageBox.Show("Database shrunk from " + Math.Round(oSize / 1024.0 / 1024.0, 2).ToString() + "MB to " + Math.Round(nSize / 1024.0 / 1024.0, 2).ToString() + "MB");
                 else MessageBox.Show("Database Vacuum Complete.");
             }
         }
