@@ -247,7 +247,7 @@ namespace RCFgui_Test
 						// The seed script is the database path plus ".sql", e.g. "data\app.db"
 						// reads "data\app.db.sql". It runs before UpdateOldDatabases so the
 						// upgrades apply on top of it.
-						if(createdFile) Query(File.ReadAllText((_file + ".sql").ToString()));
+						if(createdFile) Query(File.ReadAllText(_file + ".sql"));
 
 						UpdateOldDatabases();
 
@@ -305,7 +305,7 @@ namespace RCFgui_Test
 				System.Data.SQLite.SQLiteConnection.CreateFile(_file);
 				if (Load(_file))
 				{
-					Query(File.ReadAllText((_file + ".sql").ToString()));
+					Query(File.ReadAllText(_file + ".sql"));
 					return true;
 				}
 			}
@@ -341,14 +341,14 @@ namespace RCFgui_Test
 				
 				string[] tables = CommaSeparatedValues.ToStringArray(GetTables());
 				
-				using (TextWriter tw = new StreamWriter(("Dumps/" + DateTime.Now.ToString("MM-dd-yyyy") + ".db.tables.sql").ToString()))
+				using (TextWriter tw = new StreamWriter("Dumps/" + DateTime.Now.ToString("MM-dd-yyyy") + ".db.tables.sql"))
 				{
 					tw.Write(GenerateTablesDump(tables));
 					tw.Close();
 				}
 
 				
-				using(TextWriter tw = new StreamWriter(("Dumps/" + DateTime.Now.ToString("MM-dd-yyyy") + ".db.inserts.sql").ToString()))
+				using(TextWriter tw = new StreamWriter("Dumps/" + DateTime.Now.ToString("MM-dd-yyyy") + ".db.inserts.sql"))
 				{
 					tw.Write(GenerateTablesDataDump(tables));
 					tw.Close();
@@ -559,14 +559,12 @@ namespace RCFgui_Test
         /// </summary>
         public string Escape(string data)
         {
-            data = this.RealEscape(data);
-            return data;
+            return this.RealEscape(data);
         }
 
         public string UnEscape(string data)
         {
-            data = Uri.UnescapeDataString(data);
-            return data;
+            return Uri.UnescapeDataString(data);
         }
 
 		public SortedDictionary<int, string[]> GetPragma(string table)
@@ -602,7 +600,7 @@ namespace RCFgui_Test
 			foreach(KeyValuePair<int, string[]> kvp in query)
 			{
 				if (kvp.Key > 0) Columns += ",";
-				Columns += (string)kvp.Value[1];
+				Columns += kvp.Value[1];
 			}
 
 			return Columns;
