@@ -499,10 +499,10 @@ namespace RCFgui_Test
 		{
 			try
 			{
-				string[] _f = { field };
-				string[] _v = { ((Convert.ToInt32(Select(field, from, where, null, null, null)[0][0]) + amount).ToString()) };
+				string[] names = { field };
+				string[] values = { ((Convert.ToInt32(Select(field, from, where, null, null, null)[0][0]) + amount).ToString()) };
 				
-				return Update(from, _f, _v, where);
+				return Update(from, names, values, where);
 			}
 			catch (Exception ex)
 			{
@@ -1243,14 +1243,14 @@ namespace RCFgui_Test
 		}
 
 		/// <summary>
-		/// Column names come from _cols in the same order as each row's values. A repeated name is
+		/// Column names come from cols in the same order as each row's values. A repeated name is
 		/// added once, and every column is string typed.
 		/// </summary>
-		public static DataTable ToDataTable(string _cols, SortedDictionary<int,string[]> data)
+		public static DataTable ToDataTable(string cols, SortedDictionary<int,string[]> data)
 		{
 			DataTable dt = new DataTable();
 			
-			foreach(string col in CommaSeparatedValues.Split(_cols))
+			foreach(string col in CommaSeparatedValues.Split(cols))
 			{
 				DataColumn dc = new DataColumn(col);
                 dc.DataType = typeof(string);
@@ -1268,7 +1268,7 @@ namespace RCFgui_Test
 				int x = 0;
 				foreach (string value in kvp.Value)
 				{
-					string col = CommaSeparatedValues.ElementAt(_cols, x);
+					string col = CommaSeparatedValues.ElementAt(cols, x);
 					dr[col] = value;
 					x++;
 				}
