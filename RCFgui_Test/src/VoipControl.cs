@@ -23,13 +23,13 @@ namespace RCFgui_Test
         private IPEndPoint _lastConnected;
         private bool eventsAttached = false;
         private bool _overModulationProtection = false;
-        private object dobuffercountlock = new object();
+        private object _pendingUpdatesLock = new object();
         /// <summary>
         /// Count of queued meter and delay updates not yet finished. It is raised in the event
-        /// handlers and lowered by the Do* workers, always under dobuffercountlock, and never goes
-        /// below zero.
+        /// handlers and lowered by the Do* workers, always under _pendingUpdatesLock, and never
+        /// goes below zero.
         /// </summary>
-        private volatile int dobuffercount = 0;
+        private volatile int _pendingUpdates = 0;
         private string lastPlaybackDevice = "";
 
         public VoipControl()
@@ -288,9 +288,9 @@ namespace RCFgui_Test
 
             // Resets the pending-update count, since work items queued for an earlier client no
             // longer matter.
-            lock (dobuffercountlock)
+            lock (_pendingUpdatesLock)
             {
-                dobuffercount = 0;
+                _pendingUpdates = 0;
             }
 
             // Subscriptions are made only once. RemoveEvents must run before Init can attach
@@ -416,11 +416,11 @@ namespace RCFgui_Test
         /// </summary>
         void _voipClient_PostVolumeMeter(object sender, StreamVolumeEventArgs e)
         {
-             if (dobuffercount <= 4)
+             if (_pendingUpdates <= 4)
             {
-                lock (dobuffercountlock)
+                lock (_pendingUpdatesLock)
                 {
-                    dobuffercount++;
+                    _pendingUpdates++;
                 }
 
                 // The sample array is cloned so the worker reads a snapshot even if later audio
@@ -452,20 +452,20 @@ namespace RCFgui_Test
 
             // The count is lowered only after the meter has been updated, or when the update is
             // dropped because the control is not safe to invoke (no handle yet).
-            lock (dobuffercountlock)
+            lock (_pendingUpdatesLock)
             {
-                if (dobuffercount > 0)
-                    dobuffercount--;
+                if (_pendingUpdates > 0)
+                    _pendingUpdates--;
             }
         }
 
         private void _voipClient_PreVolumeMeter(object sender, StreamVolumeEventArgs e)
         {
-            if (dobuffercount <= 4)
+            if (_pendingUpdates <= 4)
             {
-                lock (dobuffercountlock)
+                lock (_pendingUpdatesLock)
                 {
-                    dobuffercount++;
+                    _pendingUpdates++;
                 }
 
                 ThreadPool.QueueUserWorkItem(new WaitCallback(DoPreVolumeMeter), e.MaxSampleValues.Clone());
@@ -491,10 +491,10 @@ namespace RCFgui_Test
             }
 
             // A dropped update no longer counts as pending either.
-            lock (dobuffercountlock)
+            lock (_pendingUpdatesLock)
             {
-                if (dobuffercount > 0)
-                    dobuffercount--;
+                if (_pendingUpdates > 0)
+                    _pendingUpdates--;
             }
         }
 
@@ -595,11 +595,11 @@ namespace RCFgui_Test
 
         private void _voipClient_BufferedDurationChanged(Object sender, EventArgs e)
         {
-            if (dobuffercount <= 4)
+            if (_pendingUpdates <= 4)
             {
-                lock (dobuffercountlock)
+                lock (_pendingUpdatesLock)
                 {
-                    dobuffercount++;
+                    _pendingUpdates++;
                 }
 
                 // A StoppedEventArgs marks the buffer-filling state and is shown as "Wait:". Any
@@ -629,10 +629,10 @@ namespace RCFgui_Test
                 {
                     // The count is lowered on the UI thread after marshalling, so one queued item
                     // stays counted until the label is actually written.
-                    lock (dobuffercountlock)
+                    lock (_pendingUpdatesLock)
                     {
-                        if (dobuffercount > 0)
-                            dobuffercount--;
+                        if (_pendingUpdates > 0)
+                            _pendingUpdates--;
                     }
 
                     // Under one second the value gets two decimals, from one second up it gets
@@ -655,10 +655,10 @@ namespace RCFgui_Test
             else
             {
                 // The update is dropped, but it no longer counts as pending.
-                lock (dobuffercountlock)
+                lock (_pendingUpdatesLock)
                 {
-                    if (dobuffercount > 0)
-                        dobuffercount--;
+                    if (_pendingUpdates > 0)
+                        _pendingUpdates--;
                 }
             }
         }
@@ -673,10 +673,10 @@ namespace RCFgui_Test
                 }
                 else
                 {
-                    lock (dobuffercountlock)
+                    lock (_pendingUpdatesLock)
                     {
-                        if (dobuffercount > 0)
-                            dobuffercount--;
+                        if (_pendingUpdates > 0)
+                            _pendingUpdates--;
                     }
 
                     _delay.Text = "Wait: " + (Math.Round(((TimeSpan)obj).TotalSeconds, 2)).ToString() + "s";
@@ -685,10 +685,10 @@ namespace RCFgui_Test
             else
             {
                 // The update is dropped, but it no longer counts as pending.
-                lock (dobuffercountlock)
+                lock (_pendingUpdatesLock)
                 {
-                    if (dobuffercount > 0)
-                        dobuffercount--;
+                    if (_pendingUpdates > 0)
+                        _pendingUpdates--;
                 }
             }
         }
