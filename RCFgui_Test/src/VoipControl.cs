@@ -161,7 +161,7 @@ namespace RCFgui_Test
                             if (_inputs.Items.Contains(item))
                                 _inputs.SelectedItem = item;
                             else if (_inputs.Items.Count > 0)
-                                _inputs.SelectedIndex = VoipDeviceDialog.FindComboBoxIndexBySimilarString(_inputs, item); ;
+                                _inputs.SelectedIndex = VoipDeviceDialog.FindComboBoxIndexBySimilarString(_inputs, item);
                             break;
                     }
                     i++;
@@ -205,7 +205,7 @@ namespace RCFgui_Test
                             if (Numeric.ToInt(item) >= _volume.Minimum && Numeric.ToInt(item) <= _volume.Maximum)
                             {
                                 _volume.Value = Numeric.ToInt(item);
-                                _voipClient.Volume = float.Parse((_volume.Value / 100.0).ToString());
+                                _voipClient.Volume = (float)(_volume.Value / 100.0);
                                 _previousVol = (float)(_volume.Value / 100.0);
                             }
                             break;
@@ -215,7 +215,7 @@ namespace RCFgui_Test
                                 _mic.Value = Numeric.ToInt(item);
                                 // Mic level is passed as the raw slider value (0..200), not as a
                                 // fraction.
-                                _voipClient.MicLevelAdjust = double.Parse(_mic.Value.ToString());
+                                _voipClient.MicLevelAdjust = _mic.Value;
                             }
                             break;
                     }
@@ -405,7 +405,7 @@ namespace RCFgui_Test
                 // of 10 gives volume 0.1 and mic level 10.
                 _voipClient.Volume = (float)(_volume.Value / 100.0);
                 _previousVol = (float)(_volume.Value / 100.0);
-                _voipClient.MicLevelAdjust = (double)_mic.Value;
+                _voipClient.MicLevelAdjust = _mic.Value;
             }
         }
 
@@ -739,7 +739,7 @@ namespace RCFgui_Test
                     label3.Enabled = true;
                     _previousVol = (float)(_volume.Value / 100.0);
                     _voipClient.Volume = (float)(_volume.Value / 100.0);
-                    _voipClient.MicLevelAdjust = (double)_mic.Value;
+                    _voipClient.MicLevelAdjust = _mic.Value;
                 }
             }
         }
@@ -924,7 +924,7 @@ namespace RCFgui_Test
             {
                 // Rounds to a whole percent, so 0.456 becomes 46. A value outside 0..1 would be
                 // outside the TrackBar range and throw.
-                _volume.Value = int.Parse((Math.Round(_voipClient.Volume * 100.0, 0)).ToString());
+                _volume.Value = (int)Math.Round(_voipClient.Volume * 100.0, 0);
                 // Setting Value from code does not raise Scroll, so the handler is called directly
                 // to push the value to the client.
                 _volume_Scroll(this, EventArgs.Empty);
@@ -939,7 +939,7 @@ namespace RCFgui_Test
             }
             else
             {
-                _volume.Value = int.Parse((Math.Round(vol * 100.0, 0)).ToString());
+                _volume.Value = (int)Math.Round(vol * 100.0, 0);
                 _volume_Scroll(this, EventArgs.Empty);
             }
         }
@@ -1003,7 +1003,7 @@ namespace RCFgui_Test
         private void _mic_Scroll(object sender, EventArgs e)
         {
             if (_voipClient != null)
-                _voipClient.MicLevelAdjust = double.Parse(_mic.Value.ToString());
+                _voipClient.MicLevelAdjust = _mic.Value;
         }
 
         private void _inputs_SelectedIndexChanged(object sender, EventArgs e)
