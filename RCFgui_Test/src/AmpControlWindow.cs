@@ -59,7 +59,6 @@ namespace RCFgui_Test
         private void AmpControlWindow_Resize(object sender, EventArgs e)
         {
             int width = Width;
-            int height = Height;
             // Below these widths the frequency label (316) and ready panel (230) no longer fit
             // beside the other controls.
             if (width < 316)
@@ -105,7 +104,7 @@ namespace RCFgui_Test
                 _client.AmpName +=
                    new ItemDataEventHandler(_client_AmpName);
                 _client.AmpFrequency +=
-                    new ItemDataEventHandler(client_AmpFrequency);
+                    new ItemDataEventHandler(_client_AmpFrequency);
 
                 _client.AmpButton +=
                     new ItemDataEventHandler(_client_AmpButton);
@@ -139,7 +138,7 @@ namespace RCFgui_Test
             SetName(e.Data, e.Data);
         }
 
-        void client_AmpFrequency(object sender, ItemDataEventArgs e)
+        void _client_AmpFrequency(object sender, ItemDataEventArgs e)
         {
             SetFrequency(e.Data, e.Data);
         }
@@ -189,7 +188,7 @@ namespace RCFgui_Test
                 _client.AmpName -=
                    new ItemDataEventHandler(_client_AmpName);
                 _client.AmpFrequency -=
-                    new ItemDataEventHandler(client_AmpFrequency);
+                    new ItemDataEventHandler(_client_AmpFrequency);
 
                 _client.AmpButton -=
                     new ItemDataEventHandler(_client_AmpButton);
@@ -255,16 +254,16 @@ namespace RCFgui_Test
             }
         }
 
-        private void SetColor(ProgressBar _obj, Color back, Color fore)
+        private void SetColor(ProgressBar bar, Color back, Color fore)
         {
-            if (_obj.InvokeRequired)
-                _obj.BeginInvoke(
+            if (bar.InvokeRequired)
+                bar.BeginInvoke(
                     new ProgressBarColorColorParameterDelegate(SetColor),
-                    new object[] { _obj, back, fore });
+                    new object[] { bar, back, fore });
             else
             {
-                _obj.BackColor = back;
-                _obj.ForeColor = fore;
+                bar.BackColor = back;
+                bar.ForeColor = fore;
             }
         }
 
