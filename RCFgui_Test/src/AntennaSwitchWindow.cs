@@ -336,7 +336,7 @@ namespace RCFgui_Test
                         // The resize pass at the end replaces this with the font for the current
                         // window size.
                         chk.Font = new Font(FontFamily.GenericSansSerif, 12f);
-                        chk.Click += new EventHandler(obj_Click);
+                        chk.Click += new EventHandler(switchButton_Click);
                         panelContainer.Controls.Add(chk);
                     }
                     
@@ -383,7 +383,7 @@ namespace RCFgui_Test
                 }
             }
         }
-        void obj_Click(object sender, EventArgs e)
+        void switchButton_Click(object sender, EventArgs e)
         {
             CheckBox chk = sender as CheckBox;
             if (chk != null && _client != null && _client.IsConnected)
