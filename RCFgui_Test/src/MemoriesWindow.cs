@@ -10,13 +10,13 @@ namespace RCFgui_Test
 {
     public partial class MemoriesWindow : DockContent
     {
-        /// <summary>
-        /// _currPage is 1-based, and each page holds 50 records.
-        /// </summary>
         Database _db = null;
         IXVALIN.RadioClient _client = null;
         bool eventsAttached = false;
         int _memTotal = 0;
+        /// <summary>
+        /// The page shown, counted from 1. Each page holds 50 records.
+        /// </summary>
         int _currPage = 1;
         bool _localMode = false;
         
@@ -828,13 +828,12 @@ namespace RCFgui_Test
         }
 
         /// <summary>
-        /// Used to re-post GetMemories, AppendRow and UpdateStatsText onto the UI thread.
+        /// Used to re-post GetMemories onto the UI thread.
         /// </summary>
         private delegate void FuncParameterDelegate();
         /// <summary>
-        /// 
+        /// Used to re-post AppendRow and UpdateStatsText onto the UI thread.
         /// </summary>
-        /// <param name="mem"></param>
         private delegate void StringParameterDelegate(string mem);
     }
 }
