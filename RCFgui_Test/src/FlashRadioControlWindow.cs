@@ -90,27 +90,27 @@ namespace RCFgui_Test
 				skinXml.Load(MainApp.SkinFile);
 				// A missing or unparsable skin file, or one without a skin root, lands in the
 				// outer catch. The control keeps its defaults.
-				foreach (System.Xml.XmlNode node2 in skinXml["skin"].ChildNodes)
+				foreach (System.Xml.XmlNode node in skinXml["skin"].ChildNodes)
 				{
-					if (node2.Name == "stage")
+					if (node.Name == "stage")
 					{
 						// Each attribute has its own catch, so a bad scalemode does not lose an
 						// already applied bgcolor.
 						try
 						{
-							if (node2.Attributes["bgcolor"] != null)
+							if (node.Attributes["bgcolor"] != null)
 							{
 								// The "0x" prefix is stripped, so "0x1A2B3C" is passed as
 								// "1A2B3C".
-								axShockwaveFlash1.BGColor = node2.Attributes["bgcolor"].InnerText.Replace("0x","");
+								axShockwaveFlash1.BGColor = node.Attributes["bgcolor"].InnerText.Replace("0x","");
 							}
 						}
 						catch (Exception) { }
 						try
 						{
-							if (node2.Attributes["scalemode"] != null)
+							if (node.Attributes["scalemode"] != null)
 							{
-								axShockwaveFlash1.ScaleMode = Numeric.ToInt(node2.Attributes["scalemode"].InnerText);
+								axShockwaveFlash1.ScaleMode = Numeric.ToInt(node.Attributes["scalemode"].InnerText);
 							}
 						}
 						catch (Exception) { }
@@ -815,8 +815,8 @@ namespace RCFgui_Test
                         if (FlashExternalReady != null)
                             FlashExternalReady(this, EventArgs.Empty);
 						ExternalFlashCall("UseUniqueUrl", new object[] { "1" });
-						string sb = "http://localhost:" + MainApp.WebServerRandomPort + "/skins/skin.png";
-						ExternalFlashCall("SetSkinBgPath", new object[] { sb });
+						string skinBgUrl = "http://localhost:" + MainApp.WebServerRandomPort + "/skins/skin.png";
+						ExternalFlashCall("SetSkinBgPath", new object[] { skinBgUrl });
 						// The whole skin file is read again here and passed as text. A read
 						// failure lands in the outer catch, which logs it, and the remaining setup
 						// is skipped.
