@@ -247,7 +247,7 @@ namespace RCFgui_Test
 						// The seed script is the database path plus ".sql", e.g. "data\app.db"
 						// reads "data\app.db.sql". It runs before UpdateOldDatabases so the
 						// upgrades apply on top of it.
-						if(createdFile) Query(File.ReadAllText((_file + ".sql").ToString()));
+						if(createdFile) Query(File.ReadAllText(_file + ".sql"));
 
 						UpdateOldDatabases();
 
@@ -305,7 +305,7 @@ namespace RCFgui_Test
 				System.Data.SQLite.SQLiteConnection.CreateFile(_file);
 				if (Load(_file))
 				{
-					Query(File.ReadAllText((_file + ".sql").ToString()));
+					Query(File.ReadAllText(_file + ".sql"));
 					return true;
 				}
 			}
@@ -341,14 +341,14 @@ namespace RCFgui_Test
 				
 				string[] tables = CommaSeparatedValues.ToStringArray(GetTables());
 				
-				using (TextWriter tw = new StreamWriter(("Dumps/" + DateTime.Now.ToString("MM-dd-yyyy") + ".db.tables.sql").ToString()))
+				using (TextWriter tw = new StreamWriter("Dumps/" + DateTime.Now.ToString("MM-dd-yyyy") + ".db.tables.sql"))
 				{
 					tw.Write(GenerateTablesDump(tables));
 					tw.Close();
 				}
 
 				
-				using(TextWriter tw = new StreamWriter(("Dumps/" + DateTime.Now.ToString("MM-dd-yyyy") + ".db.inserts.sql").ToString()))
+				using(TextWriter tw = new StreamWriter("Dumps/" + DateTime.Now.ToString("MM-dd-yyyy") + ".db.inserts.sql"))
 				{
 					tw.Write(GenerateTablesDataDump(tables));
 					tw.Close();
@@ -499,10 +499,10 @@ namespace RCFgui_Test
 		{
 			try
 			{
-				string[] _f = { field };
-				string[] _v = { ((Convert.ToInt32(Select(field, from, where, null, null, null)[0][0]) + amount).ToString()) };
+				string[] names = { field };
+				string[] values = { ((Convert.ToInt32(Select(field, from, where, null, null, null)[0][0]) + amount).ToString()) };
 				
-				return Update(from, _f, _v, where);
+				return Update(from, names, values, where);
 			}
 			catch (Exception ex)
 			{
@@ -559,14 +559,12 @@ namespace RCFgui_Test
         /// </summary>
         public string Escape(string data)
         {
-            data = this.RealEscape(data);
-            return data;
+            return this.RealEscape(data);
         }
 
         public string UnEscape(string data)
         {
-            data = Uri.UnescapeDataString(data);
-            return data;
+            return Uri.UnescapeDataString(data);
         }
 
 		public SortedDictionary<int, string[]> GetPragma(string table)
@@ -602,7 +600,7 @@ namespace RCFgui_Test
 			foreach(KeyValuePair<int, string[]> kvp in query)
 			{
 				if (kvp.Key > 0) Columns += ",";
-				Columns += (string)kvp.Value[1];
+				Columns += kvp.Value[1];
 			}
 
 			return Columns;
@@ -1245,14 +1243,14 @@ namespace RCFgui_Test
 		}
 
 		/// <summary>
-		/// Column names come from _cols in the same order as each row's values. A repeated name is
+		/// Column names come from cols in the same order as each row's values. A repeated name is
 		/// added once, and every column is string typed.
 		/// </summary>
-		public static DataTable ToDataTable(string _cols, SortedDictionary<int,string[]> data)
+		public static DataTable ToDataTable(string cols, SortedDictionary<int,string[]> data)
 		{
 			DataTable dt = new DataTable();
 			
-			foreach(string col in CommaSeparatedValues.Split(_cols))
+			foreach(string col in CommaSeparatedValues.Split(cols))
 			{
 				DataColumn dc = new DataColumn(col);
                 dc.DataType = typeof(string);
@@ -1270,7 +1268,7 @@ namespace RCFgui_Test
 				int x = 0;
 				foreach (string value in kvp.Value)
 				{
-					string col = CommaSeparatedValues.ElementAt(_cols, x);
+					string col = CommaSeparatedValues.ElementAt(cols, x);
 					dr[col] = value;
 					x++;
 				}

@@ -23,13 +23,13 @@ namespace RCFgui_Test
         private IPEndPoint _lastConnected;
         private bool eventsAttached = false;
         private bool _overModulationProtection = false;
-        private object dobuffercountlock = new object();
+        private object _pendingUpdatesLock = new object();
         /// <summary>
         /// Count of queued meter and delay updates not yet finished. It is raised in the event
-        /// handlers and lowered by the Do* workers, always under dobuffercountlock, and never goes
-        /// below zero.
+        /// handlers and lowered by the Do* workers, always under _pendingUpdatesLock, and never
+        /// goes below zero.
         /// </summary>
-        private volatile int dobuffercount = 0;
+        private volatile int _pendingUpdates = 0;
         private string lastPlaybackDevice = "";
 
         public VoipControl()
@@ -161,7 +161,7 @@ namespace RCFgui_Test
                             if (_inputs.Items.Contains(item))
                                 _inputs.SelectedItem = item;
                             else if (_inputs.Items.Count > 0)
-                                _inputs.SelectedIndex = VoipDeviceDialog.FindComboBoxIndexBySimilarString(_inputs, item); ;
+                                _inputs.SelectedIndex = VoipDeviceDialog.FindComboBoxIndexBySimilarString(_inputs, item);
                             break;
                     }
                     i++;
@@ -205,7 +205,7 @@ namespace RCFgui_Test
                             if (Numeric.ToInt(item) >= _volume.Minimum && Numeric.ToInt(item) <= _volume.Maximum)
                             {
                                 _volume.Value = Numeric.ToInt(item);
-                                _voipClient.Volume = float.Parse((_volume.Value / 100.0).ToString());
+                                _voipClient.Volume = (float)(_volume.Value / 100.0);
                                 _previousVol = (float)(_volume.Value / 100.0);
                             }
                             break;
@@ -215,7 +215,7 @@ namespace RCFgui_Test
                                 _mic.Value = Numeric.ToInt(item);
                                 // Mic level is passed as the raw slider value (0..200), not as a
                                 // fraction.
-                                _voipClient.MicLevelAdjust = double.Parse(_mic.Value.ToString());
+                                _voipClient.MicLevelAdjust = _mic.Value;
                             }
                             break;
                     }
@@ -288,9 +288,9 @@ namespace RCFgui_Test
 
             // Resets the pending-update count, since work items queued for an earlier client no
             // longer matter.
-            lock (dobuffercountlock)
+            lock (_pendingUpdatesLock)
             {
-                dobuffercount = 0;
+                _pendingUpdates = 0;
             }
 
             // Subscriptions are made only once. RemoveEvents must run before Init can attach
@@ -405,7 +405,7 @@ namespace RCFgui_Test
                 // of 10 gives volume 0.1 and mic level 10.
                 _voipClient.Volume = (float)(_volume.Value / 100.0);
                 _previousVol = (float)(_volume.Value / 100.0);
-                _voipClient.MicLevelAdjust = (double)_mic.Value;
+                _voipClient.MicLevelAdjust = _mic.Value;
             }
         }
 
@@ -416,11 +416,11 @@ namespace RCFgui_Test
         /// </summary>
         void _voipClient_PostVolumeMeter(object sender, StreamVolumeEventArgs e)
         {
-             if (dobuffercount <= 4)
+             if (_pendingUpdates <= 4)
             {
-                lock (dobuffercountlock)
+                lock (_pendingUpdatesLock)
                 {
-                    dobuffercount++;
+                    _pendingUpdates++;
                 }
 
                 // The sample array is cloned so the worker reads a snapshot even if later audio
@@ -452,20 +452,20 @@ namespace RCFgui_Test
 
             // The count is lowered only after the meter has been updated, or when the update is
             // dropped because the control is not safe to invoke (no handle yet).
-            lock (dobuffercountlock)
+            lock (_pendingUpdatesLock)
             {
-                if (dobuffercount > 0)
-                    dobuffercount--;
+                if (_pendingUpdates > 0)
+                    _pendingUpdates--;
             }
         }
 
         private void _voipClient_PreVolumeMeter(object sender, StreamVolumeEventArgs e)
         {
-            if (dobuffercount <= 4)
+            if (_pendingUpdates <= 4)
             {
-                lock (dobuffercountlock)
+                lock (_pendingUpdatesLock)
                 {
-                    dobuffercount++;
+                    _pendingUpdates++;
                 }
 
                 ThreadPool.QueueUserWorkItem(new WaitCallback(DoPreVolumeMeter), e.MaxSampleValues.Clone());
@@ -491,10 +491,10 @@ namespace RCFgui_Test
             }
 
             // A dropped update no longer counts as pending either.
-            lock (dobuffercountlock)
+            lock (_pendingUpdatesLock)
             {
-                if (dobuffercount > 0)
-                    dobuffercount--;
+                if (_pendingUpdates > 0)
+                    _pendingUpdates--;
             }
         }
 
@@ -595,11 +595,11 @@ namespace RCFgui_Test
 
         private void _voipClient_BufferedDurationChanged(Object sender, EventArgs e)
         {
-            if (dobuffercount <= 4)
+            if (_pendingUpdates <= 4)
             {
-                lock (dobuffercountlock)
+                lock (_pendingUpdatesLock)
                 {
-                    dobuffercount++;
+                    _pendingUpdates++;
                 }
 
                 // A StoppedEventArgs marks the buffer-filling state and is shown as "Wait:". Any
@@ -629,10 +629,10 @@ namespace RCFgui_Test
                 {
                     // The count is lowered on the UI thread after marshalling, so one queued item
                     // stays counted until the label is actually written.
-                    lock (dobuffercountlock)
+                    lock (_pendingUpdatesLock)
                     {
-                        if (dobuffercount > 0)
-                            dobuffercount--;
+                        if (_pendingUpdates > 0)
+                            _pendingUpdates--;
                     }
 
                     // Under one second the value gets two decimals, from one second up it gets
@@ -655,10 +655,10 @@ namespace RCFgui_Test
             else
             {
                 // The update is dropped, but it no longer counts as pending.
-                lock (dobuffercountlock)
+                lock (_pendingUpdatesLock)
                 {
-                    if (dobuffercount > 0)
-                        dobuffercount--;
+                    if (_pendingUpdates > 0)
+                        _pendingUpdates--;
                 }
             }
         }
@@ -673,10 +673,10 @@ namespace RCFgui_Test
                 }
                 else
                 {
-                    lock (dobuffercountlock)
+                    lock (_pendingUpdatesLock)
                     {
-                        if (dobuffercount > 0)
-                            dobuffercount--;
+                        if (_pendingUpdates > 0)
+                            _pendingUpdates--;
                     }
 
                     _delay.Text = "Wait: " + (Math.Round(((TimeSpan)obj).TotalSeconds, 2)).ToString() + "s";
@@ -685,10 +685,10 @@ namespace RCFgui_Test
             else
             {
                 // The update is dropped, but it no longer counts as pending.
-                lock (dobuffercountlock)
+                lock (_pendingUpdatesLock)
                 {
-                    if (dobuffercount > 0)
-                        dobuffercount--;
+                    if (_pendingUpdates > 0)
+                        _pendingUpdates--;
                 }
             }
         }
@@ -739,7 +739,7 @@ namespace RCFgui_Test
                     label3.Enabled = true;
                     _previousVol = (float)(_volume.Value / 100.0);
                     _voipClient.Volume = (float)(_volume.Value / 100.0);
-                    _voipClient.MicLevelAdjust = (double)_mic.Value;
+                    _voipClient.MicLevelAdjust = _mic.Value;
                 }
             }
         }
@@ -924,7 +924,7 @@ namespace RCFgui_Test
             {
                 // Rounds to a whole percent, so 0.456 becomes 46. A value outside 0..1 would be
                 // outside the TrackBar range and throw.
-                _volume.Value = int.Parse((Math.Round(_voipClient.Volume * 100.0, 0)).ToString());
+                _volume.Value = (int)Math.Round(_voipClient.Volume * 100.0, 0);
                 // Setting Value from code does not raise Scroll, so the handler is called directly
                 // to push the value to the client.
                 _volume_Scroll(this, EventArgs.Empty);
@@ -939,7 +939,7 @@ namespace RCFgui_Test
             }
             else
             {
-                _volume.Value = int.Parse((Math.Round(vol * 100.0, 0)).ToString());
+                _volume.Value = (int)Math.Round(vol * 100.0, 0);
                 _volume_Scroll(this, EventArgs.Empty);
             }
         }
@@ -1003,7 +1003,7 @@ namespace RCFgui_Test
         private void _mic_Scroll(object sender, EventArgs e)
         {
             if (_voipClient != null)
-                _voipClient.MicLevelAdjust = double.Parse(_mic.Value.ToString());
+                _voipClient.MicLevelAdjust = _mic.Value;
         }
 
         private void _inputs_SelectedIndexChanged(object sender, EventArgs e)
