@@ -529,7 +529,7 @@ namespace RCFgui_Test
 
         private void _mycall_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Return || e.KeyCode == Keys.Return)
+            if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Return)
             {
                 // Suppressing Enter also stops the KeyPress that follows, so Enter does not
                 // schedule a save.
@@ -539,7 +539,7 @@ namespace RCFgui_Test
 
         private void _dxcall_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Return || e.KeyCode == Keys.Return)
+            if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Return)
             {
                 e.SuppressKeyPress = true;
             }
@@ -547,7 +547,7 @@ namespace RCFgui_Test
 
         private void _notes_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Return || e.KeyCode == Keys.Return)
+            if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Return)
             {
                 e.SuppressKeyPress = true;
             }
@@ -625,7 +625,7 @@ namespace RCFgui_Test
             if (_serverEntry.Text == "Enter New Server...")
                 _serverEntry.Clear();
 
-            if (e.KeyCode == Keys.Return || e.KeyCode == Keys.Return)
+            if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Return)
             {
                 dataGridView.Rows.Clear();
                 if (_serverEntry.Text.Split(':').Length > 1)
@@ -643,7 +643,7 @@ namespace RCFgui_Test
 
         private void _send_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Return || e.KeyCode == Keys.Return)
+            if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Return)
             {
                 if (_send.Text.Length > 0)
                 {
@@ -707,7 +707,7 @@ namespace RCFgui_Test
         {
             // Enter tunes the radio; suppressing the key keeps the grid from moving the selection
             // to the next row.
-            if (e.KeyCode == Keys.Return || e.KeyCode == Keys.Return)
+            if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Return)
             {
                 if (_radio != null && _radio.IsConnected)
                     _radio.SetFrequency(Radio.ConvertFreq(Radio.FreqFormat.KHzString, Radio.FreqFormat.HzString, SelectedFrequency.ToString()));
