@@ -456,10 +456,10 @@ namespace IXVALIN
             {
                 string spottedFreq = "";
                 string spottedCall = "";
-                string spotterCall = "";
+                string spotNotes = "";
                 string spottedBy = "";
-                string SpotDateDateDate = "";
-                string spotDateTime = "";
+                string spotDate = "";
+                string spotTime = "";
                 string spotHour = "";
                 string spotMinute = "";
                 DateTime spotDT = DateTime.Today;
@@ -479,15 +479,15 @@ namespace IXVALIN
                             //split it into a date part and a time part
                             if (s.Split(new char[] { ' ' }).Length > 1)
                             {
-                                SpotDateDateDate = s.Split(new char[] { ' ' })[0].Replace("-", " ");
-                                spotDateTime = s.Split(new char[] { ' ' })[1];
-                                spotHour = spotDateTime.Substring(0, 2);
-                                spotMinute = spotDateTime.Substring(2, 2);
+                                spotDate = s.Split(new char[] { ' ' })[0].Replace("-", " ");
+                                spotTime = s.Split(new char[] { ' ' })[1];
+                                spotHour = spotTime.Substring(0, 2);
+                                spotMinute = spotTime.Substring(2, 2);
                                 // A time part such as "1423Z" gives hour "14" and minute "23".
                                 // With the GMT suffix, TryParse returns local time. On failure
                                 // spotDT is reset to DateTime.MinValue and the spot is still
                                 // raised.
-                                if (!DateTime.TryParse(SpotDateDateDate + " " + spotHour + ":" + spotMinute + " GMT", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out spotDT))
+                                if (!DateTime.TryParse(spotDate + " " + spotHour + ":" + spotMinute + " GMT", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out spotDT))
                                         if (Text != null)
                                             Text("Spot2FailedToParseDateTime: " + data, EventArgs.Empty);
                             }
@@ -498,7 +498,7 @@ namespace IXVALIN
                         case 3:
                             // Part 3 is the free text; it goes into the same argument slot that
                             // ParseSpot fills with notes.
-                            spotterCall = s;
+                            spotNotes = s;
                             break;
                         case 4:
                             // Part 4 is the text inside <>. A trailing '#' or '-' from the node
@@ -512,7 +512,7 @@ namespace IXVALIN
                 }
                 
                 if (Spotted != null)
-                    Spotted(this, new DXSpottedEventArgs(data, spottedBy, spottedCall, spottedFreq, spotterCall, spotDateTime, spotDT));
+                    Spotted(this, new DXSpottedEventArgs(data, spottedBy, spottedCall, spottedFreq, spotNotes, spotTime, spotDT));
             }
             else
             {
