@@ -323,7 +323,7 @@ namespace RCFgui_Test
 
 						try
 						{
-							AutoUpdate._progressDialog.SetInfo( "Downloaded " + Math.Round( e.BytesReceived / 1.048576E+6, 3 ).ToString() + " MB of " + Math.Round( e.TotalBytesToReceive / 1.048576E+6, 3 ).ToString() + " MB" + Environment.NewLine + e.ProgressPercentage.ToString() + "% Complete, " + rate.ToString() + " KB/sec." );
+							AutoUpdate._progressDialog.SetInfo( "Downloaded " + Math.Round( e.BytesReceived / 1048576.0, 3 ).ToString() + " MB of " + Math.Round( e.TotalBytesToReceive / 1048576.0, 3 ).ToString() + " MB" + Environment.NewLine + e.ProgressPercentage.ToString() + "% Complete, " + rate.ToString() + " KB/sec." );
 						}
 						catch( Exception ) { }
 					}
