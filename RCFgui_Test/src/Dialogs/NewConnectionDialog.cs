@@ -32,7 +32,7 @@ namespace RCFgui_Test.Dialogs
         }
 
         /// <summary>
-        /// A port that is not a number gives the default, as a command line's does (MainApp.cs:846).
+        /// A port that is not a number gives the default, as one in an rcforb:// link does.
         /// </summary>
         public int Port
         {
