@@ -707,7 +707,7 @@ namespace IXVALIN
             }
         }
         /// <summary>
-        /// This is how to turn on all bands (no filter) for a telnet sessio0n on the server
+        /// This is how to turn on all bands (no filter) for a telnet session on the server
         /// </summary>
         public void AllowAllBands()
         {
@@ -736,7 +736,7 @@ namespace IXVALIN
             }
         }
         /// <summary>
-        /// This is how to allow a lsingle band specified for this session on the server
+        /// This is how to allow a single band specified for this session on the server
         /// </summary>
         public void RejectAllBands(int except)
         {
