@@ -318,9 +318,9 @@ namespace RCFgui_Test
         /// Bands are given in meters. Anything not listed returns false, so the band handler
         /// ignores that report.
         /// </summary>
-        private bool IsHamBand(int data)
+        private bool IsHamBand(int band)
         {
-            switch (data)
+            switch (band)
             {
                 case 160:
                     return true;
