@@ -255,8 +255,8 @@ namespace RCFgui_Test
 
         /// <summary>
         /// Shade by age from the hidden DateTimeSent column: under 15 s Salmon, under 1 min
-        /// LightSalmon, under 3 min BlanchedAlmond, under 10 min White is reached only after
-        /// LightYellow. Styles are written only when the color changes, which avoids needless
+        /// LightSalmon, under 3 min BlanchedAlmond, under 10 min LightYellow, and White after
+        /// that. Styles are written only when the color changes, which avoids needless
         /// restyling.
         /// </summary>
         private void ApplyRowColoring()
