@@ -75,8 +75,8 @@ namespace IXVALIN
                 //get the server status now and then
                 else
                 {
-                    // Counts only idle ticks of 100 ms, so GetStatus runs at most about every 100
-                    // s.
+                    // Counts only idle ticks of 100 ms, so GetStatus runs at most about every
+                    // 100 s.
                     if (_statusUpdateCounter > 1000)
                     {
                         _statusUpdateCounter = 0;
