@@ -124,7 +124,7 @@ namespace IXVALIN
         /// </summary>
         public static string GetBandFromFreq(string hz)
         {
-            double mhz = Numeric.ToDouble(hz) / (int)FreqFormat.MegaHertz;
+            double mhz = Numeric.ToDouble(hz) / 1000000;
             for (int i = 0; i < Bands.Length; i++)
                 if (mhz >= BandEdges[2 * i] && mhz <= BandEdges[2 * i + 1])
                     return Bands[i];
