@@ -110,7 +110,7 @@ namespace RCFgui_Test
             this.toolStripSeparator20 = new System.Windows.Forms.ToolStripSeparator();
             this.ampControlToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.rotatorControlToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.siwtchControlToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.switchControlToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.tunerControlToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripSeparator7 = new System.Windows.Forms.ToolStripSeparator();
             this.alwaysOnTopToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -654,7 +654,7 @@ namespace RCFgui_Test
             this.toolStripSeparator20,
             this.ampControlToolStripMenuItem,
             this.rotatorControlToolStripMenuItem,
-            this.siwtchControlToolStripMenuItem,
+            this.switchControlToolStripMenuItem,
             this.tunerControlToolStripMenuItem,
             this.toolStripSeparator7,
             this.alwaysOnTopToolStripMenuItem,
@@ -777,12 +777,12 @@ namespace RCFgui_Test
             this.rotatorControlToolStripMenuItem.Text = "Rotator Control";
             this.rotatorControlToolStripMenuItem.Click += new System.EventHandler(this.rotatorControlToolStripMenuItem_Click);
             // 
-            // siwtchControlToolStripMenuItem
+            // switchControlToolStripMenuItem
             // 
-            this.siwtchControlToolStripMenuItem.Name = "siwtchControlToolStripMenuItem";
-            this.siwtchControlToolStripMenuItem.Size = new System.Drawing.Size(156, 22);
-            this.siwtchControlToolStripMenuItem.Text = "Switch Control";
-            this.siwtchControlToolStripMenuItem.Click += new System.EventHandler(this.siwtchControlToolStripMenuItem_Click);
+            this.switchControlToolStripMenuItem.Name = "switchControlToolStripMenuItem";
+            this.switchControlToolStripMenuItem.Size = new System.Drawing.Size(156, 22);
+            this.switchControlToolStripMenuItem.Text = "Switch Control";
+            this.switchControlToolStripMenuItem.Click += new System.EventHandler(this.switchControlToolStripMenuItem_Click);
             // 
             // tunerControlToolStripMenuItem
             // 
@@ -1097,7 +1097,7 @@ namespace RCFgui_Test
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator20;
         private System.Windows.Forms.ToolStripMenuItem ampControlToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem rotatorControlToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem siwtchControlToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem switchControlToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem tunerControlToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem freqTinyStepDownToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem freq100HzStepUpToolStripMenuItem;

@@ -1948,7 +1948,7 @@ namespace RCFgui_Test
             // rotator
             rotatorControlToolStripMenuItem.Checked = DetectVisibleWindow("FlashRotatorControlWindow");
             // switch
-            siwtchControlToolStripMenuItem.Checked = DetectVisibleWindow("AntennaSwitchWindow");
+            switchControlToolStripMenuItem.Checked = DetectVisibleWindow("AntennaSwitchWindow");
             // amp
             ampControlToolStripMenuItem.Checked = DetectVisibleWindow("AmpControlWindow");
         }
@@ -2058,7 +2058,7 @@ namespace RCFgui_Test
             }
         } // END FUNC
 
-        private void siwtchControlToolStripMenuItem_Click(object sender, EventArgs e)
+        private void switchControlToolStripMenuItem_Click(object sender, EventArgs e)
         {
             if ((_switchWindow != null) && DetectVisibleWindow("AntennaSwitchWindow")) _switchWindow.Hide();
             else
